@@ -1,0 +1,61 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>
+/// Scene 0 (the initialiser) as the scene would hold it: GameData, the resource loader, and Game with
+/// its states and the prefabs that Game.Start instantiates.
+/// </summary>
+public static class SceneZero
+{
+    public const string StartingState = "FrontEnd";
+
+    /// <summary>A fresh engine with scene 0 loaded: what the host does at launch and each test first.</summary>
+    public static void Load(string persistentDataPath = null)
+    {
+        StandInEngine.Reset();
+        if (persistentDataPath != null)
+        {
+            Application.persistentDataPath = persistentDataPath;
+        }
+        Prefabs.RegisterResources();
+        StandInEngine.RegisterScene(0, Build);
+        Build();
+    }
+
+    public static void Build()
+    {
+        // Every object is made inactive and filled in first, as a loaded scene's objects are before
+        // their first Awake.
+        List<GameObject> roots = new List<GameObject>();
+
+        GameObject gameData = Root("GameData", roots);
+        gameData.AddComponent<GameData>();
+
+        GameObject resourceLoader = Root("ResourceLoader", roots);
+        resourceLoader.AddComponent<ResourceLoader>();
+
+        GameObject game = Root("Game", roots);
+        Game component = game.AddComponent<Game>();
+        Inspector.Set(component, "m_states", new UIState[] { Prefabs.State("FrontEnd", "LandingScreen"), Prefabs.State("Gameplay", "LoadingScreen") });
+        Inspector.Set(component, "m_startingState", StartingState);
+        Inspector.Set(component, "m_canvasPrefab", Prefabs.Canvas());
+        Inspector.Set(component, "m_cameraPrefab", Prefabs.Camera());
+        Inspector.Set(component, "m_popupManagerPrefab", Prefabs.PopupManager());
+        Inspector.Set(component, "m_tutorialManagerPrefab", StandInEngine.Prefab("TutorialManager"));
+        Inspector.Set(component, "m_playerProgressionPrefab", StandInEngine.Prefab("PlayerProgression"));
+        Inspector.Set(component, "m_contentManagerPrefab", StandInEngine.Prefab("ContentManager"));
+
+        foreach (GameObject root in roots)
+        {
+            root.SetActive(true);
+        }
+    }
+
+    private static GameObject Root(string name, List<GameObject> roots)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        roots.Add(go);
+        return go;
+    }
+}

@@ -1,0 +1,24 @@
+/// <summary>
+/// The kinds of popup. PopupManager shows the queued popup with the lowest value first, so the order
+/// here is the priority.
+/// </summary>
+public enum PopupType
+{
+    GenericError,
+    GenericInfo,
+    EnterName,
+    Challenge,
+    CreateOrJoinGroup,
+    CreateGroup,
+    CreateGroupSuccess,
+    ConfirmGroupMemberAction,
+    ConvertDupes,
+    DiscUp,
+    DiscDown,
+    GoldAwarded,
+    CompletionBonus,
+    ChampionAwarded,
+    CharacterAwarded,
+    ArenaAwarded,
+    DifficultyAwarded
+}
