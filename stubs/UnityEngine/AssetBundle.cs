@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's AssetBundle, AssetBundleRequest and WWW. A bundle is a folder named
 // after it (under StreamingAssets/, or the persistent data path for downloaded ones); its assets are the
 // files in it. LoadAssetAsync gives a TextAsset for a text file and a blank placeholder for art, by the
-// type asked for or else by the file's extension. A missing bundle or asset comes back as Unity's would:
+// type asked for or else by the file's extension (an .svg is an SVGImporter.SVGAsset). A missing bundle or asset comes back as Unity's would:
 // an error on the WWW, a null asset.
 using System;
 using System.IO;
@@ -81,8 +81,10 @@ namespace UnityEngine
                     return typeof(AudioClip);
                 case ".prefab":
                     return typeof(GameObject);
+                case ".svg":
+                    return typeof(SVGImporter.SVGAsset);
                 default:
-                    return PlaceholderFactory.TypeForExtension(extension) ?? typeof(TextAsset);
+                    return typeof(TextAsset);
             }
         }
 
@@ -96,37 +98,11 @@ namespace UnityEngine
         public Object asset { get; internal set; }
     }
 
-    /// <summary>
-    /// Makes the asset for a file in a bundle: the text of a text file, a blank placeholder for art. Other
-    /// stand-ins (SVGImporter) and the host add the types they know.
-    /// </summary>
-    public static class PlaceholderFactory
+    /// <summary>Makes the asset for a file in a bundle: the text of a text file, a blank placeholder for art.</summary>
+    internal static class PlaceholderFactory
     {
-        private static readonly System.Collections.Generic.Dictionary<Type, Func<string, Object>> s_makers = new System.Collections.Generic.Dictionary<Type, Func<string, Object>>();
-        private static readonly System.Collections.Generic.Dictionary<string, Type> s_extensions = new System.Collections.Generic.Dictionary<string, Type>();
-
-        public static void Register(Type type, string extension, Func<string, Object> maker)
-        {
-            s_makers[type] = maker;
-            if (extension != null)
-            {
-                s_extensions[extension] = type;
-            }
-        }
-
-        internal static Type TypeForExtension(string extension)
-        {
-            Type type;
-            return s_extensions.TryGetValue(extension, out type) ? type : null;
-        }
-
         internal static Object Create(Type type, string path)
         {
-            Func<string, Object> maker;
-            if (s_makers.TryGetValue(type, out maker))
-            {
-                return maker(path);
-            }
             if (type == typeof(TextAsset))
             {
                 return new TextAsset(File.ReadAllText(path));
@@ -142,6 +118,10 @@ namespace UnityEngine
             if (type == typeof(AudioClip))
             {
                 return WavHeader.ReadClip(path);
+            }
+            if (type == typeof(SVGImporter.SVGAsset))
+            {
+                return new SVGImporter.SVGAsset();
             }
             if (type == typeof(GameObject))
             {
