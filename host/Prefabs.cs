@@ -1,3 +1,6 @@
+using System;
+using System.Reflection;
+using System.Text.Json;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -12,6 +15,68 @@ public static class Prefabs
     {
         Resources.Register("Screens/LandingScreen", ScreenPrefab<UIScreen>("LandingScreen"));
         Resources.Register("Screens/LoadingScreen", ScreenPrefab<LoadingScreen>("LoadingScreen"));
+        Resources.Register("Screens/Credits", Credits());
+    }
+
+    /// <summary>The catalogue: one child per item of Resources/Data/Content, with Unlocks beside it.</summary>
+    public static GameObject ContentManager()
+    {
+        return StandInEngine.Prefab("ContentManager", go =>
+        {
+            go.AddComponent<ContentManager>();
+            Inspector.FromJson(go.AddComponent<Unlocks>(), Inspector.Data("Unlocks"));
+            foreach (JsonElement entry in Inspector.Data("Content").EnumerateArray())
+            {
+                Type type = typeof(UnlockableItem).Assembly.GetType(entry.GetProperty("Type").GetString() + "Content");
+                GameObject child = new GameObject(type.Name);
+                child.transform.SetParent(go.transform, false);
+                UnlockableItem item = (UnlockableItem)Inspector.FromJson(child.AddComponent(type), entry.GetProperty("Fields"));
+                child.name = item.ItemID.ID;
+                // The item's pictures are art: blank placeholders.
+                foreach (FieldInfo field in type.GetFields())
+                {
+                    if (field.FieldType == typeof(Sprite))
+                    {
+                        field.SetValue(item, new Sprite());
+                    }
+                }
+            }
+        });
+    }
+
+    /// <summary>The progression, starting a new player with Resources/Data/NewPlayer.</summary>
+    public static GameObject PlayerProgression()
+    {
+        return StandInEngine.Prefab("PlayerProgression", go => Inspector.FromJson(go.AddComponent<PlayerProgression>(), Inspector.Data("NewPlayer")));
+    }
+
+    public static GameObject Credits()
+    {
+        GameObject entry = StandInEngine.Prefab("CreditsEntry", go =>
+        {
+            CreditsEntry component = go.AddComponent<CreditsEntry>();
+            component.Title = Inspector.Child<TextMeshProUGUI>(go.transform, "Title");
+            component.Details = Inspector.Child<TextMeshProUGUI>(go.transform, "Details");
+        }, typeof(RectTransform));
+        return StandInEngine.Prefab("Credits", go =>
+        {
+            Credits credits = go.AddComponent<Credits>();
+            ScrollRect scroll = Inspector.Child<ScrollRect>(go.transform, "Scroll");
+            scroll.content = Inspector.Child<RectTransform>(scroll.transform, "Content");
+            Inspector.Set(credits, "m_scrollRect", scroll);
+            Inspector.Set(credits, "m_contentRoot", scroll.content);
+            Inspector.Set(credits, "m_entryPrefab", entry);
+            Inspector.Set(credits, "m_creditAssets", new TextAsset[] { Resources.Load<TextAsset>("Credits/Music"), Resources.Load<TextAsset>("Credits/Game") });
+            Inspector.Set(credits, "m_selectionLines", new GameObject[] { Inspector.Child(go.transform, "MusicLine"), Inspector.Child(go.transform, "GameLine") });
+            Inspector.Set(credits, "m_scrollSpeed", 0.05f);
+            Inspector.Set(credits, "m_startPadding", 1f);
+            Inspector.Set(credits, "m_endPadding", 1f);
+            Inspector.Button(go.transform, "Music", credits, "OnCategorySelected", 0);
+            Inspector.Button(go.transform, "Game", credits, "OnCategorySelected", 1);
+            Inspector.Button(go.transform, "Back", credits, "RequestScreenBack");
+            Inspector.Transition(go, Transition.Type.EaseIn, 0.25f);
+            Inspector.Transition(go, Transition.Type.EaseOut, 0.25f);
+        }, typeof(RectTransform));
     }
 
     public static UIState State(string name, string firstScreen)

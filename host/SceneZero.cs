@@ -2,8 +2,9 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Scene 0 (the initialiser) as the scene would hold it: GameData, the resource loader, and Game with
-/// its states and the prefabs that Game.Start instantiates.
+/// Scene 0 (the initialiser) as the scene would hold it: GameData, the resource loader, the strings
+/// table, the audio latency table, and Game with its states and the prefabs that Game.Start
+/// instantiates.
 /// </summary>
 public static class SceneZero
 {
@@ -34,6 +35,13 @@ public static class SceneZero
         GameObject resourceLoader = Root("ResourceLoader", roots);
         resourceLoader.AddComponent<ResourceLoader>();
 
+        GameObject strings = Root("Strings", roots);
+        strings.AddComponent<TSVParser>().tsvName = "Strings";
+        strings.AddComponent<Localisation>();
+
+        GameObject audioLatency = Root("AudioLatency", roots);
+        Inspector.Set(audioLatency.AddComponent<AudioLatency>(), "m_filename", "AudioLatency.tsv");
+
         GameObject game = Root("Game", roots);
         Game component = game.AddComponent<Game>();
         Inspector.Set(component, "m_states", new UIState[] { Prefabs.State("FrontEnd", "LandingScreen"), Prefabs.State("Gameplay", "LoadingScreen") });
@@ -42,8 +50,8 @@ public static class SceneZero
         Inspector.Set(component, "m_cameraPrefab", Prefabs.Camera());
         Inspector.Set(component, "m_popupManagerPrefab", Prefabs.PopupManager());
         Inspector.Set(component, "m_tutorialManagerPrefab", StandInEngine.Prefab("TutorialManager"));
-        Inspector.Set(component, "m_playerProgressionPrefab", StandInEngine.Prefab("PlayerProgression"));
-        Inspector.Set(component, "m_contentManagerPrefab", StandInEngine.Prefab("ContentManager"));
+        Inspector.Set(component, "m_playerProgressionPrefab", Prefabs.PlayerProgression());
+        Inspector.Set(component, "m_contentManagerPrefab", Prefabs.ContentManager());
 
         foreach (GameObject root in roots)
         {

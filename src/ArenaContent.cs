@@ -1,8 +1,6 @@
 using System.Collections;
 using System;
-using Internal;
 using UnityEngine;
-using Zenject;
 
 /// <summary>
 /// Arena content made of left and right halves loaded from a bundle named after the item ID.
@@ -24,7 +22,8 @@ public class ArenaContent : UnlockableItem
         ResourceLoader.Instance.RequestBundle(
             bundleName,
             OnBundleLoaded,
-            true );
+            true,
+            false );
 
         // Waits a frame at a time until OnBundleLoaded sets the bundle or an error is flagged; if
         // neither happens this loop never ends.

@@ -53,8 +53,7 @@ public class CharacterContent : UnlockableItem
             yield return null;
         }
 
-        // Unlike the other content types, onLoadComplete is never called when the bundle fails, so
-        // callers waiting on it get no notice.
+        // On a failed bundle the callback still runs, with the images left null.
         if (!m_error)
         {
             // create a generalised load request so we don't wait for one asset to finish loading before kicking off the other
@@ -78,11 +77,11 @@ public class CharacterContent : UnlockableItem
             {
                 Logger.LogWarning("Failed to load full SVG asset: " + ItemID);
             }
+        }
 
-            if (null != onLoadComplete)
-            {
-                onLoadComplete(this);
-            }
+        if (null != onLoadComplete)
+        {
+            onLoadComplete(this);
         }
     }
 }

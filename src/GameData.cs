@@ -38,7 +38,21 @@ public class GameData : MonoBehaviour
 
     public GameMode CurrentMode;
 
+    /// <summary>What each player brings, indexed by player (0 the opponent's side, 1 the local player's).</summary>
+    public AssetID[] Characters = { new AssetID(), new AssetID() };
+    public AssetID[] Champions = { new AssetID(), new AssetID() };
+    public AssetID[] Arenas = { new AssetID(), new AssetID() };
+
+    /// <summary>The track chosen, without its difficulty variant.</summary>
+    public AssetID CurrentTrack = new AssetID();
+
     public DifficultyLevel Difficulty;
+
+    /// <summary>The chosen track with the variant of the chosen difficulty.</summary>
+    public AssetID CurrentTrackWithDifficulty
+    {
+        get { return new AssetID(CurrentTrack.ID, Utils.ConvertDifficultyToAssetVariant(Difficulty)); }
+    }
 
     /// <summary>Seconds each digit of a countdown stays up.</summary>
     public float CountdownSpeed = 1f;

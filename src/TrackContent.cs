@@ -31,8 +31,8 @@ public class TrackContent : UnlockableItem
         TrackMarkup = new TextAsset[3];
         string bundleName = string.Format(ItemID.ID);
 
-        // Unlike champions and characters, m_error is not reset here, so a failure left by an
-        // earlier load can end the wait at once.
+        // Reset before requesting so a failure left by an earlier load doesn't end the wait at once.
+        m_error = false;
         ResourceLoader.Instance.RequestBundle(bundleName, OnBundleLoaded, false, false);
 
         while (m_loadedBundle==null && !m_error)

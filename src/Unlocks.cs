@@ -121,9 +121,8 @@ public class Unlocks : MonoBehaviour
                     // Get the star number
                     numStars = entry.UnlockDetails[j].NumStars;
 
-                    // Leaves only the inner loop; outer entries are still scanned, so a later
-                    // entry listing the same asset overwrites trackID and numStars.
-                    break;
+                    // The first entry listing the asset wins.
+                    return successful;
                 }
             }
         }

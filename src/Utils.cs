@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -68,5 +69,71 @@ public static class Utils
                 transition.MoveToStart();
             }
         }
+    }
+
+    /// <summary>Sets value from the key's string, if the JSON holds one.</summary>
+    public static void GetStringFromJSON(JSONObject json, string key, ref string value)
+    {
+        JSONObject field = json.GetField(key);
+        if (field != null && field.type == JSONObject.Type.STRING)
+        {
+            value = field.str;
+        }
+    }
+
+    /// <summary>Sets value from the key's number (or numeric string), if the JSON holds one.</summary>
+    public static void GetIntFromJSON(JSONObject json, string key, ref int value)
+    {
+        value = JsonIdleHelper.IntFromObject(json.GetField(key), value);
+    }
+
+    /// <summary>The AssetID serialised under the key, or AssetID.Invalid.</summary>
+    public static AssetID GetAssetIDFromJSON(JSONObject json, string key)
+    {
+        string serialised = null;
+        GetStringFromJSON(json, key, ref serialised);
+        if (serialised == null)
+        {
+            return AssetID.Invalid;
+        }
+        AssetID id = new AssetID();
+        id.Deserialise(serialised);
+        return id;
+    }
+
+    /// <summary>A track's variant for each difficulty: a easy, b medium, c hard.</summary>
+    public static AssetID.Version ConvertDifficultyToAssetVariant(GameData.DifficultyLevel difficulty)
+    {
+        return AssetID.Version.a + (int)difficulty;
+    }
+
+    public static GameData.DifficultyLevel ConvertAssetVariantToDifficulty(AssetID.Version variant)
+    {
+        int difficulty = Mathf.Clamp(variant - AssetID.Version.a, 0, (int)GameData.DifficultyLevel.hard);
+        return (GameData.DifficultyLevel)difficulty;
+    }
+
+    /// <summary>
+    /// Picks one of the player's unlocked tracks, and one of its difficulties that the player may play
+    /// (easy always, the others once unlocked), into GameData.
+    /// </summary>
+    public static void GenerateRandomTrack()
+    {
+        List<AssetID> tracks = PlayerProgression.GetUnlockedItems(ContentManager.Type.Track);
+        if (tracks.Count == 0)
+        {
+            return;
+        }
+        AssetID track = tracks[Random.Range(0, tracks.Count)];
+        List<GameData.DifficultyLevel> difficulties = new List<GameData.DifficultyLevel>();
+        for (GameData.DifficultyLevel d = GameData.DifficultyLevel.easy; d <= GameData.DifficultyLevel.hard; d++)
+        {
+            if (d == GameData.DifficultyLevel.easy || PlayerProgression.IsItemUnlocked(new AssetID(track.ID, ConvertDifficultyToAssetVariant(d))))
+            {
+                difficulties.Add(d);
+            }
+        }
+        GameData.Instance.CurrentTrack = new AssetID(track.ID);
+        GameData.Instance.Difficulty = difficulties[Random.Range(0, difficulties.Count)];
     }
 }

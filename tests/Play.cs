@@ -26,6 +26,12 @@ public class Play : IDisposable
         SceneZero.Load(m_folder);
     }
 
+    /// <summary>Quits and starts the game again on the same device (its saved files stay).</summary>
+    public void Restart()
+    {
+        SceneZero.Load(m_folder);
+    }
+
     public void Dispose()
     {
         Application.logMessageReceived -= OnLog;

@@ -118,10 +118,8 @@ namespace UnityEngine
 
     public static class SystemInfo
     {
-        public static string operatingSystem
-        {
-            get { return Environment.OSVersion.ToString(); }
-        }
+        /// <summary>The device's system, as Unity reports it; a test may set the device it plays on.</summary>
+        public static string operatingSystem = Environment.OSVersion.ToString();
     }
 
     public static class Screen

@@ -56,8 +56,9 @@ namespace UnityEngine
             {
                 return asset;
             }
-            string folder = Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
-            if (Directory.Exists(folder))
+            // A path from the device's storage is not in the project's Resources, so it finds nothing.
+            string folder = Path.IsPathRooted(path) ? null : Path.Combine(AppContext.BaseDirectory, "Resources", Path.GetDirectoryName(path) ?? "");
+            if (folder != null && Directory.Exists(folder))
             {
                 foreach (string file in Directory.GetFiles(folder, Path.GetFileName(path) + ".*"))
                 {

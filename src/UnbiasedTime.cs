@@ -1,0 +1,26 @@
+using System;
+
+/// <summary>
+/// The clock that timed rewards use.
+/// </summary>
+public class UnbiasedTime
+{
+    private static UnbiasedTime s_instance;
+
+    public static UnbiasedTime Instance
+    {
+        get
+        {
+            if (s_instance == null)
+            {
+                s_instance = new UnbiasedTime();
+            }
+            return s_instance;
+        }
+    }
+
+    public DateTime Now()
+    {
+        return DateTime.Now;
+    }
+}
