@@ -128,6 +128,7 @@ namespace UnityEngine
             s_pendingScene = -1;
             Resources.Clear();
             PlayerPrefs.Forget();
+            Networking.StandInNetwork.Reset();
             Time.Reset();
         }
 
