@@ -16,6 +16,8 @@ public static class Prefabs
         Resources.Register("Screens/LandingScreen", ScreenPrefab<UIScreen>("LandingScreen"));
         Resources.Register("Screens/LoadingScreen", ScreenPrefab<LoadingScreen>("LoadingScreen"));
         Resources.Register("Screens/Credits", Credits());
+        Resources.Register("Screens/LostConnection", ScreenPrefab<LostConnection>("LostConnection", screen => Inspector.Set(screen, "m_displayTime", 3f)));
+        Resources.Register("Screens/OpponentDisconnected", ScreenPrefab<OpponentDisconnected>("OpponentDisconnected", screen => Inspector.Set(screen, "m_screenDelay", 3f)));
     }
 
     /// <summary>The catalogue: one child per item of Resources/Data/Content, with Unlocks beside it.</summary>
@@ -114,11 +116,15 @@ public static class Prefabs
     }
 
     /// <summary>A screen: its script on a full-screen UI object that slides in and out.</summary>
-    public static GameObject ScreenPrefab<T>(string name) where T : UIScreen
+    public static GameObject ScreenPrefab<T>(string name, System.Action<T> setUp = null) where T : UIScreen
     {
         return StandInEngine.Prefab(name, go =>
         {
-            go.AddComponent<T>();
+            T screen = go.AddComponent<T>();
+            if (setUp != null)
+            {
+                setUp(screen);
+            }
             Inspector.Transition(go, Transition.Type.EaseIn, 0.25f);
             Inspector.Transition(go, Transition.Type.EaseOut, 0.25f);
         }, typeof(RectTransform));

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Scene 0 (the initialiser) as the scene would hold it: GameData, the resource loader, the strings
-/// table, the audio latency table, and Game with its states and the prefabs that Game.Start
+/// table, the audio latency table, the online system (matchmaking), and Game with its states and the prefabs that Game.Start
 /// instantiates.
 /// </summary>
 public static class SceneZero
@@ -41,6 +41,11 @@ public static class SceneZero
 
         GameObject audioLatency = Root("AudioLatency", roots);
         Inspector.Set(audioLatency.AddComponent<AudioLatency>(), "m_filename", "AudioLatency.tsv");
+
+        GameObject online = Root("OnlineSystem", roots);
+        online.AddComponent<OnlineSystem>();
+        online.AddComponent<Matchmaking>();
+        online.AddComponent<NetworkTimeSync>();
 
         GameObject game = Root("Game", roots);
         Game component = game.AddComponent<Game>();

@@ -4,7 +4,6 @@ using UnityEngine.Networking;
 using UnityEngine.Networking.Match;
 using UnityEngine.Networking.Types;
 using System.Collections.Generic;
-using SimpleJSON;
 using System.Text;
 
 /// <summary>

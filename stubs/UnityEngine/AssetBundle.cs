@@ -140,14 +140,10 @@ namespace UnityEngine
             int frequency = 44100;
             int bytesPerSample = 2;
             int dataBytes = 0;
-            byte[] head = new byte[Math.Min(128, (int)new FileInfo(path).Length)];
-            using (FileStream stream = File.OpenRead(path))
-            {
-                stream.Read(head, 0, head.Length);
-            }
+            byte[] head = File.ReadAllBytes(path);
             if (head.Length >= 44 && head[0] == 'R' && head[1] == 'I' && head[2] == 'F' && head[3] == 'F')
             {
-                for (int i = 12; i + 8 <= head.Length; )
+                for (int i = 12; i + 8 <= Math.Min(head.Length, 128); )
                 {
                     string chunk = System.Text.Encoding.ASCII.GetString(head, i, 4);
                     int size = BitConverter.ToInt32(head, i + 4);
