@@ -129,6 +129,7 @@ namespace UnityEngine
             Resources.Clear();
             PlayerPrefs.Forget();
             Time.Reset();
+            ServiceStandIns.Reset();
         }
 
         internal static void Register(GameObject go)
