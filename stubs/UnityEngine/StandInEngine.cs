@@ -130,6 +130,7 @@ namespace UnityEngine
             PlayerPrefs.Forget();
             Networking.StandInNetwork.Reset();
             Time.Reset();
+            ServiceStandIns.Reset();
         }
 
         internal static void Register(GameObject go)
