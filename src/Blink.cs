@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Drives blend shape 0 on every child SkinnedMeshRenderer through a loop of wait, close, then
-/// returnToRest.
+/// Drives blend shape 0 on every child SkinnedMeshRenderer through a loop of wait, close, open,
+/// then returnToRest.
 /// </summary>
 public class Blink : MonoBehaviour
 {
@@ -24,9 +24,6 @@ public class Blink : MonoBehaviour
 
     float                   blinkCounter    = 0.0f;
     float                   blinkWaitTime;
-    /// <summary>
-    /// The open phase is never entered, because close moves straight to returnToRest.
-    /// </summary>
     BlinkPhase              blinkPhase;
 
     void Awake()
@@ -69,7 +66,7 @@ public class Blink : MonoBehaviour
                 // Resetting the counter on each phase change lets every phase time itself from
                 // zero, dropping any overshoot from the last frame.
                 blinkCounter    = 0.0f;
-                blinkPhase      = BlinkPhase.returnToRest;
+                blinkPhase      = BlinkPhase.open;
             }
             break;
 
@@ -89,8 +86,7 @@ public class Blink : MonoBehaviour
                     skinnedMeshRenderer.SetBlendShapeWeight( 0, 0 );
                 }
                 blinkCounter    = 0.0f;
-                // Only the open phase picks a random wait, so waits stay at blinkWaitMin while
-                // open is unused.
+                // Only the open phase picks a random wait.
                 blinkWaitTime   = UnityEngine.Random.Range( blinkWaitMin, blinkWaitMax );
                 blinkPhase      = BlinkPhase.returnToRest;
             }
@@ -99,8 +95,7 @@ public class Blink : MonoBehaviour
         case BlinkPhase.returnToRest:
             if (blinkCounter < blinkDuration)
             {
-                // Ramps up from 0 to restPosition, so on leaving close the weight drops from
-                // blinkAmount to 0 in one frame, then rises back to rest.
+                // Ramps up from 0, where open leaves it, to restPosition.
                 float v = Mathf.Min(blinkCounter/blinkDuration * restPosition, restPosition);
                 foreach (SkinnedMeshRenderer skinnedMeshRenderer in skinnedMeshRenderers )
                 {

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's AudioClip and AudioSource: a clip is silent samples of a length; a
-// source keeps its playback position, advanced in real time while it plays, and plays no sound.
+// Stand-in for the Unity engine's AudioClip and AudioSource: a clip is samples of a length, silent
+// unless SetData stored some; a source keeps its playback position, advanced in real time while it plays, and plays no sound.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -9,6 +9,7 @@ namespace UnityEngine
         private int m_samples;
         private int m_channels = 1;
         private int m_frequency = 44100;
+        private float[] m_data;
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
@@ -35,10 +36,29 @@ namespace UnityEngine
             get { return (float)m_samples / m_frequency; }
         }
 
-        /// <summary>Silence: the data holds zeros.</summary>
+        /// <summary>The samples stored by SetData from offsetSamples on; silence (zeros) where none were stored.</summary>
         public bool GetData(float[] data, int offsetSamples)
         {
             System.Array.Clear(data, 0, data.Length);
+            int start = offsetSamples * m_channels;
+            if (m_data != null && start < m_data.Length)
+            {
+                System.Array.Copy(m_data, start, data, 0, System.Math.Min(data.Length, m_data.Length - start));
+            }
+            return true;
+        }
+
+        public bool SetData(float[] data, int offsetSamples)
+        {
+            if (m_data == null)
+            {
+                m_data = new float[m_samples * m_channels];
+            }
+            int start = offsetSamples * m_channels;
+            if (start < m_data.Length)
+            {
+                System.Array.Copy(data, 0, m_data, start, System.Math.Min(data.Length, m_data.Length - start));
+            }
             return true;
         }
     }
