@@ -17,6 +17,7 @@ public static class Prefabs
         Resources.Register("Screens/LoadingScreen", ScreenPrefab<LoadingScreen>("LoadingScreen"));
         Resources.Register("Screens/Credits", Credits());
         Resources.Register("Screens/LostConnection", ScreenPrefab<LostConnection>("LostConnection", screen => Inspector.Set(screen, "m_displayTime", 3f)));
+        BattlePrefabs.RegisterResources();
         Resources.Register("Screens/OpponentDisconnected", ScreenPrefab<OpponentDisconnected>("OpponentDisconnected", screen => Inspector.Set(screen, "m_screenDelay", 3f)));
     }
 
@@ -34,6 +35,12 @@ public static class Prefabs
                 child.transform.SetParent(go.transform, false);
                 UnlockableItem item = (UnlockableItem)Inspector.FromJson(child.AddComponent(type), entry.GetProperty("Fields"));
                 child.name = item.ItemID.ID;
+                ChampionContent champion = item as ChampionContent;
+                if (champion != null)
+                {
+                    champion.SpecialAbility = BattlePrefabs.Ability(entry.GetProperty("Ability"));
+                    StandInEngine.RegisterBundleAsset(item.ItemID.ID, champion.ChampionPrefabName, BattlePrefabs.Beast(champion.ChampionPrefabName));
+                }
                 // The item's pictures are art: blank placeholders.
                 foreach (FieldInfo field in type.GetFields())
                 {
@@ -111,6 +118,7 @@ public static class Prefabs
             {
                 MessagePopup<GenericErrorPopup>(PopupType.GenericError, "m_errorMessage", "OnDismissed"),
                 MessagePopup<GenericInfoPopup>(PopupType.GenericInfo, "m_message", "OnDismissed"),
+                BattlePrefabs.PauseMenu(),
             });
         }, typeof(RectTransform), typeof(PopupManager));
     }

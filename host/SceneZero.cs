@@ -47,14 +47,16 @@ public static class SceneZero
         online.AddComponent<Matchmaking>();
         online.AddComponent<NetworkTimeSync>();
 
+        Root("InputHandler", roots).AddComponent<InputHandler>();
+
         GameObject game = Root("Game", roots);
         Game component = game.AddComponent<Game>();
-        Inspector.Set(component, "m_states", new UIState[] { Prefabs.State("FrontEnd", "LandingScreen"), Prefabs.State("Gameplay", "LoadingScreen") });
+        Inspector.Set(component, "m_states", new UIState[] { Prefabs.State("FrontEnd", "LandingScreen"), BattlePrefabs.GameplayState() });
         Inspector.Set(component, "m_startingState", StartingState);
         Inspector.Set(component, "m_canvasPrefab", Prefabs.Canvas());
         Inspector.Set(component, "m_cameraPrefab", Prefabs.Camera());
         Inspector.Set(component, "m_popupManagerPrefab", Prefabs.PopupManager());
-        Inspector.Set(component, "m_tutorialManagerPrefab", StandInEngine.Prefab("TutorialManager"));
+        Inspector.Set(component, "m_tutorialManagerPrefab", BattlePrefabs.TutorialManager());
         Inspector.Set(component, "m_playerProgressionPrefab", Prefabs.PlayerProgression());
         Inspector.Set(component, "m_contentManagerPrefab", Prefabs.ContentManager());
 

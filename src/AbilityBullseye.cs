@@ -51,6 +51,7 @@ public class AbilityBullseye : Ability
         if (m_active && accuracy.PlayerIndex == PlayerIndex && m_playerTapCount < m_hitQualityValues.Length)
         {
             Meter.UseSingleLight(accuracy.Quality);
+            m_playerTapCount++;
 
             if (accuracy.Quality != GameData.HitQuality.Miss)
             {

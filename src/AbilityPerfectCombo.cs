@@ -87,7 +87,7 @@ public class AbilityPerfectCombo : Ability
 				SetSecondaryAbilityText(Localisation.LocString("[[ABILITY_DAMAGE_INCREMENT]]").Replace("%VAL", ((int)(m_currentDamage*100f)).ToString()));
 				if (m_instantiatedEffect == null)
 				{
-					TriggerCharacterEffect(PlayerIndex, PlayerIndex);
+					TriggerCharacterEffect(PlayerIndex, PlayerIndex, 0, 0f);
 					// The effect is spawned with its rotation reset so it does not inherit the
 					// character's facing.
 					m_instantiatedEffect.transform.rotation = Quaternion.identity;

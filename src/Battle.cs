@@ -41,6 +41,7 @@ public class Battle : UIScreen
         MessageSystem.Receive(Message.TriggerPowerUpCountdown, OnPowerUpCountdown);
         MessageSystem.Receive(Message.PlayerWonByKO, CancelCountdown);
         MessageSystem.Receive(Message.TriggerSlowDown, CancelCountdown);
+        MessageSystem.Receive(Message.LostConnection, OnLostConnection);
         HideAllObjects();
         // Hidden first so objects left active by an earlier run do not show over the first digit.
         StartCoroutine(InitialCountdownSequence());
@@ -62,6 +63,7 @@ public class Battle : UIScreen
     {
         StopAllCoroutines();
 
+        MessageSystem.StopReceiving(Message.LostConnection, OnLostConnection);
         MessageSystem.StopReceiving(Message.TriggerSlowDown, CancelCountdown);
         MessageSystem.StopReceiving(Message.PlayerWonByKO, CancelCountdown);
 

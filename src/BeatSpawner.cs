@@ -27,8 +27,7 @@ public class BeatSpawner : MonoBehaviour
         // Quality values are taken as starting at 1, so the first prefab is used for quality 1.
         int index = (int)quality;
         index--;
-        // Clamping to Length still lets index equal Length, which is one past the last prefab.
-        index = Mathf.Clamp(index, 0, m_beatPrefabs.Length);
+        index = Mathf.Clamp(index, 0, m_beatPrefabs.Length - 1);
 
         GameObject beat = ObjectPool.Create(m_beatPrefabs[index]);
         // Parented under the spawner without keeping world position, then placed on the spawner in

@@ -180,7 +180,7 @@ public class DamageResolver : MonoBehaviour {
     {
         if (playerIndex == 0)
         {
-            // The flag is set only and never cleared here; the reset has to happen elsewhere.
+            // The flag is set only here; the players' reset clears it.
             if ((Bar.NormalisedPosition - Players[0].MyAbility.ModulatePendingDamage(pendingDamage)) <= Bar.LosePoint)
             {
                 MessageSystem.Send(Message.TriggerSlowDown);

@@ -22,7 +22,7 @@ public class DrawOutro : UIScreen
         MessageSystem.Send(Message.SFX_StopBulletTime);
 
         MessageSystem.Send(Message.SFX_Draw);
-        MessageSystem.Send(Message.SFX_StartCrowdLose);
+        MessageSystem.Send(Message.SFX_StartCrowdDraw);
     }
 
     public override void OnScreenExit()

@@ -60,6 +60,12 @@ public class GameData : MonoBehaviour
     /// <summary>The player whose looks the content selector screens are choosing.</summary>
     public int ContentSelectorPlayerIndex;
 
+    /// <summary>The player who won the last match (null for a draw).</summary>
+    public PlayerBase WinningPlayer;
+
+    /// <summary>The recorded run of another player that the next race is against, or null.</summary>
+    public PlayerTrackRecord RecordedPlayerData;
+
     /// <summary>The recordings raced against already, so that the same one is not found twice.</summary>
     public List<string> PlayedRecordings = new List<string>();
 

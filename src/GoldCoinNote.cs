@@ -45,7 +45,7 @@ public class GoldCoinNote: NoteBase
 	public void TriggerCollectionEffect( GameData.HitQuality quality )
 	{
 		Utils.Play2DSound( m_collectionSound, false );
-		if( quality != GameData.HitQuality.Missed )
+		if( quality != GameData.HitQuality.Miss )
 		{
 			// Prefab array is indexed by HitQuality value, so it needs an entry for every
 			// non-missed quality.

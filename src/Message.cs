@@ -40,6 +40,7 @@ public enum Message
     PlayerWonByKO,
     TriggerWinLoseCam,
     Pause,
+    LostConnection,
     QuitGame,
     RetryGame,
 

@@ -16,6 +16,19 @@ public static class MessagePayload
         }
     }
 
+    /// <summary>Message.ApplyDamage: an attack landed on a player, who reacts with the animation.</summary>
+    public class HitEvent
+    {
+        public int PlayerIndexToHit;
+        public BeastAnimation Animation;
+
+        public HitEvent(int playerIndexToHit, BeastAnimation animation)
+        {
+            PlayerIndexToHit = playerIndexToHit;
+            Animation = animation;
+        }
+    }
+
     /// <summary>Message.NewComboLevelAchieved.</summary>
     public class ComboLevelData
     {

@@ -5,6 +5,7 @@
 public enum PopupType
 {
     GenericError,
+    PauseMenu,
     GenericInfo,
     EnterName,
     Challenge,

@@ -43,6 +43,7 @@ public class UIAnimationSequencer : MonoBehaviour
         MessageSystem.Receive(Message.CountdownComplete, OnCountdownComplete);
         MessageSystem.Receive(Message.ResetPlayers, OnPlayerReset);
         MessageSystem.Receive(Message.PlayerHitNoteVFX, OnPlayerHitNote);
+        MessageSystem.Receive(Message.PlayerWon, OnPlayerWon);
 
         SetInitialPositions();
     }
@@ -52,6 +53,7 @@ public class UIAnimationSequencer : MonoBehaviour
         MessageSystem.StopReceiving(Message.CountdownComplete, OnCountdownComplete);
         MessageSystem.StopReceiving(Message.ResetPlayers, OnPlayerReset);
         MessageSystem.StopReceiving(Message.PlayerHitNoteVFX, OnPlayerHitNote);
+        MessageSystem.StopReceiving(Message.PlayerWon, OnPlayerWon);
     }
 
     private void OnPlayerReset(object obj)
@@ -123,16 +125,15 @@ public class UIAnimationSequencer : MonoBehaviour
             m_lightBeamAnims[i].Stop();
         }
 
-        // t advances once per bar per frame, so with two bars the fill reaches 0.5 twice as fast,
-        // and each bar shows a slightly different value.
+        // The bars fill together to 0.5.
         float t = 0.0f;
         while (t < 0.5f)
         {
             for (int i = 0; i < m_bars.Length; i++)
             {
                 m_bars[i].fillAmount = t;
-                t += Time.deltaTime * m_barSpeed;
             }
+            t += Time.deltaTime * m_barSpeed;
 
             yield return null;
         }
@@ -152,7 +153,7 @@ public class UIAnimationSequencer : MonoBehaviour
         // Payload PlayerIndex selects both the beam and the shoot clip name, so both arrays are
         // ordered by player.
         MessagePayload.HitAccuracy messagePayload = (MessagePayload.HitAccuracy)obj;
-        if (messagePayload != null && messagePayload.Quality != HitAccuracy.Quality.Miss)
+        if (messagePayload != null && messagePayload.Quality != GameData.HitQuality.Miss)
         {
             // Stop and Rewind restart the shoot clip from the start when hits come faster than its
             // length.

@@ -134,9 +134,8 @@ public class WobbleNote : NoteBase
 
 		for ( int i = 0; i < m_numLineVerts; ++i )
 		{
-			// i runs to m_numLineVerts - 1, so the last vertex sits just short of endY and one
-			// full sine period is drawn along the note.
-			float normalized = (float)i / m_numLineVerts;
+			// The last vertex sits at endY, and one full sine period is drawn along the note.
+			float normalized = (float)i / (m_numLineVerts - 1);
 
 			line.SetPosition( i, new Vector3( Mathf.Sin( normalized * Mathf.PI * 2 ) * m_amplitude, Mathf.Lerp( startY, endY, normalized ), 0 ) );
 		}

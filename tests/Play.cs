@@ -63,7 +63,10 @@ public class Play : IDisposable
     /// <summary>Runs frames until the condition holds; fails the test after a minute of game time.</summary>
     public void Until(Func<bool> condition, string what)
     {
-        Assert.True(StandInEngine.StepUntil(condition, 3600, FrameTime), "Timed out waiting for " + what);
+        if (!StandInEngine.StepUntil(condition, 3600, FrameTime))
+        {
+            Assert.Fail("Timed out waiting for " + what + "; the log ends:\n" + string.Join("\n", Log.GetRange(System.Math.Max(0, Log.Count - 15), System.Math.Min(15, Log.Count))));
+        }
     }
 
     public void Press(string button)

@@ -33,6 +33,11 @@ namespace UnityEngine
 
         private Object LoadAsset(string assetName, Type type)
         {
+            Object registered = StandInEngine.FindBundleAsset(name, Path.GetFileNameWithoutExtension(assetName));
+            if (registered != null)
+            {
+                return registered;
+            }
             string path = FindFile(assetName);
             if (path == null)
             {

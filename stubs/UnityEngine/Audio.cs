@@ -81,7 +81,7 @@ namespace UnityEngine
 
         public bool isPlaying
         {
-            get { return m_playing; }
+            get { return m_playing && s_playing.Contains(this); }
         }
 
         public float time
@@ -100,6 +100,19 @@ namespace UnityEngine
         {
             m_time = 0f;
             m_playing = clip != null;
+            if (m_playing && !s_playing.Contains(this))
+            {
+                s_playing.Add(this);
+            }
+        }
+
+        public void Pause()
+        {
+            s_playing.Remove(this);
+        }
+
+        public void UnPause()
+        {
             if (m_playing && !s_playing.Contains(this))
             {
                 s_playing.Add(this);

@@ -142,11 +142,34 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Holds its parameters; no state machine runs, so a float keeps the value last set.</summary>
+    /// <summary>
+    /// Holds its parameters; no state machine runs, so a float keeps the value last set. A trigger starts the
+    /// clip the controller plays for it, and that clip's animation events call their function on the
+    /// GameObject's scripts when their time comes (scaled time).
+    /// </summary>
     public sealed class Animator : Behaviour
     {
+        /// <summary>Not Unity API: an animation event of the clip that a trigger plays (the controller's data).</summary>
+        [System.Serializable]
+        public class ClipEvent
+        {
+            public string Trigger;
+            public float Time;
+            public string Function;
+            public string Parameter;
+        }
+
+        private static readonly List<KeyValuePair<float, KeyValuePair<Animator, ClipEvent>>> s_pending = new List<KeyValuePair<float, KeyValuePair<Animator, ClipEvent>>>();
+
         private readonly Dictionary<string, float> m_floats = new Dictionary<string, float>();
         private readonly List<string> m_triggers = new List<string>();
+
+        public List<ClipEvent> ClipEvents = new List<ClipEvent>();
+
+        static Animator()
+        {
+            StandInEngine.EndOfFrame += FireDueEvents;
+        }
 
         public float GetFloat(string name)
         {
@@ -162,12 +185,48 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             m_triggers.Add(name);
+            foreach (ClipEvent clipEvent in ClipEvents)
+            {
+                if (clipEvent.Trigger == name)
+                {
+                    s_pending.Add(new KeyValuePair<float, KeyValuePair<Animator, ClipEvent>>(UnityEngine.Time.time + clipEvent.Time, new KeyValuePair<Animator, ClipEvent>(this, clipEvent)));
+                }
+            }
         }
 
         /// <summary>Not Unity API: the triggers set so far, oldest first.</summary>
         public IList<string> TriggersSet
         {
             get { return m_triggers; }
+        }
+
+        private static void FireDueEvents()
+        {
+            foreach (KeyValuePair<float, KeyValuePair<Animator, ClipEvent>> due in s_pending.ToArray())
+            {
+                if (due.Key > UnityEngine.Time.time)
+                {
+                    continue;
+                }
+                s_pending.Remove(due);
+                Animator animator = due.Value.Key;
+                ClipEvent clipEvent = due.Value.Value;
+                if (animator == null || !animator.isActiveAndEnabled)
+                {
+                    continue;
+                }
+                foreach (MonoBehaviour script in animator.GetComponents<MonoBehaviour>())
+                {
+                    if (clipEvent.Parameter == null)
+                    {
+                        StandInEngine.SendMessage(script, clipEvent.Function);
+                    }
+                    else
+                    {
+                        StandInEngine.SendMessage(script, clipEvent.Function, clipEvent.Parameter);
+                    }
+                }
+            }
         }
     }
 

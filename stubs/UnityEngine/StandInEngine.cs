@@ -60,6 +60,20 @@ namespace UnityEngine
             }
         }
 
+        private static readonly Dictionary<string, Object> s_bundleAssets = new Dictionary<string, Object>();
+
+        /// <summary>What an asset bundle holds besides its files' placeholders: a prefab made by the host.</summary>
+        public static void RegisterBundleAsset(string bundle, string asset, Object prefab)
+        {
+            s_bundleAssets[bundle + "/" + asset] = prefab;
+        }
+
+        internal static Object FindBundleAsset(string bundle, string asset)
+        {
+            Object prefab;
+            return s_bundleAssets.TryGetValue(bundle + "/" + asset, out prefab) ? prefab : null;
+        }
+
         /// <summary>Gives SceneManager.LoadScene(buildIndex) the code that fills that scene.</summary>
         public static void RegisterScene(int buildIndex, Action build)
         {
@@ -70,6 +84,7 @@ namespace UnityEngine
         public static void Step(float deltaTime = 1f / 60f)
         {
             Time.Advance(deltaTime);
+            Input.BeginFrame();
             RunStarts();
             foreach (MonoBehaviour behaviour in s_behaviours.ToArray())
             {
@@ -130,6 +145,8 @@ namespace UnityEngine
             PlayerPrefs.Forget();
             Networking.StandInNetwork.Reset();
             Time.Reset();
+            Input.Reset();
+            s_bundleAssets.Clear();
             ServiceStandIns.Reset();
         }
 
