@@ -13,7 +13,24 @@ public static class Prefabs
 {
     public static void RegisterResources()
     {
-        Resources.Register("Screens/LandingScreen", ScreenPrefab<UIScreen>("LandingScreen"));
+        Resources.Register("Screens/LandingScreen", ScreenPrefab<LandingScreen>("LandingScreen", screen =>
+        {
+            GameObject spinner = Inspector.Child(screen.transform, "Spinner");
+            Inspector.Transition(spinner, Transition.Type.EaseIn, 0.25f, false);
+            Inspector.Transition(spinner, Transition.Type.EaseOut, 0.25f, false);
+            Inspector.Set(screen, "m_spinner", spinner);
+        }));
+        Resources.Register("Screens/TitleScreen", ScreenPrefab<UIScreen>("TitleScreen"));
+        Resources.Register("Screens/Profile", ScreenPrefab<PlayerProfile>("Profile", screen =>
+        {
+            Inspector.Set(screen, "m_playerName", Inspector.Child<TMP_InputField>(screen.transform, "Name"));
+            Inspector.Set(screen, "m_playerRank", Inspector.Child<TextMeshProUGUI>(screen.transform, "Rank"));
+            Inspector.Set(screen, "m_playerLevel", Inspector.Child<TextMeshProUGUI>(screen.transform, "Level"));
+            Inspector.Set(screen, "m_playerWins", Inspector.Child<TextMeshProUGUI>(screen.transform, "Wins"));
+            Inspector.Set(screen, "m_svgImage", Inspector.Child<SVGImporter.SVGImage>(screen.transform, "Character"));
+            Inspector.Button(screen.transform, "SetName", screen, "OnNameChanged");
+            Inspector.Button(screen.transform, "Back", screen, "OnCancelPressed");
+        }));
         Resources.Register("Screens/LoadingScreen", ScreenPrefab<LoadingScreen>("LoadingScreen"));
         Resources.Register("Screens/Credits", Credits());
         Resources.Register("Screens/LostConnection", ScreenPrefab<LostConnection>("LostConnection", screen => Inspector.Set(screen, "m_displayTime", 3f)));
@@ -111,6 +128,22 @@ public static class Prefabs
             {
                 MessagePopup<GenericErrorPopup>(PopupType.GenericError, "m_errorMessage", "OnDismissed"),
                 MessagePopup<GenericInfoPopup>(PopupType.GenericInfo, "m_message", "OnDismissed"),
+                ChoicePopup<LoginPopup>(PopupType.Login, popup =>
+                {
+                    Inspector.Button(popup.transform, "GameCenter", popup, "OnMethodSelected", (int)OnlineSystem.AuthenticationMethod.GameCenter);
+                    Inspector.Button(popup.transform, "Facebook", popup, "OnMethodSelected", (int)OnlineSystem.AuthenticationMethod.Facebook);
+                    Inspector.Button(popup.transform, "Anonymous", popup, "OnMethodSelected", (int)OnlineSystem.AuthenticationMethod.Anonymous);
+                }),
+                ChoicePopup<LoginFailedPopup>(PopupType.LoginFailed, popup =>
+                {
+                    Inspector.Button(popup.transform, "Retry", popup, "OnSelected", "retry");
+                    Inspector.Button(popup.transform, "Anonymous", popup, "OnSelected", "anonymous");
+                }),
+                ChoicePopup<EnterNamePopup>(PopupType.EnterName, popup =>
+                {
+                    Inspector.Set(popup, "m_inputField", Inspector.Child<TMP_InputField>(popup.transform, "Name"));
+                    Inspector.Button(popup.transform, "OK", popup, "OnNameEntryComplete");
+                }),
             });
         }, typeof(RectTransform), typeof(PopupManager));
     }
@@ -140,6 +173,20 @@ public static class Prefabs
             Inspector.Set(popup, "m_title", Inspector.Child<TextMeshProUGUI>(go.transform, "Title"));
             Inspector.Set(popup, messageField, Inspector.Child<TextMeshProUGUI>(go.transform, "Message"));
             Inspector.Button(go.transform, "OK", popup, dismissMethod);
+            Inspector.Transition(go, Transition.Type.EaseIn, 0.25f);
+            Inspector.Transition(go, Transition.Type.EaseOut, 0.25f);
+        }, typeof(RectTransform));
+        return prefab.GetComponent<T>();
+    }
+
+    /// <summary>A popup whose buttons (and fields) setUp adds.</summary>
+    private static T ChoicePopup<T>(PopupType type, System.Action<T> setUp) where T : Popup
+    {
+        GameObject prefab = StandInEngine.Prefab(typeof(T).Name, go =>
+        {
+            T popup = go.AddComponent<T>();
+            popup.Type = type;
+            setUp(popup);
             Inspector.Transition(go, Transition.Type.EaseIn, 0.25f);
             Inspector.Transition(go, Transition.Type.EaseOut, 0.25f);
         }, typeof(RectTransform));

@@ -3,7 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Scene 0 (the initialiser) as the scene would hold it: GameData, the resource loader, the strings
-/// table, the audio latency table, the online system (matchmaking), and Game with its states and the prefabs that Game.Start
+/// table, the audio latency table, the online system (sign-in, Facebook, matchmaking), and Game with its states and the prefabs that Game.Start
 /// instantiates.
 /// </summary>
 public static class SceneZero
@@ -43,7 +43,7 @@ public static class SceneZero
         Inspector.Set(audioLatency.AddComponent<AudioLatency>(), "m_filename", "AudioLatency.tsv");
 
         GameObject online = Root("OnlineSystem", roots);
-        online.AddComponent<OnlineSystem>();
+        Inspector.Set(online.AddComponent<OnlineSystem>(), "m_facebookHelper", online.AddComponent<FacebookHelper>());
         online.AddComponent<Matchmaking>();
         online.AddComponent<NetworkTimeSync>();
 

@@ -68,7 +68,7 @@ public class ModeSelect : UIScreen
 
         GameData.Instance.CurrentMode = (GameData.GameMode)mode;
 
-        if (GameData.Instance.CurrentMode == GameData.GameMode.Online ||
+        if (GameData.Instance.CurrentMode == GameData.GameMode.OnlineDuel ||
             (GameData.Instance.CurrentMode == GameData.GameMode.LocalDuel))
         {
             RequestScreenChange("TrackDifficultySelect");
@@ -79,7 +79,7 @@ public class ModeSelect : UIScreen
         }           
         else
         {
-            // Any mode other than Online, LocalDuel or AIBattle gets a random track and skips
+            // Any mode other than OnlineDuel, LocalDuel or AIBattle gets a random track and skips
             // track selection.
             Utils.GenerateRandomTrack();
             RequestScreenChange("Personalise");

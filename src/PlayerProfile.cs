@@ -146,7 +146,7 @@ public class PlayerProfile : UIScreen
     {
         JSONObject data = JsonIdleHelper.GetDataFromJSONResponse(response.ToString());
         JSONObject leaderboardSizeElement = JsonIdleHelper.GetElementFromJSONResponse(data, "leaderboardSize");
-        int leaderboardSize = JsonIdleHelper.IntFromObject(leaderboardSizeElement);
+        int leaderboardSize = JsonIdleHelper.IntFromObject(leaderboardSizeElement, 0);
 
         Logger.Log("Leaderboard has total size of " + leaderboardSize);
         // Shows a dash until a valid rank is read, so an empty leaderboard or missing entry never

@@ -37,6 +37,7 @@ public class PlayerProgression : MonoBehaviour
     public static string Name { get; set; }
     public static bool HasSetName { get; set; }
     public static string ProfileID { get; set; }
+    public static OnlineSystem.AuthenticationMethod AuthenticationMethod { get; set; }
     public static bool HasPlayedAGame { get; set; }
     public static AssetID SelectedCharacter { get; set; }
     public static AssetID SelectedChampion { get; set; }
@@ -90,6 +91,7 @@ public class PlayerProgression : MonoBehaviour
         Name = "";
         HasSetName = false;
         ProfileID = "";
+        AuthenticationMethod = OnlineSystem.AuthenticationMethod.Anonymous;
         HasPlayedAGame = false;
         LastRegularSummon = DateTime.MinValue;
         LastUltraSummon = DateTime.MinValue;
@@ -125,6 +127,7 @@ public class PlayerProgression : MonoBehaviour
         json.AddField("Name", Name);
         json.AddField("HasSetName", HasSetName);
         json.AddField("ProfileID", ProfileID);
+        json.AddField("AuthenticationMethod", (int)AuthenticationMethod);
         json.AddField("HasPlayedAGame", HasPlayedAGame);
         json.AddField("SelectedCharacter", SelectedCharacter.Serialise());
         json.AddField("SelectedChampion", SelectedChampion.Serialise());
@@ -164,6 +167,9 @@ public class PlayerProgression : MonoBehaviour
         text = "";
         Utils.GetStringFromJSON(json, "ProfileID", ref text);
         ProfileID = text;
+        value = (int)AuthenticationMethod;
+        Utils.GetIntFromJSON(json, "AuthenticationMethod", ref value);
+        AuthenticationMethod = (OnlineSystem.AuthenticationMethod)value;
         HasSetName = json.HasField("HasSetName") && json.GetField("HasSetName").b;
         HasPlayedAGame = json.HasField("HasPlayedAGame") && json.GetField("HasPlayedAGame").b;
         SelectedCharacter = Utils.GetAssetIDFromJSON(json, "SelectedCharacter");

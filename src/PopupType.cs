@@ -6,6 +6,8 @@ public enum PopupType
 {
     GenericError,
     GenericInfo,
+    Login,
+    LoginFailed,
     EnterName,
     Challenge,
     CreateOrJoinGroup,

@@ -72,7 +72,10 @@ public class FlowTests
     {
         using (Play play = new Play())
         {
-            play.Frames(1);
+            // The landing screen's sign-in choice comes first: staying anonymous closes it.
+            play.Until(() => Object.FindObjectOfType<LoginPopup>() != null, "the login popup");
+            play.Press("Anonymous");
+            play.Until(() => Object.FindObjectOfType<Popup>() == null, "the login popup to close");
             List<string> shown = new List<string>();
             int completes = 0;
             MessageSystem.Receive(Message.AllPopupsComplete, data => completes++);

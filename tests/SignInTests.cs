@@ -1,0 +1,256 @@
+using BrainCloud;
+using Firebase.Analytics;
+using TMPro;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The landing flow's sign-in, the cloud save, the name and profile, server events and analytics.</summary>
+public class SignInTests
+{
+    private static bool Showing<T>() where T : Popup
+    {
+        return Object.FindObjectOfType<T>() != null;
+    }
+
+    private static bool AtTitle(Play play)
+    {
+        return play.Game != null && play.State != null && play.State.GetCurrentScreenName() == "TitleScreen" && !Showing<Popup>();
+    }
+
+    /// <summary>Stays anonymous in the landing screen's login popup, then signs in anonymously.</summary>
+    private static void SignIn(Play play)
+    {
+        play.Until(Showing<LoginPopup>, "the login popup");
+        play.Press("Anonymous");
+        play.Until(() => AtTitle(play), "the title screen");
+        LogInAnonymously(play);
+    }
+
+    private static void LogInAnonymously(Play play)
+    {
+        bool signedIn = false;
+        OnlineSystem.Instance.LogIn(response => signedIn = true, (reason, error) => Assert.Fail(error), OnlineSystem.AuthenticationMethod.Anonymous);
+        play.Until(() => signedIn, "the sign-in");
+    }
+
+    private static string ServerName(Play play)
+    {
+        string name = null;
+        BrainCloudWrapper.GetBC().PlayerStateService.ReadPlayerState((json, cb) => name = new JSONObject(json).GetField("data").GetField("playerName").str);
+        play.Until(() => name != null, "the player's state");
+        return name;
+    }
+
+    private static void Download(Play play)
+    {
+        bool done = false;
+        OnlineSystem.Instance.DownloadPlayerData(() => done = true, error => Assert.Fail(error));
+        play.Until(() => done, "the cloud save");
+    }
+
+    [Fact]
+    public void AnonymousSignInKeepsItsPlayerAndTheCloudSaveRoundTripsProgression()
+    {
+        using (Play play = new Play())
+        {
+            SignIn(play);
+            string profile = PlayerProgression.ProfileID;
+            Assert.Equal(BrainCloudWrapper.GetBC().AuthenticationService.ProfileId, profile);
+            Assert.True(BrainCloudWrapper.GetBC().IsAuthenticated());
+            Assert.Contains(profile, PlayerPrefs.GetString("PlayerProgression", ""));
+
+            BrainCloudServerStandIn.ExpireSessions();
+            LogInAnonymously(play);
+            Assert.Equal(profile, PlayerProgression.ProfileID);
+
+            // The first download finds no cloud save and makes one; changes are uploaded when saved.
+            PlayerProgression.Gold = 320;
+            Download(play);
+            PlayerProgression.Gold = 400;
+            PlayerProgression.Name = "Ace";
+            MessageSystem.Send(Message.SaveDataChanged);
+            play.Frames(3);
+            PlayerProgression.Gold = 0;
+            PlayerProgression.Name = "";
+            Download(play);
+            Assert.Equal(400, PlayerProgression.Gold);
+            Assert.Equal("Ace", PlayerProgression.Name);
+            Assert.Equal(OnlineSystem.AuthenticationMethod.Anonymous, PlayerProgression.AuthenticationMethod);
+        }
+    }
+
+    [Theory]
+    [InlineData("Facebook")]
+    [InlineData("GameCenter")]
+    public void ARefusedPlatformSignInOffersRetryWhichShowsTheLoginPopupAgain(string method)
+    {
+        using (Play play = new Play())
+        {
+            play.Until(Showing<LoginPopup>, "the login popup");
+            play.Press(method);
+            play.Until(Showing<LoginFailedPopup>, "the login failed popup");
+            play.Press("Retry");
+            play.Until(Showing<LoginPopup>, "the login popup again");
+            Assert.False(BrainCloudWrapper.GetBC().IsAuthenticated());
+        }
+    }
+
+    [Fact]
+    public void FacebookSignInIsSavedAndTheNextStartSignsInWithItWithoutAsking()
+    {
+        using (Play play = new Play())
+        {
+            Facebook.Unity.FB.StandInUser("fb-1", "token");
+            play.Until(Showing<LoginPopup>, "the login popup");
+            play.Press("Facebook");
+            play.Until(() => AtTitle(play), "the title screen");
+            Assert.Equal(OnlineSystem.AuthenticationMethod.Facebook, PlayerProgression.AuthenticationMethod);
+
+            play.Restart();
+            Facebook.Unity.FB.StandInUser("fb-1", "token");
+            play.Until(() => AtTitle(play), "the title screen");
+            Assert.True(BrainCloudWrapper.GetBC().IsAuthenticated());
+            Assert.Equal(OnlineSystem.AuthenticationMethod.Facebook, OnlineSystem.Instance.CurrentAuthenticationMethod);
+        }
+    }
+
+    [Fact]
+    public void WithNoNetworkTheNoInternetErrorShowsAndThenTheTitle()
+    {
+        using (Play play = new Play())
+        {
+            BrainCloudServerStandIn.Offline = true;
+            play.Until(Showing<GenericErrorPopup>, "the error popup");
+            Assert.Equal("NO INTERNET CONNECTION", Object.FindObjectOfType<GenericErrorPopup>().GetComponentInChildren<TextMeshProUGUI>().text);
+            play.Press("OK");
+            play.Until(() => AtTitle(play), "the title screen");
+            Assert.False(Showing<LoginPopup>());
+        }
+    }
+
+    [Fact]
+    public void CheckExpiredSignsInAgainAndRetriesOnceOnlyForALostSession()
+    {
+        using (Play play = new Play())
+        {
+            SignIn(play);
+            int retries = 0;
+            int gaveUp = 0;
+            Assert.False(OnlineSystem.Instance.CheckExpired(OnlineSystem.Reason_NoNetwork, () => retries++, () => gaveUp++));
+
+            BrainCloudServerStandIn.ExpireSessions();
+            BrainCloudWrapper.GetBC().PlayerStateService.ReadPlayerState(null,
+                (status, reason, error, cb) => Assert.True(OnlineSystem.Instance.CheckExpired(reason, () => retries++, () => gaveUp++)));
+            play.Until(() => retries == 1, "the retry");
+            Assert.True(BrainCloudWrapper.GetBC().IsAuthenticated());
+
+            BrainCloudServerStandIn.ExpireSessions();
+            Assert.True(OnlineSystem.Instance.CheckExpired(ReasonCodes.PLAYER_SESSION_EXPIRED, () => retries++, () => gaveUp++));
+            BrainCloudServerStandIn.Offline = true;
+            play.Until(() => gaveUp == 1, "giving up");
+            Assert.Equal(1, retries);
+        }
+    }
+
+    [Fact]
+    public void EnterNamePopupSavesACleanNameAndKeepsTheNameForAProfaneOne()
+    {
+        using (Play play = new Play())
+        {
+            SignIn(play);
+            foreach (string typed in new[] { "Ace Rider", "Darnell" })
+            {
+                MessageSystem.Send(Message.ShowPopup, new EnterNamePopupInitData());
+                play.Until(Showing<EnterNamePopup>, "the name popup");
+                Object.FindObjectOfType<TMP_InputField>().text = typed;
+                play.Press("OK");
+                play.Until(() => !Showing<Popup>(), "the name popup to close");
+            }
+            Assert.Equal("Ace Rider", PlayerProgression.Name);
+            Assert.True(PlayerProgression.HasSetName);
+            Assert.Equal("Ace Rider", ServerName(play));
+        }
+    }
+
+    [Fact]
+    public void ProfileSavesACleanNameAndShowsGuestForAProfaneOne()
+    {
+        using (Play play = new Play())
+        {
+            SignIn(play);
+            play.State.RequestScreenChange("Profile");
+            play.Frames(1);
+            TMP_InputField field = play.Screen.GetComponentInChildren<TMP_InputField>();
+
+            field.text = "Ace Rider";
+            play.Press("SetName");
+            field.text = "Big Bum";
+            play.Press("SetName");
+
+            Assert.Equal("GUEST", field.text);
+            Assert.Equal("Ace Rider", PlayerProgression.Name);
+            Assert.Equal("Ace Rider", ServerName(play));
+        }
+    }
+
+    [Fact]
+    public void ProfileShowsTheRankTheServersLeaderboardGives()
+    {
+        using (Play play = new Play())
+        {
+            BrainCloudClient other = new BrainCloudClient();
+            other.AuthenticationService.GenerateAnonymousId();
+            other.AuthenticationService.AuthenticateAnonymous(true, (json, cb) =>
+                other.SocialLeaderboardService.PostScoreToLeaderboard("Player", 5000000, "{}"));
+            SignIn(play);
+            PlayerProgression.Level = 2;
+            OnlineSystem.Instance.UpdatePlayerData();
+            play.Frames(3);
+
+            play.State.RequestScreenChange("Profile");
+            play.Frames(1);
+            TextMeshProUGUI rank = Inspector.Get<TextMeshProUGUI>(play.Screen, "m_playerRank");
+            play.Until(() => rank.text != "", "the rank");
+            Assert.Equal("2", rank.text);
+            Assert.Equal("2", Inspector.Get<TextMeshProUGUI>(play.Screen, "m_playerLevel").text);
+        }
+    }
+
+    [Fact]
+    public void ServerEventsReachTheirHandlerOnceAndAreDeleted()
+    {
+        using (Play play = new Play())
+        {
+            SignIn(play);
+            JSONObject received = null;
+            int calls = 0;
+            BrainCloudEvents.Instance.RegisterEventHandler(BrainCloudEvents.Event.GroupDataDirty, data => { received = data; calls++; });
+            JSONObject payload = new JSONObject(JSONObject.Type.OBJECT);
+            payload.AddField("groupId", "g1");
+            BrainCloudEvents.Send(BrainCloudEvents.Event.GroupDataDirty, PlayerProgression.ProfileID, payload);
+            BrainCloudEvents.Instance.Polling = true;
+
+            play.Until(() => received != null, "the event");
+            Assert.Equal("g1", received.GetField("eventData").GetField("groupId").str);
+            play.Seconds(6f);
+            Assert.Equal(1, calls);
+
+            int left = -1;
+            BrainCloudWrapper.GetBC().EventService.GetEvents(true, false, (json, cb) => left = new JSONObject(json).GetField("data").GetField("incoming_events").Count);
+            play.Until(() => left >= 0, "the events");
+            Assert.Equal(0, left);
+        }
+    }
+
+    [Fact]
+    public void AnalyticsEventsReachFirebase()
+    {
+        using (Play play = new Play())
+        {
+            AnalyticsManager.LogEvent("TrackDifficultyUnlock_neonpulse_2", "stars", 3);
+            StandInLoggedEvent logged = Assert.Single(FirebaseAnalytics.StandInLoggedEvents);
+            Assert.Equal("TrackDifficultyUnlock_neonpulse_2", logged.Name);
+            Assert.Equal(3L, logged.Parameters["stars"]);
+        }
+    }
+}
