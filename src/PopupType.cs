@@ -7,6 +7,8 @@ public enum PopupType
     GenericError,
     PauseMenu,
     GenericInfo,
+    Login,
+    LoginFailed,
     EnterName,
     Challenge,
     CreateOrJoinGroup,
