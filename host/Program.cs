@@ -10,6 +10,8 @@ using UnityEngine.UI;
 /// passes the lines typed on standard input to the game, and prints the log and what is on screen.
 ///
 ///   press NAME     presses the active button of that name
+///   tap X Y        a finger touches the screen at X, Y and lifts (pixels, 0 0 bottom left)
+///   down X Y, move X Y, up X Y   a finger goes down, moves, lifts
 ///   wait SECONDS   lets the game run before the next line
 ///   quit           (or the end of the input) stops
 /// </summary>
@@ -97,6 +99,28 @@ public static class Program
                 else
                 {
                     button.onClick.Invoke();
+                }
+                break;
+            case "tap":
+            case "down":
+            case "move":
+            case "up":
+                string[] xy = argument.Split(' ');
+                float x, y;
+                if (xy.Length != 2 || !float.TryParse(xy[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out x)
+                    || !float.TryParse(xy[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out y))
+                {
+                    Console.WriteLine(words[0] + " needs X and Y");
+                    break;
+                }
+                Vector2 position = new Vector2(x, y);
+                if (words[0] != "up")
+                {
+                    Input.Touch(0, position, words[0] == "move" ? TouchPhase.Moved : TouchPhase.Began);
+                }
+                if (words[0] == "tap" || words[0] == "up")
+                {
+                    Input.Touch(0, position, TouchPhase.Ended);
                 }
                 break;
             default:

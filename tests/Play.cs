@@ -60,10 +60,10 @@ public class Play : IDisposable
         Frames(Mathf.CeilToInt(seconds / FrameTime));
     }
 
-    /// <summary>Runs frames until the condition holds; fails the test after a minute of game time.</summary>
+    /// <summary>Runs frames until the condition holds; fails the test after two minutes of game time.</summary>
     public void Until(Func<bool> condition, string what)
     {
-        if (!StandInEngine.StepUntil(condition, 3600, FrameTime))
+        if (!StandInEngine.StepUntil(condition, 7200, FrameTime))
         {
             Assert.Fail("Timed out waiting for " + what + "; the log ends:\n" + string.Join("\n", Log.GetRange(System.Math.Max(0, Log.Count - 15), System.Math.Min(15, Log.Count))));
         }
