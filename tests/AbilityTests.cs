@@ -1,0 +1,200 @@
+using System;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Each champion's ability in the battle as the Gameplay state builds it: the AI (player 0) replays a run
+/// of chosen qualities, its hits light the meter, it triggers the ability when the meter is full, and
+/// the hits on the ability's notes make its effect.
+/// </summary>
+public class AbilityTests
+{
+    private static Ability StartWithAbility(Play play, string champion, Func<Note, GameData.HitQuality> quality)
+    {
+        play.Frames(1);
+        PlayerTrackRecord run = new PlayerTrackRecord();
+        GameData.Instance.RecordedPlayerData = run;
+        Track track = BattleTests.StartMatch(play, GameData.GameMode.AIBattle, champion);
+        // Each input is as late as its quality's window allows, as a recording of it would be; a miss is no input.
+        float[] lateness = { 0f, 0.15f, 0.09f, 0f };
+        foreach (Note note in track.Notes)
+        {
+            GameData.HitQuality hit = quality(note);
+            if (hit != GameData.HitQuality.Miss)
+            {
+                run.Add((int)note.NoteIndex, PlayerTrackRecord.PlayerInput.Type.Tap, hit, note.StartTime + lateness[(int)hit], note.EndTime);
+            }
+        }
+        Ability ability = BattleTests.Player(0).MyAbility;
+        play.Until(() => IsActive(ability), "the ability to start");
+        return ability;
+    }
+
+    private static bool IsActive(Ability ability)
+    {
+        return Inspector.Get<bool>(ability, "m_active");
+    }
+
+    /// <summary>After its effect, a reset of the players ends the ability and empties the meter.</summary>
+    private static void AssertEndsOnReset(Ability ability)
+    {
+        MessageSystem.Send(Message.ResetPlayers);
+        Assert.False(IsActive(ability));
+        Assert.Equal(0, ability.Meter.NumLitLights());
+    }
+
+    private static GameData.HitQuality Perfect(Note note)
+    {
+        return GameData.HitQuality.Perfect;
+    }
+
+    private static GameObject Beast(int player)
+    {
+        return UnityEngine.Object.FindObjectOfType<BeastHandler>().GetBeast(player);
+    }
+
+    [Fact]
+    public void ArmourBuildsAForceFieldThatTakesPushesTowardItsPlayer()
+    {
+        using (Play play = new Play())
+        {
+            Ability ability = StartWithAbility(play, "blaze", Perfect);
+            play.Until(() => UnityEngine.Object.FindObjectOfType<ForceField>() != null && UnityEngine.Object.FindObjectOfType<ForceField>().Strength > 0f, "the force field");
+            Assert.True(ability.ModulatePendingDamage(0.01f) < 0.01f);
+            BattleBar bar = UnityEngine.Object.FindObjectOfType<BattleBar>();
+            float position = bar.NormalisedPosition;
+            bar.NormalisedPosition -= 0.01f;
+            Assert.Equal(position, bar.NormalisedPosition, 4);
+            AssertEndsOnReset(ability);
+        }
+    }
+
+    [Fact]
+    public void BullseyeRepeatsEachHitAsExtraBeatsWithTheStrongestAttack()
+    {
+        using (Play play = new Play())
+        {
+            Ability ability = StartWithAbility(play, "frost", Perfect);
+            DamageResolver resolver = UnityEngine.Object.FindObjectOfType<DamageResolver>();
+            play.Until(() => Beast(0).GetComponent<Animator>().GetFloat("X3") == 1f, "the extra beats");
+            Assert.Contains("Ability", Beast(0).GetComponent<Animator>().TriggersSet);
+            play.Until(() => Beast(0).GetComponent<Animator>().TriggersSet.Contains("Attack5"), "the override attack");
+            AssertEndsOnReset(ability);
+        }
+    }
+
+    [Fact]
+    public void ChargedDirectDamageHitsOnceEveryLitLightIsChargedAndAMissCancelsIt()
+    {
+        using (Play play = new Play())
+        {
+            Ability ability = StartWithAbility(play, "volt", Perfect);
+            play.Until(() => play.LogHas("Ability meter succeeded"), "the charged hit");
+            Assert.False(IsActive(ability));
+        }
+        using (Play play = new Play())
+        {
+            int hits = 0;
+            Ability ability = StartWithAbility(play, "volt", note => ++hits > 6 ? GameData.HitQuality.Miss : GameData.HitQuality.Perfect);
+            play.Until(() => play.LogHas("Charged direct damage ability failed!"), "the miss to cancel it");
+            Assert.Equal(0, ability.Meter.NumLitLights());
+        }
+    }
+
+    [Fact]
+    public void IncrementalDirectDamageFiresAColouredEffectAtTheOpponentOnEachHit()
+    {
+        using (Play play = new Play())
+        {
+            Ability ability = StartWithAbility(play, "tide", Perfect);
+            play.Until(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<AbilityVFX>(), v => v.GetComponentInChildren<ParticleSystem>().main.startColor.color == new Color(0.1f, 0.4f, 1f, 1f)), "the effect");
+            BattleBar bar = UnityEngine.Object.FindObjectOfType<BattleBar>();
+            play.Until(() => bar.NormalisedPosition > 0.5f, "the effect's damage");
+            AssertEndsOnReset(ability);
+        }
+    }
+
+    [Fact]
+    public void InvisibleFadesItsBeastAndShrinksDamageToIt()
+    {
+        using (Play play = new Play())
+        {
+            Ability ability = StartWithAbility(play, "shade", Perfect);
+            play.Until(() => Beast(0).GetComponent<InvisibleController>() != null && Beast(0).GetComponent<InvisibleController>().InvisibleAmount > 0.1f, "the beast to fade");
+            Assert.True(ability.ModulatePendingDamage(0.02f) < 0.02f);
+            AssertEndsOnReset(ability);
+        }
+    }
+
+    [Fact]
+    public void NukeIsDefusedByTheTargetsTapsOrExplodesOnItsSide()
+    {
+        using (Play play = new Play())
+        {
+            Ability ability = StartWithAbility(play, "bomber", Perfect);
+            play.Until(() => UnityEngine.Object.FindObjectOfType<Nuke>() != null, "the nuke");
+            Nuke nuke = UnityEngine.Object.FindObjectOfType<Nuke>();
+            play.Until(() => nuke.NormalisedTime > 0.55f, "the nuke to cross over");
+            while (nuke.isActiveAndEnabled && nuke.TapsToDisarm > 0)
+            {
+                BattleTests.Tap(play, nuke.transform.position);
+            }
+            play.Frames(2);
+            Assert.False(nuke.isActiveAndEnabled);
+            Assert.NotNull(GameObject.Find("Fizzle(Clone)"));
+
+        }
+        using (Play play = new Play())
+        {
+            StartWithAbility(play, "bomber", Perfect);
+            play.Until(() => UnityEngine.Object.FindObjectOfType<Nuke>() != null, "the nuke");
+            Nuke nuke = UnityEngine.Object.FindObjectOfType<Nuke>();
+            play.Until(() => !nuke.isActiveAndEnabled, "the nuke to land");
+            Assert.NotNull(GameObject.Find("Explosion(Clone)"));
+        }
+    }
+
+    [Fact]
+    public void PerfectComboRaisesTheDamageMultiplierUntilAHitIsNotPerfectAndClearsItsTextOnAWin()
+    {
+        using (Play play = new Play())
+        {
+            int hits = 0;
+            Ability ability = StartWithAbility(play, "ace", note => ++hits == 8 ? GameData.HitQuality.Good : GameData.HitQuality.Perfect);
+            AbilityText text = UnityEngine.Object.FindObjectOfType<GameplayUI>().AbilityText[0];
+            play.Until(() => ability.DamageMultiplier > 1f, "the combo");
+            Assert.Equal("PERFECT COMBO", Inspector.Get<TMPro.TextMeshProUGUI[]>(text, "m_textComponents")[0].text);
+            play.Until(() => !IsActive(ability), "the good hit to break it");
+            Assert.Equal(1f, ability.DamageMultiplier);
+
+            MessageSystem.Send(Message.PlayerWon, 1);
+            Assert.Equal("", Inspector.Get<TMPro.TextMeshProUGUI[]>(text, "m_textComponents")[0].text);
+        }
+    }
+
+    [Fact]
+    public void PerfectDamageAddsToTheDamageMultiplierWithEachHit()
+    {
+        using (Play play = new Play())
+        {
+            Ability ability = StartWithAbility(play, "edge", Perfect);
+            play.Until(() => ability.DamageMultiplier > 1.1f, "the multiplier to rise");
+            AbilityText text = UnityEngine.Object.FindObjectOfType<GameplayUI>().AbilityTextSecondary[0];
+            Assert.StartsWith("DAMAGE +", Inspector.Get<TMPro.TextMeshProUGUI[]>(text, "m_textComponents")[0].text);
+            AssertEndsOnReset(ability);
+        }
+    }
+
+    [Fact]
+    public void PowerConverterStoresTheDamageItPaysForAndGrowsItsBeast()
+    {
+        using (Play play = new Play())
+        {
+            Ability ability = StartWithAbility(play, "titan", Perfect);
+            Transform root = Beast(0).transform.GetChild(0);
+            play.Until(() => root.localScale.x > 1.05f, "the beast to grow");
+            play.Until(() => Inspector.Get<float>(ability, "m_storedPendingDamage") > 0f || BattleTests.Player(1).PendingDamage > 0f, "the stored damage");
+            AssertEndsOnReset(ability);
+        }
+    }
+}
