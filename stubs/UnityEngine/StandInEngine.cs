@@ -124,9 +124,13 @@ namespace UnityEngine
             return condition();
         }
 
-        /// <summary>Destroys every object and forgets the scenes, resources, prefs and time: a fresh engine.</summary>
+        /// <summary>
+        /// The app quits (OnApplicationQuit), then every object is destroyed and the scenes, resources, prefs and
+        /// time are forgotten: a fresh engine.
+        /// </summary>
         public static void Reset()
         {
+            SendApplicationQuit();
             foreach (GameObject go in s_sceneObjects.ToArray())
             {
                 if (go.transform.m_parent == null)
