@@ -37,6 +37,13 @@ public static class BattlePrefabs
         {
             Resources.Register("Screens/" + results, Prefabs.ScreenPrefab<UIScreen>(results, screen => Inspector.Button(screen.transform, "Continue", screen, "RequestStateChange", "FrontEnd")));
         }
+        Resources.Register("Screens/FindingOpponent", Prefabs.ScreenPrefab<FindingOpponent>("FindingOpponent", screen =>
+        {
+            Inspector.Set(screen, "m_maxTime", 10);
+            Inspector.Set(screen, "m_minTime", 3);
+            Inspector.Set(screen, "m_timerTexts", new[] { Inspector.Child<TextMeshProUGUI>(screen.transform, "Timer") });
+            Inspector.Button(screen.transform, "Cancel", screen, "OnCancelPressed");
+        }));
         GameObject values = StandInEngine.Prefab("SinglePlayerValues", null, typeof(SinglePlayerValues));
         Resources.Register("Singleplayer/SinglePlayerValues", values);
     }

@@ -54,11 +54,11 @@ public class FindingOpponent : UIScreen
 	void OnLivePlayerFound()
 	{
 		// A live match only counts while matchmaking is still running; once the countdown or a
-		// failure has moved on to recordings, a late success is just logged.
+		// failure has moved on to recordings, a late success is just logged. The countdown starts
+		// the match.
 		if (m_state == State.MatchMaking)
 		{
 			m_state = State.MatchMakingSucceeded;
-			StateControl.RequestStateChange("Gameplay");
 		}
 		else
 		{
@@ -101,12 +101,11 @@ public class FindingOpponent : UIScreen
 			if (m_state == State.MatchMakingSucceeded && i < (m_maxTime - m_minTime))
 			{
 				StateControl.RequestStateChange("Gameplay");
-				break;
+				yield break;
 			}
 		}
 
-		// Reached both after a break and after the full count. After a successful match this still
-		// requests a recording even though gameplay was already requested.
+		// Reached only after the full count with no live match: a recorded run is asked for.
 		m_state = State.RequestedRecording;
 		Matchmaking.Instance.Cleanup();
 		GetListCount((error) =>
@@ -115,8 +114,7 @@ public class FindingOpponent : UIScreen
 			m_state = State.RecordingFailed;
 		});
 
-		// Waits for the list or page callbacks to leave RequestedRecording. If GetPage fails, its
-		// handler only logs, so this loop keeps waiting.
+		// Waits for the list or page callbacks to leave RequestedRecording.
 		while (m_state == State.RequestedRecording)
 		{
 			yield return null;
@@ -138,7 +136,7 @@ public class FindingOpponent : UIScreen
 		jsonTrackCondition.AddField("entityType", "track");
 		jsonVariantCondition.AddField("data.Track", 1);
 
-		string currentTrack = GameData.Instance.CurrentTrack.Serialise();
+		string currentTrack = GameData.Instance.CurrentTrackWithDifficulty.Serialise();
 		jsonTrackCondition.AddField("data.Track", currentTrack);
 
 		JSONObject player = new JSONObject();
@@ -205,13 +203,16 @@ public class FindingOpponent : UIScreen
 
 					//Search
 					JSONObject searchObject = new JSONObject(JSONObject.Type.OBJECT);
-					// The page search adds the difficulty variant to the track ID and has no
-					// ownerId filter, while the count above used the plain track.
+					// The same search as the count: the track with its difficulty variant, by
+					// another player.
 					AssetID assetID = new AssetID(GameData.Instance.CurrentTrack);
 					assetID.Variant = Utils.ConvertDifficultyToAssetVariant(GameData.Instance.Difficulty);
 					string currentTrack = assetID.Serialise();
 
 					searchObject.AddField("data.Track", currentTrack);
+					JSONObject otherPlayer = new JSONObject();
+					otherPlayer.AddField(@"$ne", PlayerProgression.ProfileID);
+					searchObject.AddField("ownerId", otherPlayer);
 
 					//Sorting
 					JSONObject searchOrder = new JSONObject(JSONObject.Type.OBJECT);
@@ -233,10 +234,10 @@ public class FindingOpponent : UIScreen
 						},
 						() =>
 						{
-							Logger.Log(errorMessage);
+							OnTrackDownloadFailure(status, reasonCode, errorMessage, cbObj);
 						}))
 						{
-							Logger.Log(errorMessage);
+							OnTrackDownloadFailure(status, reasonCode, errorMessage, cbObj);
 						}
 					}),
 						null);
@@ -284,9 +285,7 @@ public class FindingOpponent : UIScreen
 
 						GameData.Instance.PlayedRecordings.Add(id);
 
-						// Data is read from item 0, not item i. They are the same only when the
-						// match is the first item.
-						JSONObject dataResponse = jsonList.list[0].GetField("data");
+						JSONObject dataResponse = jsonList.list[i].GetField("data");
 						PlayerTrackRecord recordedData = new PlayerTrackRecord();
 						recordedData.Deserialise(dataResponse);
 						GameData.Instance.RecordedPlayerData = recordedData;

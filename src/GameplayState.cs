@@ -1,4 +1,6 @@
 using System.Collections;
+using BrainCloud;
+using BrainCloud.Common;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -27,6 +29,8 @@ public class GameplayState : UIState
     [SerializeField] private float m_slowDownTimeScale = 0.3f;
 
     private PlayerBase[] m_players = new PlayerBase[2];
+    /// <summary>The local player's run, kept for races against it.</summary>
+    private PlayerTrackRecord m_localRecord;
     private bool m_matchOver;
     private bool m_wasNetworkGame;
     private bool m_wasServer;
@@ -125,6 +129,10 @@ public class GameplayState : UIState
             record.CharacterID = data.Characters[index];
             record.ChampionID = data.Champions[index];
             record.ArenaID = data.Arenas[index];
+            if (index == 1)
+            {
+                m_localRecord = record;
+            }
         }
         else if (!(player is RemoteNetworkPlayer))
         {
@@ -202,12 +210,14 @@ public class GameplayState : UIState
             int winner = m_battleBar.NormalisedPosition <= m_battleBar.LosePoint ? 1 : 0;
             EndMatch();
             GameData.Instance.WinningPlayer = m_players[winner];
+            StoreRecordedRun();
             MessageSystem.Send(Message.PlayerWonByKO, winner);
             RequestScreenChange("KOOutro");
         }
         else if (m_track.IsFinished)
         {
             EndMatch();
+            StoreRecordedRun();
             if (m_battleBar.NormalisedPosition == 0.5f)
             {
                 GameData.Instance.WinningPlayer = null;
@@ -237,6 +247,22 @@ public class GameplayState : UIState
                 MessageSystem.Send(m_nextModeSwitch % 2 == 1 ? Message.TriggerPowerUpCountdown : Message.TriggerDanceCountdown);
             }
         }
+    }
+
+    /// <summary>A match played to be recorded, or a race, stores the local player's run for others to race.</summary>
+    private void StoreRecordedRun()
+    {
+        GameData data = GameData.Instance;
+        bool recorded = data.CurrentMode == GameData.GameMode.RecordingAsyncChallenge || data.RecordedPlayerData != null;
+        if (!recorded || m_localRecord == null || !BrainCloudWrapper.GetBC().IsAuthenticated())
+        {
+            return;
+        }
+        m_localRecord.Completed = true;
+        m_localRecord.EndTime = m_track.GetTime();
+        BrainCloudWrapper.GetBC().GlobalEntityService.CreateEntity("track", -1, new ACL(ACL.Access.ReadWrite).ToJsonString(), m_localRecord.Serialise().ToString(),
+            (response, cbObject) => Logger.Log("Stored the recorded run"),
+            (status, reasonCode, error, cbObject) => Logger.LogWarning("Failed to store the recorded run: " + error));
     }
 
     private void EndMatch()
