@@ -60,7 +60,7 @@ public static class BattlePrefabs
             Inspector.Set(track, "m_audioSource", track.gameObject.AddComponent<AudioSource>());
             BattleBar bar = BattleBar(t);
             BeastHandler beasts = Inspector.Child<BeastHandler>(t, "Beasts");
-            Inspector.Set(beasts, "m_beastRoots", new[] { Inspector.Child(beasts.transform, "Beast0").transform, Inspector.Child(beasts.transform, "Beast1").transform });
+            Inspector.Set(beasts, "m_beastRoots", new[] { Inspector.Child(beasts.transform, "Beast0", typeof(BeastClamp)).transform, Inspector.Child(beasts.transform, "Beast1", typeof(BeastClamp)).transform });
             Inspector.Set(beasts, "m_attackDamageLevels", new[] { 0.02f, 0.04f, 0.06f, 0.08f });
             DamageResolver resolver = Inspector.Child<DamageResolver>(t, "DamageResolver");
             Inspector.Set(resolver, "DamageResolutionTimer", 1f);
@@ -364,8 +364,9 @@ public static class BattlePrefabs
     }
 
     /// <summary>
-    /// A champion's beast: its animator's attacks land (an animation event) partway through; its root is
-    /// tagged for the abilities that scale it, and its body is a skinned mesh.
+    /// A champion's beast: its animator's attacks land (an animation event) partway through; it blinks; its
+    /// root is tagged for the abilities that scale it, and its body is a skinned mesh whose mouth follows
+    /// the animator.
     /// </summary>
     public static GameObject Beast(string name)
     {
@@ -373,10 +374,16 @@ public static class BattlePrefabs
         {
             Animator animator = go.AddComponent<Animator>();
             go.AddComponent<BeastAnimationEvents>();
+            go.AddComponent<Blink>();
             GameObject root = new GameObject("Root");
             root.tag = "BeastRoot";
             root.transform.SetParent(go.transform, false);
-            new GameObject("Body", typeof(SkinnedMeshRenderer)).transform.SetParent(root.transform, false);
+            GameObject body = new GameObject("Body", typeof(SkinnedMeshRenderer));
+            body.transform.SetParent(root.transform, false);
+            BlendshapeController mouth = body.AddComponent<BlendshapeController>();
+            Inspector.Set(mouth, "m_curveNames", new[] { "Mouth" });
+            Inspector.Set(mouth, "m_blendShapeIndices", new[] { 1 });
+            Inspector.Set(mouth, "m_animator", animator);
             for (BeastAnimation attack = BeastAnimation.Attack1; attack <= BeastAnimation.FinalBlow; attack++)
             {
                 string reaction = attack >= BeastAnimation.Attack4 ? "BigHit" : "Hit";
