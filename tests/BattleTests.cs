@@ -1,16 +1,17 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Networking;
+using UnityEngine.Networking.Match;
 using Xunit;
 
 /// <summary>The Gameplay state's match: the lane's notes judged by timing, the power-up phase, the AI, the online opponent.</summary>
 public class BattleTests
 {
     /// <summary>Where the local player (slot 1, the right half of the screen) touches.</summary>
-    public static readonly Vector2 LocalLane = new Vector2(810f, 960f);
+    internal static readonly Vector2 LocalLane = new Vector2(810f, 960f);
 
     /// <summary>Enters Gameplay for a match and runs to the end of the countdown, closing any tutorial shown.</summary>
-    public static Track StartMatch(Play play, GameData.GameMode mode, string opponentChampion = "frost", string localChampion = "blaze", bool setUp = true)
+    internal static Track StartMatch(Play play, GameData.GameMode mode, string opponentChampion = "frost", string localChampion = "blaze", bool setUp = true)
     {
         if (setUp)
         {
@@ -42,23 +43,23 @@ public class BattleTests
         return Object.FindObjectOfType<Track>();
     }
 
-    public static PlayerBase Player(int index)
+    internal static PlayerBase Player(int index)
     {
         return System.Array.Find(Object.FindObjectsOfType<PlayerBase>(), p => p.m_playerIndex == index);
     }
 
-    public static Note FirstNote(Track track, Note.Type type, int skip = 0)
+    internal static Note FirstNote(Track track, Note.Type type, int skip = 0)
     {
         return track.Notes.FindAll(n => n.NoteType == type)[skip];
     }
 
     /// <summary>Runs until the track's clock reaches the time, less the frame the touch takes to be seen.</summary>
-    public static void UntilTrackTime(Play play, Track track, float time)
+    internal static void UntilTrackTime(Play play, Track track, float time)
     {
         play.Until(() => track.GetTime() >= time - Play.FrameTime, "track time " + time);
     }
 
-    public static void Tap(Play play, Vector2 position)
+    internal static void Tap(Play play, Vector2 position)
     {
         Input.Touch(0, position, TouchPhase.Began);
         Input.Touch(0, position, TouchPhase.Ended);
@@ -66,7 +67,7 @@ public class BattleTests
     }
 
     /// <summary>The hits reported for a player, in order.</summary>
-    public static List<GameData.HitQuality> Hits(int player)
+    internal static List<GameData.HitQuality> Hits(int player)
     {
         List<GameData.HitQuality> hits = new List<GameData.HitQuality>();
         MessageSystem.Receive(Message.PlayerHitNoteVFX, o =>
@@ -236,22 +237,30 @@ public class BattleTests
         }
     }
 
+    /// <summary>An online duel that this device hosts; the test is the other device, its client.</summary>
+    private static NetworkClient StartOnlineDuelAsHost(Play play)
+    {
+        play.Frames(1);
+        PlayerProgression.Load();
+        GameData.Instance.CurrentTrack = new AssetID("neonpulse");
+        GameData.Instance.Difficulty = GameData.DifficultyLevel.easy;
+        bool found = false;
+        Matchmaking.Instance.FindOpponent(() => found = true, error => Assert.Fail(error));
+        NetworkClient client = NetworkTests.JoinAsOtherDevice(play, NetworkTests.MatchName("neonpulse_1"), new List<CustomMessages.GameInfo>());
+        play.Until(() => found, "the other device");
+        client.Send(CustomMessages.k_ready, new CustomMessages.Ready());
+        GameData.Instance.CurrentMode = GameData.GameMode.OnlineDuel;
+        StartMatch(play, GameData.GameMode.OnlineDuel, setUp: false);
+        return client;
+    }
+
     [Fact]
     public void InAnOnlineDuelTheOtherDevicesNotesArePlayedByTheRemotePlayer()
     {
         using (Play play = new Play())
         {
-            play.Frames(1);
-            PlayerProgression.Load();
-            GameData.Instance.CurrentTrack = new AssetID("neonpulse");
-            GameData.Instance.Difficulty = GameData.DifficultyLevel.easy;
-            bool found = false;
-            Matchmaking.Instance.FindOpponent(() => found = true, error => Assert.Fail(error));
-            NetworkClient client = NetworkTests.JoinAsOtherDevice(play, NetworkTests.MatchName("neonpulse_1"), new List<CustomMessages.GameInfo>());
-            play.Until(() => found, "the other device");
-            client.Send(CustomMessages.k_ready, new CustomMessages.Ready());
-            GameData.Instance.CurrentMode = GameData.GameMode.OnlineDuel;
-            Track track = StartMatch(play, GameData.GameMode.OnlineDuel, setUp: false);
+            NetworkClient client = StartOnlineDuelAsHost(play);
+            Track track = Object.FindObjectOfType<Track>();
             Assert.IsType<RemoteNetworkPlayer>(Player(0));
             List<GameData.HitQuality> hits = Hits(0);
 
@@ -264,6 +273,41 @@ public class BattleTests
             play.Until(() => hits.Count > 0, "the remote note");
             Assert.Equal(GameData.HitQuality.Good, hits[0]);
             Assert.True(Player(1).PendingDamage > 0f || Player(1).AnimDamage > 0f);
+        }
+    }
+
+    [Fact]
+    public void ADepartedOpponentOrALostHostTakesThePlayerToItsScreen()
+    {
+        using (Play play = new Play())
+        {
+            NetworkClient client = StartOnlineDuelAsHost(play);
+            client.Disconnect();
+            play.Until(() => play.Screen.name == "OpponentDisconnected", "the opponent's departure");
+            play.Until(() => play.Screen.name == "WinResults", "the win");
+        }
+        using (Play play = new Play())
+        {
+            play.Frames(1);
+            PlayerProgression.Load();
+            GameData.Instance.CurrentTrack = new AssetID("neonpulse");
+            NetworkMatch matchmaker = new GameObject("OtherDevice").AddComponent<NetworkMatch>();
+            MatchInfo hosted = null;
+            matchmaker.CreateMatch(NetworkTests.MatchName("neonpulse_1"), 2, true, "", "", "", 1, 1, (ok, info, data) => hosted = data);
+            play.Until(() => hosted != null, "the other device's match");
+            CustomMessages.GameInfo looks = new CustomMessages.GameInfo { Name = "Host", Track = "neonpulse_1", Champion = "frost_0", Character = "rex_0", Arena = "rooftop_0" };
+            NetworkServer.RegisterHandler(MsgType.Connect, msg => NetworkServer.SendToClient(msg.conn.connectionId, CustomMessages.k_introMessageID, looks));
+            NetworkServer.RegisterHandler(CustomMessages.k_ready, msg => NetworkServer.SendToClient(msg.conn.connectionId, CustomMessages.k_ready, new CustomMessages.Ready()));
+            NetworkServer.Listen(hosted, 9000);
+            bool found = false;
+            Matchmaking.Instance.FindOpponent(() => found = true, error => Assert.Fail(error));
+            play.Until(() => found, "the host");
+            GameData.Instance.CurrentMode = GameData.GameMode.OnlineDuel;
+            StartMatch(play, GameData.GameMode.OnlineDuel, setUp: false);
+
+            NetworkServer.DisconnectAll();
+            play.Until(() => play.Screen.name == "LostConnection", "the lost connection");
+            play.Until(() => play.State.name == "FrontEnd", "the front end");
         }
     }
 }

@@ -24,7 +24,7 @@ public class NetworkTests
         return info;
     }
 
-    public static string MatchName(string track)
+    internal static string MatchName(string track)
     {
         return Convert.ToBase64String(Encoding.UTF8.GetBytes(track));
     }
@@ -39,7 +39,7 @@ public class NetworkTests
     }
 
     /// <summary>The other device joins the game's hosted match as a client; what it received comes back.</summary>
-    public static NetworkClient JoinAsOtherDevice(Play play, string expectedMatchName, List<CustomMessages.GameInfo> received)
+    internal static NetworkClient JoinAsOtherDevice(Play play, string expectedMatchName, List<CustomMessages.GameInfo> received)
     {
         play.Until(() => OnlineSystem.IsServer, "the game to host");
         NetworkMatch matchmaker = new GameObject("OtherDevice").AddComponent<NetworkMatch>();
