@@ -58,7 +58,7 @@ namespace UnityEngine.Networking
         internal int RoundTripMilliseconds()
         {
             float back = m_peer != null ? m_peer.m_lastDelay : 0f;
-            return Mathf.RoundToInt((m_lastDelay + back) * 1000f);
+            return (int)System.Math.Round((m_lastDelay + back) * 1000f);
         }
 
         internal void Send(short msgType, MessageBase msg)

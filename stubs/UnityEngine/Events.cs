@@ -62,11 +62,6 @@ namespace UnityEngine.Events
             m_persistentCalls.Add(call);
         }
 
-        public int GetPersistentEventCount()
-        {
-            return m_persistentCalls.Count;
-        }
-
         protected void InvokePersistent(params object[] args)
         {
             foreach (PersistentCall call in m_persistentCalls.ToArray())
@@ -89,11 +84,6 @@ namespace UnityEngine.Events
         public void RemoveListener(UnityAction call)
         {
             m_calls.Remove(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            m_calls.Clear();
         }
 
         public void Invoke()

@@ -115,11 +115,6 @@ namespace UnityEngine
             StandInEngine.QueueDestroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            StandInEngine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject;

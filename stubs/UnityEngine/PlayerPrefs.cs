@@ -83,11 +83,6 @@ namespace UnityEngine
             Values.Remove(key);
         }
 
-        public static void DeleteAll()
-        {
-            Values.Clear();
-        }
-
         public static void Save()
         {
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));

@@ -11,11 +11,6 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
 
-        public static float realtimeSinceStartup
-        {
-            get { return unscaledTime; }
-        }
-
         public static float timeScale
         {
             get { return s_timeScale; }

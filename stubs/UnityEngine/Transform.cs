@@ -25,11 +25,6 @@ namespace UnityEngine
             get { return m_parent == null ? this : m_parent.root; }
         }
 
-        public int childCount
-        {
-            get { return m_children.Count; }
-        }
-
         public Transform GetChild(int index)
         {
             return m_children[index];
@@ -105,11 +100,6 @@ namespace UnityEngine
             List<Transform> siblings = m_parent.m_children;
             siblings.Remove(this);
             siblings.Insert(Mathf.Clamp(index, 0, siblings.Count), this);
-        }
-
-        public int GetSiblingIndex()
-        {
-            return m_parent == null ? 0 : m_parent.m_children.IndexOf(this);
         }
 
         public Vector3 localPosition
