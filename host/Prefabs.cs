@@ -35,6 +35,7 @@ public static class Prefabs
         Resources.Register("Screens/Credits", Credits());
         Resources.Register("Screens/LostConnection", ScreenPrefab<LostConnection>("LostConnection", screen => Inspector.Set(screen, "m_displayTime", 3f)));
         BattlePrefabs.RegisterResources();
+        GroupPrefabs.RegisterResources();
         Resources.Register("Screens/OpponentDisconnected", ScreenPrefab<OpponentDisconnected>("OpponentDisconnected", screen => Inspector.Set(screen, "m_screenDelay", 3f)));
     }
 
@@ -136,6 +137,14 @@ public static class Prefabs
                 MessagePopup<GenericErrorPopup>(PopupType.GenericError, "m_errorMessage", "OnDismissed"),
                 MessagePopup<GenericInfoPopup>(PopupType.GenericInfo, "m_message", "OnDismissed"),
                 BattlePrefabs.PauseMenu(),
+                GroupPrefabs.CreateOrJoinGroup(),
+                GroupPrefabs.CreateGroup(),
+                GroupPrefabs.CreateSuccess(),
+                GroupPrefabs.GroupAuthenticate(),
+                GroupPrefabs.JoinGroup(),
+                GroupPrefabs.JoinSuccess(),
+                GroupPrefabs.ConfirmMemberAction(),
+                GroupPrefabs.Challenge(),
                 ChoicePopup<LoginPopup>(PopupType.Login, popup =>
                 {
                     Inspector.Button(popup.transform, "GameCenter", popup, "OnMethodSelected", (int)OnlineSystem.AuthenticationMethod.GameCenter);

@@ -46,6 +46,7 @@ public static class SceneZero
         Inspector.Set(online.AddComponent<OnlineSystem>(), "m_facebookHelper", online.AddComponent<FacebookHelper>());
         online.AddComponent<Matchmaking>();
         online.AddComponent<NetworkTimeSync>();
+        online.AddComponent<GroupManager>();
 
         Root("InputHandler", roots).AddComponent<InputHandler>();
 

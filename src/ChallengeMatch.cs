@@ -5,8 +5,13 @@ public class ChallengeMatch
 {
     public enum State
     {
-        invalid
+        invalid,
+        posted,
+        accepted
     }
 
     public State CurrentState;
+
+    /// <summary>The server's record of the posted challenge (a global entity), removed once it is accepted.</summary>
+    public string EntityID;
 }

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Networking;
-using SimpleJSON;
 
 /// <summary>
 /// A single challenge entry in the notification list; the local owner sees only cancel, anyone else

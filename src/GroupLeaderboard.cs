@@ -162,7 +162,7 @@ public class GroupLeaderboard
         if ( json != null )
         {
             var jsonEntityCount = json.GetField("entityListCount");
-            var entityCount = JsonIdleHelper.IntFromObject(jsonEntityCount);
+            var entityCount = JsonIdleHelper.IntFromObject(jsonEntityCount, 0);
             if (entityCount > 0)
             {
                 var jsonEntityList = json.GetField("entityList");

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using SimpleJSON;
 
 /// <summary>
 /// Base for list notifications; EntityID identifies the entry, Message writes straight through to

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using DG.Tweening;
 
 /// <summary>
 /// One leaderboard row; every setter writes straight to its UI elements, so those references must
@@ -31,17 +30,26 @@ public class LeaderboardEntry : MonoBehaviour
 
     #endregion Serialized and public variables
 
+    private Color m_rowColour;
+
     #region Public functions
+
+    void Awake()
+    {
+        m_rowColour = m_backgroundImage.color;
+    }
 
     public bool IsPlayerEntry
     {
         set
         {
-            // Setting false never restores the original colour, so a reused row keeps the
-            // highlight.
             if ( value )
             {
                 m_backgroundImage.color = m_thisPlayerEntryColour;
+            }
+            else
+            {
+                m_backgroundImage.color = m_rowColour;
             }
         }
     }

@@ -323,6 +323,12 @@ namespace UnityEngine
         internal static object InvokeMethod(Object target, string methodName, params object[] args)
         {
             MethodInfo method = FindMethod(target.GetType(), methodName, args.Length);
+            if (method == null && args.Length > 0 && FindMethod(target.GetType(), methodName, 0) != null)
+            {
+                // The inspector's void call: a method without parameters on an event that has some.
+                method = FindMethod(target.GetType(), methodName, 0);
+                args = new object[0];
+            }
             if (method == null)
             {
                 Debug.LogError(string.Format("{0} has no method {1} taking {2} argument(s)", target.GetType().Name, methodName, args.Length));

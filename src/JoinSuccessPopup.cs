@@ -1,0 +1,11 @@
+public class JoinSuccessPopupInitData : PopupInitData
+{
+	public JoinSuccessPopupInitData()
+	{
+		Type = PopupType.JoinGroupSuccess;
+	}
+}
+
+public class JoinSuccessPopup : Popup
+{
+}
