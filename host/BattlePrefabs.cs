@@ -5,7 +5,7 @@ using TMPro;
 
 /// <summary>
 /// The battle's prefabs: the Gameplay state with its HUD, the players' lanes and notes, the beasts in the
-/// champions' bundles, the battle, outro and results screens, the tutorials and the pause menu.
+/// champions' bundles, the battle and outro screens, the tutorials and the pause menu.
 /// </summary>
 public static class BattlePrefabs
 {
@@ -33,10 +33,6 @@ public static class BattlePrefabs
             Inspector.Set(screen, "m_initialDelay", 1f);
             Inspector.Set(screen, "m_endDelay", 1f);
         }));
-        foreach (string results in new[] { "WinResults", "LoseResults", "DrawResults" })
-        {
-            Resources.Register("Screens/" + results, Prefabs.ScreenPrefab<UIScreen>(results, screen => Inspector.Button(screen.transform, "Continue", screen, "RequestStateChange", "FrontEnd")));
-        }
         Resources.Register("Screens/FindingOpponent", Prefabs.ScreenPrefab<FindingOpponent>("FindingOpponent", screen =>
         {
             Inspector.Set(screen, "m_maxTime", 10);

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 using UnityEngine;
@@ -35,6 +36,7 @@ public static class Prefabs
         Resources.Register("Screens/Credits", Credits());
         Resources.Register("Screens/LostConnection", ScreenPrefab<LostConnection>("LostConnection", screen => Inspector.Set(screen, "m_displayTime", 3f)));
         BattlePrefabs.RegisterResources();
+        RewardPrefabs.RegisterResources();
         Resources.Register("Screens/OpponentDisconnected", ScreenPrefab<OpponentDisconnected>("OpponentDisconnected", screen => Inspector.Set(screen, "m_screenDelay", 3f)));
     }
 
@@ -152,7 +154,7 @@ public static class Prefabs
                     Inspector.Set(popup, "m_inputField", Inspector.Child<TMP_InputField>(popup.transform, "Name"));
                     Inspector.Button(popup.transform, "OK", popup, "OnNameEntryComplete");
                 }),
-            });
+            }.Concat(RewardPrefabs.Popups()).ToArray());
         }, typeof(RectTransform), typeof(PopupManager));
     }
 
@@ -188,7 +190,7 @@ public static class Prefabs
     }
 
     /// <summary>A popup whose buttons (and fields) setUp adds.</summary>
-    private static T ChoicePopup<T>(PopupType type, System.Action<T> setUp) where T : Popup
+    public static T ChoicePopup<T>(PopupType type, System.Action<T> setUp) where T : Popup
     {
         GameObject prefab = StandInEngine.Prefab(typeof(T).Name, go =>
         {

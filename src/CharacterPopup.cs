@@ -48,11 +48,11 @@ public class CharacterPopup : Popup
 	}
 
 	/// <summary>
-	/// This override does not call base.Dismiss; it only unloads the character if the load already
-	/// finished.
+	/// Also unloads the character if the load already finished.
 	/// </summary>
 	public override void Dismiss()
 	{
+		base.Dismiss();
 		if(m_loadedCharacter != null)
 		{
 			Logger.Log("Unloading character");

@@ -34,6 +34,8 @@ public class PlayerProgression : MonoBehaviour
     public static int Gold { get; set; }
     public static int Level { get; set; }
     public static int NumberOfWins { get; set; }
+    /// <summary>Won in online play, lost on an online defeat.</summary>
+    public static int NumDiscs { get; set; }
     public static string Name { get; set; }
     public static bool HasSetName { get; set; }
     public static string ProfileID { get; set; }
@@ -88,6 +90,7 @@ public class PlayerProgression : MonoBehaviour
         Gold = 0;
         Level = 1;
         NumberOfWins = 0;
+        NumDiscs = 0;
         Name = "";
         HasSetName = false;
         ProfileID = "";
@@ -124,6 +127,7 @@ public class PlayerProgression : MonoBehaviour
         json.AddField("Gold", Gold);
         json.AddField("Level", Level);
         json.AddField("NumberOfWins", NumberOfWins);
+        json.AddField("NumDiscs", NumDiscs);
         json.AddField("Name", Name);
         json.AddField("HasSetName", HasSetName);
         json.AddField("ProfileID", ProfileID);
@@ -161,6 +165,9 @@ public class PlayerProgression : MonoBehaviour
         value = NumberOfWins;
         Utils.GetIntFromJSON(json, "NumberOfWins", ref value);
         NumberOfWins = value;
+        value = NumDiscs;
+        Utils.GetIntFromJSON(json, "NumDiscs", ref value);
+        NumDiscs = value;
         string text = "";
         Utils.GetStringFromJSON(json, "Name", ref text);
         Name = text;
