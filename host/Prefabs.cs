@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Text.Json;
 using UnityEngine;
@@ -36,6 +37,7 @@ public static class Prefabs
         Resources.Register("Screens/LostConnection", ScreenPrefab<LostConnection>("LostConnection", screen => Inspector.Set(screen, "m_displayTime", 3f)));
         BattlePrefabs.RegisterResources();
         GroupPrefabs.RegisterResources();
+        RewardPrefabs.RegisterResources();
         Resources.Register("Screens/OpponentDisconnected", ScreenPrefab<OpponentDisconnected>("OpponentDisconnected", screen => Inspector.Set(screen, "m_screenDelay", 3f)));
     }
 
@@ -161,7 +163,7 @@ public static class Prefabs
                     Inspector.Set(popup, "m_inputField", Inspector.Child<TMP_InputField>(popup.transform, "Name"));
                     Inspector.Button(popup.transform, "OK", popup, "OnNameEntryComplete");
                 }),
-            });
+            }.Concat(RewardPrefabs.Popups()).ToArray());
         }, typeof(RectTransform), typeof(PopupManager));
     }
 
@@ -197,7 +199,7 @@ public static class Prefabs
     }
 
     /// <summary>A popup whose buttons (and fields) setUp adds.</summary>
-    private static T ChoicePopup<T>(PopupType type, System.Action<T> setUp) where T : Popup
+    public static T ChoicePopup<T>(PopupType type, System.Action<T> setUp) where T : Popup
     {
         GameObject prefab = StandInEngine.Prefab(typeof(T).Name, go =>
         {
