@@ -64,6 +64,7 @@ public static class BattlePrefabs
             pause.BeastHandler = beasts;
             Inspector.Button(t, "Pause", pause, "ChangePauseStatus");
             GameplaySFX(t);
+            FrontEndPrefabs.Chrome(t, "GameplayBackground", Message.ShowGameplayBackground, Message.HideGameplayBackground);
 
             GameplayUI ui = Inspector.Child<GameplayUI>(t, "GameplayUI");
             GameObject hud = Inspector.Child(ui.transform, "HUD");

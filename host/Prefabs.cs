@@ -20,7 +20,7 @@ public static class Prefabs
             Inspector.Transition(spinner, Transition.Type.EaseOut, 0.25f, false);
             Inspector.Set(screen, "m_spinner", spinner);
         }));
-        Resources.Register("Screens/TitleScreen", ScreenPrefab<UIScreen>("TitleScreen"));
+        FrontEndPrefabs.RegisterResources();
         Resources.Register("Screens/Profile", ScreenPrefab<PlayerProfile>("Profile", screen =>
         {
             Inspector.Set(screen, "m_playerName", Inspector.Child<TMP_InputField>(screen.transform, "Name"));

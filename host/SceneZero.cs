@@ -30,7 +30,7 @@ public static class SceneZero
         List<GameObject> roots = new List<GameObject>();
 
         GameObject gameData = Root("GameData", roots);
-        gameData.AddComponent<GameData>();
+        gameData.AddComponent<GameData>().ContentSelectorPlayerIndex = 1;
 
         GameObject resourceLoader = Root("ResourceLoader", roots);
         resourceLoader.AddComponent<ResourceLoader>();
@@ -51,7 +51,7 @@ public static class SceneZero
 
         GameObject game = Root("Game", roots);
         Game component = game.AddComponent<Game>();
-        Inspector.Set(component, "m_states", new UIState[] { Prefabs.State("FrontEnd", "LandingScreen"), BattlePrefabs.GameplayState() });
+        Inspector.Set(component, "m_states", new UIState[] { FrontEndPrefabs.State(), BattlePrefabs.GameplayState() });
         Inspector.Set(component, "m_startingState", StartingState);
         Inspector.Set(component, "m_canvasPrefab", Prefabs.Canvas());
         Inspector.Set(component, "m_cameraPrefab", Prefabs.Camera());

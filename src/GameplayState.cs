@@ -246,6 +246,7 @@ public class GameplayState : UIState
         m_damageResolver.StopDamageResolver();
         Time.timeScale = 1f;
         PlayerProgression.HasPlayedAGame = true;
+        MessageSystem.Send(Message.SaveDataChanged);
     }
 
     private void OnTriggerSlowDown(object data)
