@@ -20,6 +20,7 @@ public static class FrontEndPrefabs
             Inspector.Button(screen.transform, "Profile", screen, "RequestScreenChange", "Profile");
             Inspector.Button(screen.transform, "Groups", screen, "RequestScreenChange", "GroupStatusCheck");
             Inspector.Button(screen.transform, "Credits", screen, "RequestScreenChange", "Credits");
+            Inspector.Button(screen.transform, "Summon", screen, "RequestScreenChange", "Summon");
         }));
         Resources.Register("Screens/ModeSelect", Prefabs.ScreenPrefab<ModeSelect>("ModeSelect", screen =>
         {

@@ -3,8 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Scene 0 (the initialiser) as the scene would hold it: GameData, the resource loader, the strings
-/// table, the audio latency table, the online system (sign-in, Facebook, matchmaking), and Game with its states and the prefabs that Game.Start
-/// instantiates.
+/// table, the audio latency table, the online system (sign-in, Facebook, matchmaking), input, the menu
+/// music, and Game with its states and the prefabs that Game.Start instantiates.
 /// </summary>
 public static class SceneZero
 {
@@ -49,6 +49,12 @@ public static class SceneZero
         online.AddComponent<GroupManager>();
 
         Root("InputHandler", roots).AddComponent<InputHandler>();
+
+        GameObject music = Root("MenuMusic", roots);
+        music.AddComponent<AudioSource>().clip = AudioClip.Create("MenuMusic", 8000 * 60, 1, 8000, false);
+        MenuMusic menuMusic = music.AddComponent<MenuMusic>();
+        Inspector.Set(menuMusic, "m_fadeSpeed", 2f);
+        Inspector.Set(menuMusic, "m_musicVolume", 0.8f);
 
         GameObject game = Root("Game", roots);
         Game component = game.AddComponent<Game>();

@@ -39,6 +39,7 @@ public class GameplayState : UIState
     public override void OnStateEnter()
     {
         base.OnStateEnter();
+        MenuMusic.Instance.StopPlaying();
         MessageSystem.Receive(Message.CountdownComplete, OnCountdownComplete);
         MessageSystem.Receive(Message.TriggerSlowDown, OnTriggerSlowDown);
         MessageSystem.Receive(Message.CancelSlowDown, OnCancelSlowDown);

@@ -1,6 +1,6 @@
 /// <summary>
-/// The front end's hub, with the whole frame shown; its buttons lead to the modes, the collection, the
-/// profile, groups and credits.
+/// The front end's hub, with the whole frame shown and the menu music playing; its buttons lead to the
+/// modes, the collection, the profile, groups, credits and summons.
 /// </summary>
 public class TitleScreen : UIScreen
 {
@@ -16,5 +16,6 @@ public class TitleScreen : UIScreen
         MessageSystem.Send(Message.ShowFEGroupSocialButtons, true);
         MessageSystem.Send(Message.ShowFEBackground, true);
         MessageSystem.Send(Message.ShowTitleBarButtons, true);
+        MenuMusic.Instance.StartPlaying();
     }
 }
