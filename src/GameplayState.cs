@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using BrainCloud;
 using BrainCloud.Common;
 using UnityEngine;
@@ -34,6 +35,7 @@ public class GameplayState : UIState
     private bool m_matchOver;
     private bool m_wasNetworkGame;
     private bool m_wasServer;
+    private List<Note> m_modeSwitches;
     private int m_nextModeSwitch;
 
     public override void OnStateEnter()
@@ -167,6 +169,7 @@ public class GameplayState : UIState
     private void OnCountdownComplete(object data)
     {
         m_matchOver = false;
+        m_modeSwitches = m_track.Notes.FindAll(note => note.NoteType == Note.Type.ModeSwitch);
         m_nextModeSwitch = 0;
         m_track.Play();
         if (!m_wasNetworkGame || m_wasServer)
@@ -235,18 +238,10 @@ public class GameplayState : UIState
     /// <summary>The countdown for the next phase starts with each mode switch in the chart.</summary>
     private void SendModeSwitchCountdowns()
     {
-        int switches = 0;
-        foreach (Note note in m_track.Notes)
+        while (m_nextModeSwitch < m_modeSwitches.Count && m_track.GetTime() >= m_modeSwitches[m_nextModeSwitch].StartTime)
         {
-            if (note.NoteType != Note.Type.ModeSwitch)
-            {
-                continue;
-            }
-            if (switches++ == m_nextModeSwitch && m_track.GetTime() >= note.StartTime)
-            {
-                m_nextModeSwitch++;
-                MessageSystem.Send(m_nextModeSwitch % 2 == 1 ? Message.TriggerPowerUpCountdown : Message.TriggerDanceCountdown);
-            }
+            m_nextModeSwitch++;
+            MessageSystem.Send(m_nextModeSwitch % 2 == 1 ? Message.TriggerPowerUpCountdown : Message.TriggerDanceCountdown);
         }
     }
 
