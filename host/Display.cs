@@ -1,10 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
+using TMPro;
 
 /// <summary>
-/// What the renderer would show, as text: the state, its screen and the popup in front, and the
-/// buttons the player can press.
+/// What the renderer would show, as text: the state, its screen and the popup in front, the
+/// buttons the player can press and the input fields with their text.
 /// </summary>
 public static class Display
 {
@@ -36,18 +37,40 @@ public static class Display
         {
             parts.Add("buttons: " + string.Join(", ", buttons));
         }
+        List<string> fields = new List<string>();
+        foreach (TMP_InputField field in Object.FindObjectsOfType<TMP_InputField>())
+        {
+            if (field.interactable)
+            {
+                fields.Add(field.name + " \"" + field.text + "\"");
+            }
+        }
+        if (fields.Count > 0)
+        {
+            parts.Add("fields: " + string.Join(", ", fields));
+        }
         return string.Join(" | ", parts);
     }
 
-    /// <summary>The frontmost active, interactable button of that name (the last one made).</summary>
     public static Button FindButton(string name)
     {
-        Button found = null;
-        foreach (Button button in Object.FindObjectsOfType<Button>())
+        return Find<Button>(name);
+    }
+
+    public static TMP_InputField FindInputField(string name)
+    {
+        return Find<TMP_InputField>(name);
+    }
+
+    /// <summary>The frontmost active, interactable button or field of that name (the last one made).</summary>
+    private static T Find<T>(string name) where T : Selectable
+    {
+        T found = null;
+        foreach (T selectable in Object.FindObjectsOfType<T>())
         {
-            if (button.name == name && button.interactable)
+            if (selectable.name == name && selectable.interactable)
             {
-                found = button;
+                found = selectable;
             }
         }
         return found;

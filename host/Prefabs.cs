@@ -24,12 +24,13 @@ public static class Prefabs
         FrontEndPrefabs.RegisterResources();
         Resources.Register("Screens/Profile", ScreenPrefab<PlayerProfile>("Profile", screen =>
         {
-            Inspector.Set(screen, "m_playerName", Inspector.Child<TMP_InputField>(screen.transform, "Name"));
+            TMP_InputField name = Inspector.Child<TMP_InputField>(screen.transform, "Name");
+            name.onEndEdit.AddPersistentListener(screen, "OnNameChanged");
+            Inspector.Set(screen, "m_playerName", name);
             Inspector.Set(screen, "m_playerRank", Inspector.Child<TextMeshProUGUI>(screen.transform, "Rank"));
             Inspector.Set(screen, "m_playerLevel", Inspector.Child<TextMeshProUGUI>(screen.transform, "Level"));
             Inspector.Set(screen, "m_playerWins", Inspector.Child<TextMeshProUGUI>(screen.transform, "Wins"));
             Inspector.Set(screen, "m_svgImage", Inspector.Child<SVGImporter.SVGImage>(screen.transform, "Character"));
-            Inspector.Button(screen.transform, "SetName", screen, "OnNameChanged");
             Inspector.Button(screen.transform, "Back", screen, "OnCancelPressed");
         }));
         Resources.Register("Screens/LoadingScreen", ScreenPrefab<LoadingScreen>("LoadingScreen"));

@@ -4,16 +4,21 @@ using System.Diagnostics;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
+using TMPro;
 
 /// <summary>
 /// The start: does the Unity host's part. It loads scene 0, runs the frame loop at 60 frames a second,
 /// passes the lines typed on standard input to the game, and prints the log and what is on screen.
 ///
 ///   press NAME     presses the active button of that name
+///   type NAME TEXT types TEXT into the input field of that name, in place of its text, and ends the edit
 ///   tap X Y        a finger touches the screen at X, Y and lifts (pixels, 0 0 bottom left)
 ///   down X Y, move X Y, up X Y   a finger goes down, moves, lifts
 ///   wait SECONDS   lets the game run before the next line
 ///   quit           (or the end of the input) stops
+///
+/// Started with `--account ID NAME`, the device is signed in to its platforms (Facebook, Game Center)
+/// as that account; without it, their sign-in is refused.
 /// </summary>
 public static class Program
 {
@@ -21,7 +26,9 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        SceneZero.Load(args.Length > 0 ? args[0] : null);
+        int account = Array.IndexOf(args, "--account");
+        SceneZero.Load(args.Length > 0 && account != 0 ? args[0] : null,
+            account >= 0 && account + 2 < args.Length ? new[] { args[account + 1], args[account + 2] } : null);
 
         BlockingCollection<string> lines = new BlockingCollection<string>();
         Thread reader = new Thread(() =>
@@ -99,6 +106,19 @@ public static class Program
                 else
                 {
                     button.onClick.Invoke();
+                }
+                break;
+            case "type":
+                string[] nameAndText = argument.Split(new[] { ' ' }, 2);
+                TMP_InputField field = Display.FindInputField(nameAndText[0]);
+                if (field == null)
+                {
+                    Console.WriteLine("No input field called " + nameAndText[0]);
+                }
+                else
+                {
+                    field.text = "";
+                    field.Type(nameAndText.Length > 1 ? nameAndText[1] : "");
                 }
                 break;
             case "tap":

@@ -10,13 +10,21 @@ public static class SceneZero
 {
     public const string StartingState = "FrontEnd";
 
-    /// <summary>A fresh engine with scene 0 loaded: what the host does at launch and each test first.</summary>
-    public static void Load(string persistentDataPath = null)
+    /// <summary>
+    /// A fresh engine with scene 0 loaded: what the host does at launch and each test first. An account
+    /// (ID and name) is the one the device is signed in to its platforms with, Facebook and Game Center.
+    /// </summary>
+    public static void Load(string persistentDataPath = null, string[] account = null)
     {
         StandInEngine.Reset();
         if (persistentDataPath != null)
         {
             Application.persistentDataPath = persistentDataPath;
+        }
+        if (account != null)
+        {
+            Facebook.Unity.FB.StandInUser(account[0], account[0]);
+            Social.StandInLocalUser(account[0], account[1]);
         }
         Prefabs.RegisterResources();
         StandInEngine.RegisterScene(0, Build);

@@ -86,10 +86,18 @@ public class OnlineSystem : MonoBehaviour
         SuccessCallback success = (jsonResponse, cbObject) =>
         {
             JSONObject response = new JSONObject(jsonResponse);
-            PlayerProgression.ProfileID = response.GetField("data").GetField("profileId").str;
+            string profileId = response.GetField("data").GetField("profileId").str;
+            bool otherProfile = !string.IsNullOrEmpty(m_saveEntityId) && profileId != PlayerProgression.ProfileID;
+            PlayerProgression.ProfileID = profileId;
             PlayerProgression.AuthenticationMethod = method;
             PlayerProgression.Save();
             Logger.Log(LogChannel.Accounts, string.Format("Signed in to brainCloud with {0} as {1}", method, PlayerProgression.ProfileID));
+            if (otherProfile)
+            {
+                // The cloud save follows the profile: the new profile's own is read, or made from this progression.
+                DownloadPlayerData(() => onSuccess(response), error => onSuccess(response));
+                return;
+            }
             onSuccess(response);
         };
         FailureCallback failure = (status, reasonCode, jsonError, cbObject) =>
@@ -238,7 +246,7 @@ public class OnlineSystem : MonoBehaviour
     }
 
     /// <summary>
-    /// On an expired or missing session, signs in again with the current method, then runs retry (or
+    /// On an expired or missing session, signs in again with the method that last succeeded, then runs retry (or
     /// giveUp if that fails), and returns true; for any other failure returns false.
     /// </summary>
     public bool CheckExpired(int reasonCode, Action retry, Action giveUp)
@@ -248,7 +256,7 @@ public class OnlineSystem : MonoBehaviour
             return false;
         }
         Logger.Log(LogChannel.Accounts, "brainCloud session lost, signing in again");
-        LogIn(response => retry(), (reason, error) => giveUp(), m_currentAuthenticationMethod);
+        LogIn(response => retry(), (reason, error) => giveUp(), PlayerProgression.AuthenticationMethod);
         return true;
     }
 }

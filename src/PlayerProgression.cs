@@ -29,6 +29,8 @@ public class PlayerProgression : MonoBehaviour
     private static PlayerProgression s_instance;
     private static Dictionary<AssetID, int> s_unlockCounts = new Dictionary<AssetID, int>(new AssetIDComparer());
     private static List<AssetID> s_recentlyUnlocked = new List<AssetID>();
+    private static string s_name;
+    private static bool s_hasSetName;
 
     public static PlayerDataLoadState LoadState { get; private set; }
     public static int Gold { get; set; }
@@ -36,8 +38,27 @@ public class PlayerProgression : MonoBehaviour
     public static int NumberOfWins { get; set; }
     /// <summary>Won in online play, lost on an online defeat.</summary>
     public static int NumDiscs { get; set; }
-    public static string Name { get; set; }
-    public static bool HasSetName { get; set; }
+    /// <summary>Setting the name saves the progression.</summary>
+    public static string Name
+    {
+        get { return s_name; }
+        set
+        {
+            s_name = value;
+            MessageSystem.Send(Message.SaveDataChanged);
+        }
+    }
+
+    public static bool HasSetName
+    {
+        get { return s_hasSetName; }
+        set
+        {
+            s_hasSetName = value;
+            MessageSystem.Send(Message.SaveDataChanged);
+        }
+    }
+
     public static string ProfileID { get; set; }
     public static OnlineSystem.AuthenticationMethod AuthenticationMethod { get; set; }
     public static bool HasPlayedAGame { get; set; }
@@ -91,8 +112,8 @@ public class PlayerProgression : MonoBehaviour
         Level = 1;
         NumberOfWins = 0;
         NumDiscs = 0;
-        Name = "";
-        HasSetName = false;
+        s_name = "";
+        s_hasSetName = false;
         ProfileID = "";
         AuthenticationMethod = OnlineSystem.AuthenticationMethod.Anonymous;
         HasPlayedAGame = false;
@@ -170,14 +191,14 @@ public class PlayerProgression : MonoBehaviour
         NumDiscs = value;
         string text = "";
         Utils.GetStringFromJSON(json, "Name", ref text);
-        Name = text;
+        s_name = text;
         text = "";
         Utils.GetStringFromJSON(json, "ProfileID", ref text);
         ProfileID = text;
         value = (int)AuthenticationMethod;
         Utils.GetIntFromJSON(json, "AuthenticationMethod", ref value);
         AuthenticationMethod = (OnlineSystem.AuthenticationMethod)value;
-        HasSetName = json.HasField("HasSetName") && json.GetField("HasSetName").b;
+        s_hasSetName = json.HasField("HasSetName") && json.GetField("HasSetName").b;
         HasPlayedAGame = json.HasField("HasPlayedAGame") && json.GetField("HasPlayedAGame").b;
         SelectedCharacter = Utils.GetAssetIDFromJSON(json, "SelectedCharacter");
         SelectedChampion = Utils.GetAssetIDFromJSON(json, "SelectedChampion");

@@ -70,8 +70,7 @@ public class SignInTests
             PlayerProgression.Name = "Ace";
             MessageSystem.Send(Message.SaveDataChanged);
             play.Frames(3);
-            PlayerProgression.Gold = 0;
-            PlayerProgression.Name = "";
+            PlayerProgression.Deserialise(new JSONObject(JSONObject.Type.OBJECT));
             Download(play);
             Assert.Equal(400, PlayerProgression.Gold);
             Assert.Equal("Ace", PlayerProgression.Name);
@@ -92,6 +91,45 @@ public class SignInTests
             play.Press("Retry");
             play.Until(Showing<LoginPopup>, "the login popup again");
             Assert.False(BrainCloudWrapper.GetBC().IsAuthenticated());
+
+            // Going on anonymously, the lost session is signed in again anonymously, not with the refused method.
+            play.Press("Anonymous");
+            play.Until(() => AtTitle(play), "the title screen");
+            play.Press("Profile");
+            play.Until(() => Inspector.Get<TextMeshProUGUI>(play.Screen, "m_playerRank").text != "", "the rank");
+            Assert.Equal(OnlineSystem.AuthenticationMethod.Anonymous, OnlineSystem.Instance.CurrentAuthenticationMethod);
+        }
+    }
+
+    [Fact]
+    public void AFacebookSignInFromGroupsAfterPlayingAnonymouslySavesToTheFacebookProfile()
+    {
+        using (Play play = new Play())
+        {
+            // Facebook is refused at first; going on anonymously downloads the anonymous cloud save.
+            play.Until(Showing<LoginPopup>, "the login popup");
+            play.Press("Facebook");
+            play.Until(Showing<LoginFailedPopup>, "the login failed popup");
+            play.Press("Anonymous");
+            play.Until(() => AtTitle(play) && PlayerProgression.ProfileID != "", "the title screen");
+            string anonymous = PlayerProgression.ProfileID;
+
+            Facebook.Unity.FB.StandInUser("fb-1", "token");
+            play.Press("Groups");
+            play.Until(Showing<GroupAuthenticatePopup>, "the sign-in request");
+            play.Press("SignIn");
+            play.Until(Showing<LoginPopup>, "the login popup");
+            play.Press("Facebook");
+            play.Until(Showing<CreateOrJoinGroupPopup>, "the create-or-join popup");
+            Assert.NotEqual(anonymous, PlayerProgression.ProfileID);
+
+            PlayerProgression.Name = "Ace";
+            play.Frames(3);
+            Assert.False(play.LogHas("Failed to upload"));
+            JSONObject saves = null;
+            BrainCloudWrapper.GetBC().EntityService.GetEntitiesByType("PlayerProgression", (json, cb) => saves = new JSONObject(json).GetField("data").GetField("entities"));
+            play.Until(() => saves != null, "the cloud saves");
+            Assert.Equal("Ace", Assert.Single(saves.list).GetField("data").GetField("Name").str);
         }
     }
 
@@ -173,23 +211,28 @@ public class SignInTests
     }
 
     [Fact]
-    public void ProfileSavesACleanNameAndShowsGuestForAProfaneOne()
+    public void ProfileKeepsACleanNameAcrossARestartAndShowsGuestForAnEmptyOrProfaneOne()
     {
         using (Play play = new Play())
         {
             SignIn(play);
-            play.State.RequestScreenChange("Profile");
-            play.Frames(1);
-            TMP_InputField field = play.Screen.GetComponentInChildren<TMP_InputField>();
-
-            field.text = "Ace Rider";
-            play.Press("SetName");
-            field.text = "Big Bum";
-            play.Press("SetName");
-
-            Assert.Equal("GUEST", field.text);
-            Assert.Equal("Ace Rider", PlayerProgression.Name);
+            foreach (string typed in new[] { "Ace Rider", "Big Bum", "" })
+            {
+                play.Press("Profile");
+                play.Frames(1);
+                TMP_InputField field = play.Screen.GetComponentInChildren<TMP_InputField>();
+                field.text = "";
+                field.Type(typed);
+                Assert.Equal(typed == "Ace Rider" ? typed : "GUEST", field.text);
+                play.Press("Back");
+                play.Until(() => AtTitle(play), "the title screen");
+            }
             Assert.Equal("Ace Rider", ServerName(play));
+
+            // The name is kept on the device.
+            play.Restart();
+            play.Until(Showing<LoginPopup>, "the login popup");
+            Assert.Equal("Ace Rider", PlayerProgression.Name);
         }
     }
 
