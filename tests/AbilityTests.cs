@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -74,11 +75,23 @@ public class AbilityTests
     {
         using (Play play = new Play())
         {
-            Ability ability = StartWithAbility(play, "frost", Perfect);
-            DamageResolver resolver = UnityEngine.Object.FindObjectOfType<DamageResolver>();
-            play.Until(() => Beast(0).GetComponent<Animator>().GetFloat("X3") == 1f, "the extra beats");
-            Assert.Contains("Ability", Beast(0).GetComponent<Animator>().TriggersSet);
-            play.Until(() => Beast(0).GetComponent<Animator>().TriggersSet.Contains("Attack5"), "the override attack");
+            // The AI replays a run of no hits; the local player lights one light and starts the ability with its button.
+            play.Frames(1);
+            GameData.Instance.RecordedPlayerData = new PlayerTrackRecord();
+            Track track = BattleTests.StartMatch(play, GameData.GameMode.AIBattle, localChampion: "frost");
+            BattleTests.UntilTrackTime(play, track, BattleTests.FirstNote(track, Note.Type.Tap).StartTime);
+            BattleTests.Tap(play, BattleTests.LocalLane);
+            play.Press("Ability");
+            Ability ability = BattleTests.Player(1).MyAbility;
+            Assert.True(IsActive(ability));
+            int beats = 0;
+            BattleTests.Player(0).OnPendingDamageChanged += delta => beats += delta > 0f ? 1 : 0;
+            BattleTests.UntilTrackTime(play, track, BattleTests.FirstNote(track, Note.Type.Tap, 1).StartTime);
+            BattleTests.Tap(play, BattleTests.LocalLane);
+            play.Seconds(0.5f);
+            // The perfect hit and its three extra beats.
+            Assert.Equal(4, beats);
+            play.Until(() => Beast(1).GetComponent<Animator>().TriggersSet.Contains("Attack5"), "the override attack");
             AssertEndsOnReset(ability);
         }
     }
@@ -107,9 +120,14 @@ public class AbilityTests
         using (Play play = new Play())
         {
             Ability ability = StartWithAbility(play, "tide", Perfect);
-            play.Until(() => Array.Exists(UnityEngine.Object.FindObjectsOfType<AbilityVFX>(), v => v.GetComponentInChildren<ParticleSystem>().main.startColor.color == new Color(0.1f, 0.4f, 1f, 1f)), "the effect");
-            BattleBar bar = UnityEngine.Object.FindObjectOfType<BattleBar>();
-            play.Until(() => bar.NormalisedPosition > 0.5f, "the effect's damage");
+            int steps = 0;
+            UnityEngine.Object.FindObjectOfType<BattleBar>().OnPositionChanged += delta => steps += Mathf.Abs(delta - 0.03f) < 0.0001f ? 1 : 0;
+            List<GameData.HitQuality> hits = BattleTests.Hits(0);
+            play.Until(() => hits.Count == 2, "two hits");
+            play.Seconds(0.4f);
+            // Each perfect hit on a perfect light fires an effect that pushes the bar 0.03 toward the opponent.
+            Assert.Equal(2, steps);
+            Assert.True(Array.Exists(UnityEngine.Object.FindObjectsOfType<AbilityVFX>(), v => v.GetComponentInChildren<ParticleSystem>().main.startColor.color == new Color(0.1f, 0.4f, 1f, 1f)));
             AssertEndsOnReset(ability);
         }
     }
@@ -193,7 +211,7 @@ public class AbilityTests
             Ability ability = StartWithAbility(play, "titan", Perfect);
             Transform root = Beast(0).transform.GetChild(0);
             play.Until(() => root.localScale.x > 1.05f, "the beast to grow");
-            play.Until(() => Inspector.Get<float>(ability, "m_storedPendingDamage") > 0f || BattleTests.Player(1).PendingDamage > 0f, "the stored damage");
+            play.Until(() => Inspector.Get<float>(ability, "m_storedPendingDamage") > 0f, "the stored damage");
             AssertEndsOnReset(ability);
         }
     }

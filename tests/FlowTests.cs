@@ -60,10 +60,11 @@ public class FlowTests
             play.Frames(1);
             Assert.Equal("LandingScreen", play.Screen.name);
 
+            // A screen with no prefab is refused with a warning; the old screen still eases out, leaving none.
             play.State.RequestScreenChange("NoSuchScreen");
-            play.Frames(1);
-            Assert.True(play.LogHas("Failed to load prefab for screen [NoSuchScreen]"));
-            Assert.Equal("LandingScreen", play.State.GetCurrentScreenName());
+            play.Seconds(0.5f);
+            Assert.True(play.LogHas("Warning: Failed to load prefab for screen [NoSuchScreen]"));
+            Assert.True(play.Screen == null);
         }
     }
 

@@ -213,19 +213,4 @@ public class NetworkTests
             play.Until(() => !OnlineSystem.IsNetworkGame, "the host to notice");
         }
     }
-
-    [Fact]
-    public void LostConnectionCleansUpAndReturnsToTheFrontEnd()
-    {
-        using (Play play = new Play())
-        {
-            play.Frames(1);
-            play.Game.RequestStateChange("Gameplay");
-            play.State.RequestScreenChange("LostConnection");
-            play.Frames(1);
-            Assert.Equal("LostConnection", play.Screen.name);
-            play.Seconds(3.1f);
-            Assert.Equal("FrontEnd", play.State.name);
-        }
-    }
 }

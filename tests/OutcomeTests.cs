@@ -102,10 +102,8 @@ public class OutcomeTests
     {
         using (Play play = new Play())
         {
-            BattleTests.StartMatch(play, GameData.GameMode.Solo);
-            List<Message> sent = new List<Message>();
-            MessageSystem.Receive(Message.RetryGame, o => sent.Add(Message.RetryGame));
-            MessageSystem.Receive(Message.QuitGame, o => sent.Add(Message.QuitGame));
+            Track track = BattleTests.StartMatch(play, GameData.GameMode.Solo);
+            BattleTests.UntilTrackTime(play, track, BattleTests.FirstNote(track, Note.Type.Tap, 1).StartTime);
 
             play.Press("Pause");
             play.Frames(2);
@@ -113,8 +111,9 @@ public class OutcomeTests
             Assert.NotNull(Object.FindObjectOfType<PauseMenuPopup>());
             play.Press("Retry");
             Assert.Equal(1f, Time.timeScale);
-            Assert.Equal(new[] { Message.RetryGame }, sent);
             play.Until(() => Object.FindObjectOfType<PauseMenuPopup>() == null, "the menu to close");
+            // The match starts again: the first note is judged a second time.
+            play.Until(() => play.Log.FindAll(line => line.StartsWith("Player 1 note 0:")).Count == 2, "the first note again");
 
             GameData.Instance.CurrentMode = GameData.GameMode.OnlineDuel;
             PauseManager.Instance.ChangePauseStatus();
@@ -122,7 +121,6 @@ public class OutcomeTests
             Assert.Equal(1f, Time.timeScale);
             Assert.Null(Display.FindButton("Retry"));
             play.Press("Quit");
-            Assert.Equal(new[] { Message.RetryGame, Message.QuitGame }, sent);
             play.Until(() => play.State.name == "FrontEnd", "the front end");
         }
     }

@@ -23,7 +23,7 @@ public class RewardTests
     }
 
     /// <summary>A Solo match: the first tap hit perfectly (three stars), then the bar set to end it (0 a win, 1 a loss).</summary>
-    private static void PlayMatch(Play play, float barEnd, Action afterStart = null)
+    internal static void PlayMatch(Play play, float barEnd, Action afterStart = null)
     {
         Track track = BattleTests.StartMatch(play, GameData.GameMode.Solo);
         if (afterStart != null)

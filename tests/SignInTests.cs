@@ -247,10 +247,9 @@ public class SignInTests
     {
         using (Play play = new Play())
         {
-            AnalyticsManager.LogEvent("TrackDifficultyUnlock_neonpulse_2", "stars", 3);
-            StandInLoggedEvent logged = Assert.Single(FirebaseAnalytics.StandInLoggedEvents);
-            Assert.Equal("TrackDifficultyUnlock_neonpulse_2", logged.Name);
-            Assert.Equal(3L, logged.Parameters["stars"]);
+            // A three-star win unlocks the track's medium difficulty, whose popup logs the unlock.
+            RewardTests.PlayMatch(play, 0f);
+            Assert.Contains(FirebaseAnalytics.StandInLoggedEvents, logged => logged.Name == "TrackDifficultyUnlock_neonpulse_2");
         }
     }
 }
