@@ -5,7 +5,7 @@ using TMPro;
 
 /// <summary>
 /// What the renderer would show, as text: the state, its screen and the popup in front, the
-/// buttons the player can press and the input fields with their text.
+/// buttons the player can press, and the input fields and dropdowns with their text.
 /// </summary>
 public static class Display
 {
@@ -45,6 +45,13 @@ public static class Display
                 fields.Add(field.name + " \"" + field.text + "\"");
             }
         }
+        foreach (TMP_Dropdown dropdown in Object.FindObjectsOfType<TMP_Dropdown>())
+        {
+            if (dropdown.interactable && dropdown.captionText != null)
+            {
+                fields.Add(dropdown.name + " \"" + dropdown.captionText.text + "\"");
+            }
+        }
         if (fields.Count > 0)
         {
             parts.Add("fields: " + string.Join(", ", fields));
@@ -57,13 +64,8 @@ public static class Display
         return Find<Button>(name);
     }
 
-    public static TMP_InputField FindInputField(string name)
-    {
-        return Find<TMP_InputField>(name);
-    }
-
     /// <summary>The frontmost active, interactable button or field of that name (the last one made).</summary>
-    private static T Find<T>(string name) where T : Selectable
+    public static T Find<T>(string name) where T : Selectable
     {
         T found = null;
         foreach (T selectable in Object.FindObjectsOfType<T>())

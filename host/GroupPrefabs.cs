@@ -62,7 +62,7 @@ public static class GroupPrefabs
         {
             Inspector.Button(screen.transform, "Challenge", screen, "OnChallengePressed"),
             Inspector.Button(screen.transform, "Leave", screen, "OnLeaveGroupPressed"),
-            Inspector.Button(screen.transform, "Back", screen, "OnCancelSelected"),
+            Inspector.Button(screen.transform, "Back", screen, "RequestScreenChange", "TitleScreen"),
         });
     }
 
@@ -83,9 +83,11 @@ public static class GroupPrefabs
             TMP_InputField name = Inspector.Child<TMP_InputField>(popup.transform, "Name");
             name.onValueChanged.AddPersistentListener(popup, "OnGroupNameEntered");
             Inspector.Set(popup, "m_groupNameText", name);
-            Inspector.Set(popup, "m_locationDropdown", Inspector.Child<TMP_Dropdown>(popup.transform, "Location"));
+            TMP_Dropdown location = Inspector.Child<TMP_Dropdown>(popup.transform, "Location");
+            location.captionText = Inspector.Child<TextMeshProUGUI>(location.transform, "Country");
+            Inspector.Set(popup, "m_locationDropdown", location);
             // The dropdown's caption and the privacy toggle's label.
-            Inspector.Set(popup, "m_countryText", Inspector.Child<TextMeshProUGUI>(popup.transform, "Country"));
+            Inspector.Set(popup, "m_countryText", location.captionText);
             TextMeshProUGUI privacy = Inspector.Child<TextMeshProUGUI>(popup.transform, "Privacy");
             privacy.text = "OPEN";
             Inspector.Set(popup, "m_privacyText", privacy);
@@ -112,8 +114,18 @@ public static class GroupPrefabs
     {
         return Popup<JoinGroupPopup>(PopupType.JoinGroup, popup =>
         {
-            Inspector.Set(popup, "m_groupIDText", Inspector.Child<TMP_InputField>(popup.transform, "GroupID"));
-            Inspector.Button(popup.transform, "Join", popup, "OnJoin");
+            Inspector.Set(popup, "m_groupList", Inspector.Child(popup.transform, "Groups").transform);
+            // A row: the button is the row itself, named after its group when listed.
+            Inspector.Set(popup, "m_groupEntryPrefab", StandInEngine.Prefab("GroupListEntry", go =>
+            {
+                GroupListEntry entry = go.AddComponent<GroupListEntry>();
+                foreach (string text in new[] { "m_groupNameText", "m_memberCountText", "m_numberOfWinsText", "m_groupLevelText", "m_groupRankText" })
+                {
+                    Inspector.Set(entry, text, Inspector.Child<TextMeshProUGUI>(go.transform, text.Substring(2)));
+                }
+                Inspector.Set(entry, "m_textColourAvailable", "#40FF40");
+                go.GetComponent<Button>().onClick.AddPersistentListener(entry, "OnClicked");
+            }, typeof(RectTransform), typeof(Button)).GetComponent<GroupListEntry>());
             Inspector.Button(popup.transform, "Cancel", popup, "OnCancel");
         });
     }

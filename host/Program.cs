@@ -12,6 +12,7 @@ using TMPro;
 ///
 ///   press NAME     presses the active button of that name
 ///   type NAME TEXT types TEXT into the input field of that name, in place of its text, and ends the edit
+///   choose NAME OPTION  chooses the option of that text in the dropdown of that name
 ///   tap X Y        a finger touches the screen at X, Y and lifts (pixels, 0 0 bottom left)
 ///   down X Y, move X Y, up X Y   a finger goes down, moves, lifts
 ///   wait SECONDS   lets the game run before the next line
@@ -110,7 +111,7 @@ public static class Program
                 break;
             case "type":
                 string[] nameAndText = argument.Split(new[] { ' ' }, 2);
-                TMP_InputField field = Display.FindInputField(nameAndText[0]);
+                TMP_InputField field = Display.Find<TMP_InputField>(nameAndText[0]);
                 if (field == null)
                 {
                     Console.WriteLine("No input field called " + nameAndText[0]);
@@ -119,6 +120,19 @@ public static class Program
                 {
                     field.text = "";
                     field.Type(nameAndText.Length > 1 ? nameAndText[1] : "");
+                }
+                break;
+            case "choose":
+                string[] nameAndOption = argument.Split(new[] { ' ' }, 2);
+                TMP_Dropdown dropdown = Display.Find<TMP_Dropdown>(nameAndOption[0]);
+                int option = dropdown == null || nameAndOption.Length < 2 ? -1 : dropdown.options.FindIndex(o => o.text == nameAndOption[1]);
+                if (option < 0)
+                {
+                    Console.WriteLine("No dropdown called " + nameAndOption[0] + " with that option");
+                }
+                else
+                {
+                    dropdown.value = option;
                 }
                 break;
             case "tap":

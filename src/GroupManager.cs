@@ -6,7 +6,9 @@ using UnityEngine;
 
 /// <summary>
 /// The player's group on the server (brainCloud groups): finds, creates, joins, reads and leaves it,
-/// removes members, and keeps the group's live challenges as global entities.
+/// removes members, and keeps the group's live challenges as global entities. A change that the other
+/// members must see is sent to them as a GroupDataDirty event; once the player is signed in, the events
+/// are polled, and one re-reads the current group and sends Message.GroupDataUpdated.
 /// </summary>
 public class GroupManager : MonoBehaviour
 {
@@ -15,6 +17,7 @@ public class GroupManager : MonoBehaviour
     private const string k_ownerRole = "OWNER";
     private const string k_challengeEntityType = "GroupChallenge";
     private const int k_maxChallenges = 20;
+    private const int k_listedGroups = 20;
 
     public static GroupManager Instance { get; private set; }
 
@@ -26,11 +29,33 @@ public class GroupManager : MonoBehaviour
         Instance = this;
     }
 
+    private void Start()
+    {
+        BrainCloudEvents.Instance.RegisterEventHandler(BrainCloudEvents.Event.GroupDataDirty, OnGroupDataDirty);
+    }
+
+    private void Update()
+    {
+        if (!BrainCloudEvents.Instance.Polling && BrainCloudWrapper.GetBC().IsAuthenticated())
+        {
+            BrainCloudEvents.Instance.Polling = true;
+        }
+    }
+
     private void OnDestroy()
     {
         if (Instance == this)
         {
             Instance = null;
+        }
+    }
+
+    private void OnGroupDataDirty(JSONObject data)
+    {
+        if (CurrentGroup != null)
+        {
+            ReadGroupData(CurrentGroup.GroupID, group => MessageSystem.Send(Message.GroupDataUpdated, group),
+                error => Logger.LogWarning("Failed to read the changed group: " + error));
         }
     }
 
@@ -42,6 +67,24 @@ public class GroupManager : MonoBehaviour
             JSONObject groups = JsonIdleHelper.GetDataFromJSONResponse(jsonResponse).GetField("groups");
             onSuccess(groups.Count > 0 ? ParseGroup(groups[0]) : null);
         }, Failure(() => GetCurrentPlayerGroup(onSuccess, onFailure), onFailure));
+    }
+
+    /// <summary>Answers the first open groups, without their members, for the player to pick one to join.</summary>
+    public void ListOpenGroups(Action<List<Group>> onSuccess, Action<string> onFailure)
+    {
+        JSONObject pagination = new JSONObject();
+        pagination.AddField("rowsPerPage", k_listedGroups);
+        pagination.AddField("pageNumber", 1);
+        JSONObject criteria = new JSONObject();
+        criteria.AddField("groupType", k_groupType);
+        criteria.AddField("isOpenGroup", true);
+        JSONObject context = new JSONObject();
+        context.AddField("pagination", pagination);
+        context.AddField("searchCriteria", criteria);
+        BrainCloudWrapper.GetBC().GroupService.ListGroupsPage(context.ToString(), (jsonResponse, cbObject) =>
+        {
+            onSuccess(JsonIdleHelper.GetDataFromJSONResponse(jsonResponse).GetField("results").GetField("items").list.ConvertAll(ParseGroup));
+        }, Failure(() => ListOpenGroups(onSuccess, onFailure), onFailure));
     }
 
     /// <summary>Makes the player the leader of a new group, open when privacy is "OPEN", and gives it its leaderboard entry.</summary>
@@ -61,7 +104,11 @@ public class GroupManager : MonoBehaviour
 
     public void JoinGroup(string groupID, Action onSuccess, Action<string> onFailure)
     {
-        BrainCloudWrapper.GetBC().GroupService.JoinGroup(groupID, (jsonResponse, cbObject) => onSuccess(),
+        BrainCloudWrapper.GetBC().GroupService.JoinGroup(groupID, (jsonResponse, cbObject) =>
+        {
+            TellOtherMembers(ParseGroup(JsonIdleHelper.GetDataFromJSONResponse(jsonResponse)));
+            onSuccess();
+        },
             Failure(() => JoinGroup(groupID, onSuccess, onFailure), onFailure));
     }
 
@@ -79,6 +126,7 @@ public class GroupManager : MonoBehaviour
     {
         BrainCloudWrapper.GetBC().GroupService.LeaveGroup(groupID, (jsonResponse, cbObject) =>
         {
+            TellOtherMembers(CurrentGroup);
             CurrentGroup = null;
             onSuccess();
         }, Failure(() => LeaveGroup(groupID, onSuccess, onFailure), onFailure));
@@ -87,7 +135,12 @@ public class GroupManager : MonoBehaviour
     /// <summary>Only the leader may; answers the group without the member.</summary>
     public void RemoveMember(string groupID, string memberID, Action<Group> onSuccess, Action<string> onFailure)
     {
-        BrainCloudWrapper.GetBC().GroupService.RemoveGroupMember(groupID, memberID, (jsonResponse, cbObject) => onSuccess(Keep(jsonResponse, false)),
+        BrainCloudWrapper.GetBC().GroupService.RemoveGroupMember(groupID, memberID, (jsonResponse, cbObject) =>
+        {
+            Group group = Keep(jsonResponse, false);
+            TellOtherMembers(group);
+            onSuccess(group);
+        },
             Failure(() => RemoveMember(groupID, memberID, onSuccess, onFailure), onFailure));
     }
 
@@ -99,7 +152,11 @@ public class GroupManager : MonoBehaviour
         data.AddField("networkId", networkID.ToString());
         data.AddField("message", message);
         BrainCloudWrapper.GetBC().GlobalEntityService.CreateEntity(k_challengeEntityType, -1, new ACL(ACL.Access.ReadWrite).ToJsonString(), data.ToString(),
-            (jsonResponse, cbObject) => onSuccess(JsonIdleHelper.GetDataFromJSONResponse(jsonResponse).GetField("entityId").str),
+            (jsonResponse, cbObject) =>
+            {
+                TellOtherMembers(CurrentGroup);
+                onSuccess(JsonIdleHelper.GetDataFromJSONResponse(jsonResponse).GetField("entityId").str);
+            },
             Failure(() => PostChallenge(groupID, networkID, message, onSuccess, onFailure), onFailure));
     }
 
@@ -116,8 +173,29 @@ public class GroupManager : MonoBehaviour
 
     public void CancelChallenge(string entityID, Action onSuccess, Action<string> onFailure)
     {
-        BrainCloudWrapper.GetBC().GlobalEntityService.DeleteEntity(entityID, -1, (jsonResponse, cbObject) => onSuccess(),
+        BrainCloudWrapper.GetBC().GlobalEntityService.DeleteEntity(entityID, -1, (jsonResponse, cbObject) =>
+        {
+            TellOtherMembers(CurrentGroup);
+            onSuccess();
+        },
             Failure(() => CancelChallenge(entityID, onSuccess, onFailure), onFailure));
+    }
+
+    private static void TellOtherMembers(Group group)
+    {
+        if (group == null)
+        {
+            return;
+        }
+        JSONObject payload = new JSONObject();
+        payload.AddField("groupId", group.GroupID);
+        foreach (Group.Member member in group.Members)
+        {
+            if (member.ID != PlayerProgression.ProfileID)
+            {
+                BrainCloudEvents.Send(BrainCloudEvents.Event.GroupDataDirty, member.ID, payload);
+            }
+        }
     }
 
     private Group Keep(string jsonResponse, bool setAsCurrent)

@@ -29,6 +29,12 @@ public class GroupScreen : GroupOptionsBase
     public override void OnScreenEnter()
     {
         base.OnScreenEnter();
+        OnGroupDataUpdated(null);
+    }
+
+    /// <summary>Shows the group, its leaderboard and its challenges as they now stand.</summary>
+    public override void OnGroupDataUpdated(object obj)
+    {
         ShowGroup();
         m_leaderboard.GetGroupLeaderboardPage(0, m_leaderboardRows - 1, OnLeaderboardPage, OnServerFailure, ++m_leaderboardVersion);
         RefreshChallenges();
@@ -123,9 +129,10 @@ public class GroupScreen : GroupOptionsBase
         }
     }
 
-    /// <summary>Hosts the challenge's match, then stores the challenge for the group to see.</summary>
+    /// <summary>Hosts the challenge's match on a random track of the player's, then stores the challenge for the group to see.</summary>
     private void PostChallenge(string message)
     {
+        Utils.GenerateRandomTrack();
         Matchmaking.Instance.CreateChallengeMatch((networkID, matchName) =>
         {
             GroupManager.Instance.PostChallenge(GroupManager.Instance.CurrentGroup.GroupID, (ulong)networkID, message, entityID =>

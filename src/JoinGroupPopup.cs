@@ -1,5 +1,5 @@
 using System;
-using TMPro;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class JoinGroupPopupInitData : PopupInitData
@@ -14,12 +14,14 @@ public class JoinGroupPopupInitData : PopupInitData
 }
 
 /// <summary>
-/// Asks for the ID of the group to join; cancelling answers an empty ID.
+/// Lists the open groups as rows, the one picked answers its ID; cancelling answers an empty ID.
 /// </summary>
 public class JoinGroupPopup : Popup
 {
 	[SerializeField]
-	private TMP_InputField m_groupIDText;
+	private Transform m_groupList;
+	[SerializeField]
+	private GroupListEntry m_groupEntryPrefab;
 
 	private Action<string> m_groupIDCallback;
 
@@ -27,12 +29,31 @@ public class JoinGroupPopup : Popup
 	{
 		base.Initialise(initData);
 		m_groupIDCallback = ((JoinGroupPopupInitData)initData).GroupIDCallback;
+		GroupManager.Instance.ListOpenGroups(OnGroupsListed, error => Logger.LogWarning("Failed to list the groups: " + error));
 	}
 
-	public void OnJoin()
+	private void OnGroupsListed(List<Group> groups)
+	{
+		if (this == null)
+		{
+			return;
+		}
+		foreach (Group group in groups)
+		{
+			GroupListEntry entry = Instantiate(m_groupEntryPrefab, m_groupList, false);
+			entry.name = group.Name;
+			entry.GroupID = group.GroupID;
+			entry.GroupName = group.Name;
+			entry.MemberCount = group.NumMembers;
+			entry.SelectedCallback = OnGroupSelected;
+			entry.StartGroupDataQuery();
+		}
+	}
+
+	private void OnGroupSelected(GroupListEntry entry)
 	{
 		UserDismissedButtonHandler();
-		m_groupIDCallback(m_groupIDText.text.Trim());
+		m_groupIDCallback(entry.GroupID);
 	}
 
 	public void OnCancel()

@@ -47,8 +47,8 @@ public class GroupTests
         play.Press("Create");
         play.Until(Showing<CreateGroupPopup>, "the create popup");
         CreateGroupPopup popup = UnityEngine.Object.FindObjectOfType<CreateGroupPopup>();
-        // The player's choice in the location dropdown, shown in its caption.
-        Inspector.Get<TextMeshProUGUI>(popup, "m_countryText").text = area;
+        TMP_Dropdown location = Inspector.Get<TMP_Dropdown>(popup, "m_locationDropdown");
+        location.value = location.options.FindIndex(option => option.text == area);
         Inspector.Get<TMP_InputField>(popup, "m_groupNameText").Type(name);
         play.Press("Create");
         play.Until(Showing<CreateSuccessPopup>, "the success popup");
@@ -62,6 +62,13 @@ public class GroupTests
         BrainCloudClient other = new BrainCloudClient();
         other.AuthenticationService.GenerateAnonymousId();
         Answer(play, ok => other.AuthenticationService.AuthenticateAnonymous(true, ok));
+        return other;
+    }
+
+    private static BrainCloudClient OtherMember(Play play, Group group)
+    {
+        BrainCloudClient other = OtherPlayer(play);
+        Answer(play, ok => other.GroupService.JoinGroup(group.GroupID, ok));
         return other;
     }
 
@@ -86,7 +93,6 @@ public class GroupTests
 
     private static ChallengeNotification PostChallenge(Play play, string message)
     {
-        GameData.Instance.CurrentTrack = new AssetID("neonpulse");
         play.Press("Challenge");
         play.Until(Showing<ChallengePopup>, "the challenge popup");
         UnityEngine.Object.FindObjectOfType<ChallengePopup>().GetComponentInChildren<TMP_InputField>().Type(message);
@@ -143,11 +149,14 @@ public class GroupTests
             Assert.True(stored.GetField("isOpenGroup").b);
             Assert.Equal("FRANCE", stored.GetField("data").GetField("area").str);
             Assert.Equal("OPEN", stored.GetField("data").GetField("openGroup").str);
+
+            play.Press("Back");
+            play.Until(() => At(play, "TitleScreen"), "the title screen");
         }
     }
 
     [Fact]
-    public void ASecondPlayerJoinsByIdAndTheGroupReadsBackWithBothMembers()
+    public void ASecondPlayerJoinsByPickingTheGroupFromTheListAndTheGroupReadsBackWithBothMembers()
     {
         using (Play play = new Play())
         {
@@ -163,9 +172,8 @@ public class GroupTests
             OpenGroups(play);
             play.Until(Showing<CreateOrJoinGroupPopup>, "the create-or-join popup");
             play.Press("Join");
-            play.Until(Showing<JoinGroupPopup>, "the join popup");
-            UnityEngine.Object.FindObjectOfType<JoinGroupPopup>().GetComponentInChildren<TMP_InputField>().Type(created.GroupID);
-            play.Press("Join");
+            play.Until(() => Display.FindButton("Beat Squad") != null, "the group's row");
+            play.Press("Beat Squad");
             play.Until(Showing<JoinSuccessPopup>, "the join success popup");
             play.Press("OK");
             play.Until(() => At(play, "GroupScreen"), "the group screen");
@@ -276,8 +284,7 @@ public class GroupTests
         {
             SignIn(play, "fb-1");
             Group group = CreateGroup(play, "Beat Squad", "SPAIN");
-            BrainCloudClient other = OtherPlayer(play);
-            Answer(play, ok => other.GroupService.JoinGroup(group.GroupID, ok));
+            BrainCloudClient other = OtherMember(play, group);
 
             // The other member's device hosts the challenge's match and posts it for the group.
             NetworkMatch matchmaker = new GameObject("OtherDevice").AddComponent<NetworkMatch>();
@@ -297,7 +304,7 @@ public class GroupTests
             Assert.Equal("Beat me", Rows<ChallengeNotification>(play, "m_challengeList")[0].Message);
             Assert.Null(Display.FindButton("CancelChallenge"));
             play.Press("AcceptChallenge");
-            play.Until(() => play.State.name == "Gameplay", "the match");
+            play.Until(() => play.State.name == "Gameplay" && play.Screen != null && play.Screen.name == "Battle", "the match");
             Assert.Equal(GameData.GameMode.LiveChallenge, GameData.Instance.CurrentMode);
             Assert.True(OnlineSystem.IsClient);
             Assert.Equal(new AssetID("ironrhythm"), GameData.Instance.CurrentTrack);
@@ -343,10 +350,14 @@ public class GroupTests
             matchmaker.JoinMatch(Inspector.Get<NetworkID>(Matchmaking.Instance, "m_networkMatchID"), "", "", "", 0, 1, (ok, info, data) => joined = data);
             play.Until(() => joined != null, "joining the match");
             NetworkClient client = new NetworkClient();
+            string hostTrack = null;
             client.RegisterHandler(MsgType.Connect, msg => client.Send(CustomMessages.k_introMessageID, Looks("Joiner", "neonpulse_1")));
+            client.RegisterHandler(CustomMessages.k_introMessageID, msg => hostTrack = msg.ReadMessage<CustomMessages.GameInfo>().Track);
             client.Connect(joined);
 
-            play.Until(() => play.State.name == "Gameplay", "the match");
+            // The match is on a track the poster has, which the joiner plays too.
+            play.Until(() => play.State.name == "Gameplay" && play.Screen != null && play.Screen.name == "Battle", "the match");
+            Assert.StartsWith("neonpulse_", hostTrack);
             Assert.Equal(GameData.GameMode.LiveChallenge, GameData.Instance.CurrentMode);
             Assert.True(OnlineSystem.IsServer);
             Assert.Equal(ChallengeMatch.State.accepted, OnlineSystem.Instance.CurrentChallengeMatch.CurrentState);
@@ -361,8 +372,7 @@ public class GroupTests
         {
             SignIn(play, "fb-1");
             Group group = CreateGroup(play, "Beat Squad", "SPAIN");
-            BrainCloudClient other = OtherPlayer(play);
-            Answer(play, ok => other.GroupService.JoinGroup(group.GroupID, ok));
+            BrainCloudClient other = OtherMember(play, group);
             OpenGroups(play);
             play.Until(() => At(play, "GroupScreen") && Rows<RectTransform>(play, "m_memberList").Count == 2, "both members");
 
@@ -399,6 +409,8 @@ public class GroupTests
     {
         using (Play play = new Play())
         {
+            BrainCloudClient other = OtherPlayer(play);
+            Answer(play, ok => other.GroupService.CreateGroup("Rivals", "Group", true, null, "{}", null, null, ok));
             SignIn(play, "fb-1");
             BrainCloudServerStandIn.FailNextCall(ReasonCodes.CLIENT_NETWORK_ERROR_TIMEOUT, 900);
             OpenGroups(play);
@@ -407,9 +419,9 @@ public class GroupTests
             OpenGroups(play);
             play.Until(Showing<CreateOrJoinGroupPopup>, "the create-or-join popup");
             play.Press("Join");
-            play.Until(Showing<JoinGroupPopup>, "the join popup");
-            UnityEngine.Object.FindObjectOfType<JoinGroupPopup>().GetComponentInChildren<TMP_InputField>().Type("no-such-group");
-            play.Press("Join");
+            play.Until(() => Display.FindButton("Rivals") != null, "the other group's row");
+            BrainCloudServerStandIn.FailNextCall(ReasonCodes.GROUP_CLOSED, 403);
+            play.Press("Rivals");
             play.Until(() => At(play, "TitleScreen") && play.LogHas("Group join failed"), "the title after the join");
 
             Group group = CreateGroup(play, "Beat Squad", "SPAIN");
@@ -419,6 +431,27 @@ public class GroupTests
             play.Press("Confirm");
             play.Until(() => At(play, "TitleScreen"), "the title after the leave");
             Assert.Same(group, GroupManager.Instance.CurrentGroup);
+        }
+    }
+
+    [Fact]
+    public void AnotherMembersChangeShowsOnTheOpenGroupScreenWithinAPollAndThePlayersChangesAreSentToTheOthers()
+    {
+        using (Play play = new Play())
+        {
+            SignIn(play, "fb-1");
+            Group group = CreateGroup(play, "Beat Squad", "SPAIN");
+            // The other member's device joins and tells the group.
+            BrainCloudClient other = OtherMember(play, group);
+            Answer(play, ok => other.EventService.SendEvent(PlayerProgression.ProfileID, "GroupDataDirty", "{\"groupId\":\"" + group.GroupID + "\"}", false, ok));
+            play.Seconds(5.5f);
+            Assert.Equal(2, Rows<RectTransform>(play, "m_memberList").Count);
+            Assert.Equal(0, Answer(play, ok => BrainCloudWrapper.GetBC().EventService.GetEvents(true, false, ok)).GetField("incoming_events").Count);
+
+            PostChallenge(play, "Beat me");
+            JSONObject sent = Assert.Single(Answer(play, ok => other.EventService.GetEvents(true, false, ok)).GetField("incoming_events").list);
+            Assert.Equal("GroupDataDirty", sent.GetField("eventType").str);
+            Assert.Equal(group.GroupID, sent.GetField("eventData").GetField("groupId").str);
         }
     }
 }

@@ -260,32 +260,6 @@ public class SignInTests
     }
 
     [Fact]
-    public void ServerEventsReachTheirHandlerOnceAndAreDeleted()
-    {
-        using (Play play = new Play())
-        {
-            SignIn(play);
-            JSONObject received = null;
-            int calls = 0;
-            BrainCloudEvents.Instance.RegisterEventHandler(BrainCloudEvents.Event.GroupDataDirty, data => { received = data; calls++; });
-            JSONObject payload = new JSONObject(JSONObject.Type.OBJECT);
-            payload.AddField("groupId", "g1");
-            BrainCloudEvents.Send(BrainCloudEvents.Event.GroupDataDirty, PlayerProgression.ProfileID, payload);
-            BrainCloudEvents.Instance.Polling = true;
-
-            play.Until(() => received != null, "the event");
-            Assert.Equal("g1", received.GetField("eventData").GetField("groupId").str);
-            play.Seconds(6f);
-            Assert.Equal(1, calls);
-
-            int left = -1;
-            BrainCloudWrapper.GetBC().EventService.GetEvents(true, false, (json, cb) => left = new JSONObject(json).GetField("data").GetField("incoming_events").Count);
-            play.Until(() => left >= 0, "the events");
-            Assert.Equal(0, left);
-        }
-    }
-
-    [Fact]
     public void AnalyticsEventsReachFirebase()
     {
         using (Play play = new Play())

@@ -43,7 +43,7 @@ namespace BrainCloud
         {
             BrainCloudServerStandIn.Call(m_client, caller =>
             {
-                List<JsonObject> found = Select(BrainCloudServerStandIn.ParseObject(whereJson, "The where criteria"),
+                List<JsonObject> found = Select(s_entities, BrainCloudServerStandIn.ParseObject(whereJson, "The where criteria"),
                     BrainCloudServerStandIn.ParseObject(orderByJson, "The order"));
                 JsonArray list = new JsonArray();
                 foreach (JsonObject entity in found.Take(Math.Max(0, maxReturn)))
@@ -63,7 +63,7 @@ namespace BrainCloud
             BrainCloudServerStandIn.Call(m_client, caller =>
             {
                 JsonObject data = new JsonObject();
-                data["entityListCount"] = Select(BrainCloudServerStandIn.ParseObject(whereJson, "The where criteria"), null).Count;
+                data["entityListCount"] = Select(s_entities, BrainCloudServerStandIn.ParseObject(whereJson, "The where criteria"), null).Count;
                 return data;
             }, success, failure, cbObject);
         }
@@ -74,34 +74,37 @@ namespace BrainCloud
         /// </summary>
         public void GetPage(string contextJson, SuccessCallback success = null, FailureCallback failure = null, object cbObject = null)
         {
-            BrainCloudServerStandIn.Call(m_client, caller =>
+            BrainCloudServerStandIn.Call(m_client, caller => Page(contextJson, s_entities), success, failure, cbObject);
+        }
+
+        /// <summary>The page of these records that contextJson asks for, as GetPage answers it; the group service pages with it too.</summary>
+        internal static JsonObject Page(string contextJson, List<JsonObject> records)
+        {
+            JsonObject context = BrainCloudServerStandIn.ParseObject(contextJson, "The context");
+            JsonObject pagination = context["pagination"] as JsonObject ?? new JsonObject();
+            int rows = IntOr(pagination["rowsPerPage"], 100);
+            int page = IntOr(pagination["pageNumber"], 1);
+            if (rows < 1 || page < 1)
             {
-                JsonObject context = BrainCloudServerStandIn.ParseObject(contextJson, "The context");
-                JsonObject pagination = context["pagination"] as JsonObject ?? new JsonObject();
-                int rows = IntOr(pagination["rowsPerPage"], 100);
-                int page = IntOr(pagination["pageNumber"], 1);
-                if (rows < 1 || page < 1)
-                {
-                    throw BrainCloudServerStandIn.BadRequest("rowsPerPage and pageNumber must be at least 1");
-                }
-                List<JsonObject> found = Select(context["searchCriteria"] as JsonObject, context["sortCriteria"] as JsonObject);
-                int start = (page - 1) * rows;
-                JsonArray items = new JsonArray();
-                foreach (JsonObject entity in found.Skip(start).Take(rows))
-                {
-                    items.Add(entity.DeepClone());
-                }
-                JsonObject results = new JsonObject();
-                results["count"] = found.Count;
-                results["page"] = page;
-                results["items"] = items;
-                results["moreAfter"] = start + rows < found.Count;
-                results["moreBefore"] = page > 1 && found.Count > 0;
-                JsonObject data = new JsonObject();
-                data["results"] = results;
-                data["context"] = BrainCloudServerStandIn.Write(context);
-                return data;
-            }, success, failure, cbObject);
+                throw BrainCloudServerStandIn.BadRequest("rowsPerPage and pageNumber must be at least 1");
+            }
+            List<JsonObject> found = Select(records, context["searchCriteria"] as JsonObject, context["sortCriteria"] as JsonObject);
+            int start = (page - 1) * rows;
+            JsonArray items = new JsonArray();
+            foreach (JsonObject entity in found.Skip(start).Take(rows))
+            {
+                items.Add(entity.DeepClone());
+            }
+            JsonObject results = new JsonObject();
+            results["count"] = found.Count;
+            results["page"] = page;
+            results["items"] = items;
+            results["moreAfter"] = start + rows < found.Count;
+            results["moreBefore"] = page > 1 && found.Count > 0;
+            JsonObject data = new JsonObject();
+            data["results"] = results;
+            data["context"] = BrainCloudServerStandIn.Write(context);
+            return data;
         }
 
         /// <summary>Replaces the data; version -1 skips the check, a mismatch fails with ENTITY_VERSION_MISMATCH. Answers the entity.</summary>
@@ -137,7 +140,7 @@ namespace BrainCloud
         }
 
         #region Criteria
-        private static List<JsonObject> Select(JsonObject criteria, JsonObject sort)
+        private static List<JsonObject> Select(List<JsonObject> records, JsonObject criteria, JsonObject sort)
         {
             criteria = criteria ?? new JsonObject();
             foreach (KeyValuePair<string, JsonNode> condition in criteria)
@@ -161,7 +164,7 @@ namespace BrainCloud
                     keys.Add(new KeyValuePair<string, int>(key.Key, direction > 0 ? 1 : -1));
                 }
             }
-            IEnumerable<JsonObject> found = s_entities.Where(e => Matches(e, criteria));
+            IEnumerable<JsonObject> found = records.Where(e => Matches(e, criteria));
             if (keys.Count > 0)
             {
                 // OrderBy is a stable sort, so ties keep creation order.

@@ -94,6 +94,16 @@ namespace BrainCloud
             }, success, failure, cbObject);
         }
 
+        /// <summary>
+        /// Pages through every group, as GlobalEntity's GetPage does its entities: the criteria are paths into
+        /// a group as GetMyGroups answers it ("groupType", "isOpenGroup"). Answers {"results":{"count","page",
+        /// "items":[..],..},"context"}.
+        /// </summary>
+        public void ListGroupsPage(string jsonContext, SuccessCallback success = null, FailureCallback failure = null, object cbObject = null)
+        {
+            BrainCloudServerStandIn.Call(m_client, caller => BrainCloudGlobalEntity.Page(jsonContext, s_groups.ConvertAll(group => Describe(group, false))), success, failure, cbObject);
+        }
+
         /// <summary>Joins an open group as a MEMBER (a member joining again changes nothing); a closed one fails with GROUP_CLOSED. Answers the group.</summary>
         public void JoinGroup(string groupId, SuccessCallback success = null, FailureCallback failure = null, object cbObject = null)
         {

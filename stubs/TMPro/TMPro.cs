@@ -1,5 +1,6 @@
 // Stand-in for TextMeshPro (TMPro): text components that hold their text and colour, an input field that
-// runs its character validation on typed characters, and a dropdown that holds its options. Nothing is drawn.
+// runs its character validation on typed characters, and a dropdown that holds its options and shows the
+// chosen one in its caption. Nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -103,13 +104,35 @@ namespace TMPro
         }
 
         public List<OptionData> options = new List<OptionData>();
-        public int value;
+        /// <summary>Shows the selected option's text.</summary>
+        public TMP_Text captionText;
+        [SerializeField] private int m_value;
+
+        /// <summary>The selected option's index; the player's choice.</summary>
+        public int value
+        {
+            get { return m_value; }
+            set
+            {
+                m_value = value;
+                RefreshShownValue();
+            }
+        }
 
         public void AddOptions(List<string> options)
         {
             foreach (string option in options)
             {
                 this.options.Add(new OptionData(option));
+            }
+            RefreshShownValue();
+        }
+
+        public void RefreshShownValue()
+        {
+            if (captionText != null)
+            {
+                captionText.text = m_value >= 0 && m_value < options.Count ? options[m_value].text : string.Empty;
             }
         }
     }
