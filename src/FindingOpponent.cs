@@ -120,6 +120,11 @@ public class FindingOpponent : UIScreen
 			yield return null;
 		}
 
+		if (GameData.Instance.RecordedPlayerData == null)
+		{
+			// No one to play: the match against the AI is recorded for others to race.
+			GameData.Instance.CurrentMode = GameData.GameMode.RecordingAsyncChallenge;
+		}
 		StateControl.RequestStateChange("Gameplay");
 	}
 
@@ -209,6 +214,7 @@ public class FindingOpponent : UIScreen
 					assetID.Variant = Utils.ConvertDifficultyToAssetVariant(GameData.Instance.Difficulty);
 					string currentTrack = assetID.Serialise();
 
+					searchObject.AddField("entityType", "track");
 					searchObject.AddField("data.Track", currentTrack);
 					JSONObject otherPlayer = new JSONObject();
 					otherPlayer.AddField(@"$ne", PlayerProgression.ProfileID);

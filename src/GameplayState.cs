@@ -67,7 +67,7 @@ public class GameplayState : UIState
     private IEnumerator SetUpMatch()
     {
         GameData data = GameData.Instance;
-        if (data.CurrentMode == GameData.GameMode.Solo)
+        if (data.CurrentMode == GameData.GameMode.Solo || data.CurrentMode == GameData.GameMode.RecordingAsyncChallenge)
         {
             SinglePlayerValues opponents = Resources.Load<GameObject>("Singleplayer/SinglePlayerValues").GetComponent<SinglePlayerValues>();
             opponents.GetOpponentValues(data.CurrentTrack, out data.Characters[0], out data.Champions[0], out data.Arenas[0]);

@@ -51,7 +51,7 @@ public class ResultsScreen : UIScreen
             }
         }
 
-        bool online = data.CurrentMode == GameData.GameMode.OnlineDuel || data.CurrentMode == GameData.GameMode.LiveChallenge;
+        bool online = data.CurrentMode == GameData.GameMode.OnlineDuel || data.CurrentMode == GameData.GameMode.LiveChallenge || data.CurrentMode == GameData.GameMode.RecordingAsyncChallenge;
         if (online && m_outcome == Outcome.Win)
         {
             PlayerProgression.NumDiscs++;

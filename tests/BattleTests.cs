@@ -10,8 +10,8 @@ public class BattleTests
     /// <summary>Where the local player (slot 1, the right half of the screen) touches.</summary>
     internal static readonly Vector2 LocalLane = new Vector2(810f, 960f);
 
-    /// <summary>Enters Gameplay for a match and runs to the end of the countdown, closing any tutorial shown.</summary>
-    internal static Track StartMatch(Play play, GameData.GameMode mode, string opponentChampion = "frost", string localChampion = "blaze", bool setUp = true)
+    /// <summary>Enters Gameplay for a match (or starts what leads there) and runs to the end of the countdown, closing any tutorial shown.</summary>
+    internal static Track StartMatch(Play play, GameData.GameMode mode, string opponentChampion = "frost", string localChampion = "blaze", bool setUp = true, System.Action start = null)
     {
         if (setUp)
         {
@@ -30,7 +30,7 @@ public class BattleTests
         }
         bool countdownDone = false;
         MessageSystem.Receive(Message.CountdownComplete, o => countdownDone = true);
-        play.Game.RequestStateChange("Gameplay");
+        (start ?? (() => play.Game.RequestStateChange("Gameplay")))();
         while (!countdownDone)
         {
             play.Until(() => countdownDone || Object.FindObjectOfType<TutorialPopup>() != null, "the countdown");

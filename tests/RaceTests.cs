@@ -9,12 +9,12 @@ using Xunit;
 /// <summary>Finding an opponent: a live duel first, else a race against another player's recorded run.</summary>
 public class RaceTests
 {
-    private static void SignIn(Play play)
+    private static void SignIn(Play play, OnlineSystem.AuthenticationMethod method = OnlineSystem.AuthenticationMethod.Anonymous)
     {
         play.Frames(1);
         PlayerProgression.Load();
         bool signedIn = false;
-        OnlineSystem.Instance.LogIn(response => signedIn = true, (reason, error) => Assert.Fail(error), OnlineSystem.AuthenticationMethod.Anonymous);
+        OnlineSystem.Instance.LogIn(response => signedIn = true, (reason, error) => Assert.Fail(error), method);
         play.Until(() => signedIn, "the sign-in");
         GameData.Instance.CurrentMode = GameData.GameMode.OnlineDuel;
         GameData.Instance.CurrentTrack = new AssetID("neonpulse");
@@ -22,7 +22,7 @@ public class RaceTests
     }
 
     /// <summary>Another player's run of the track, stored on the server as a race is.</summary>
-    private static string StoreRun(Play play, BrainCloudClient owner, AssetID track, string champion, GameData.HitQuality quality)
+    private static string StoreRun(Play play, BrainCloudClient owner, AssetID track, string champion, GameData.HitQuality quality, string entityType = "track")
     {
         PlayerTrackRecord run = new PlayerTrackRecord(track, null);
         run.Name = "Racer";
@@ -34,7 +34,7 @@ public class RaceTests
             run.Add(run.Inputs.Count, PlayerTrackRecord.PlayerInput.Type.Tap, quality, time, time);
         }
         string id = null;
-        owner.GlobalEntityService.CreateEntity("track", -1, new ACL(ACL.Access.ReadWrite).ToJsonString(), run.Serialise().ToString(),
+        owner.GlobalEntityService.CreateEntity(entityType, -1, new ACL(ACL.Access.ReadWrite).ToJsonString(), run.Serialise().ToString(),
             (json, cb) => id = new JSONObject(json).GetField("data").GetField("entityId").str);
         play.Until(() => id != null, "the stored run");
         return id;
@@ -163,6 +163,33 @@ public class RaceTests
             Assert.Equal(new AssetID("blaze"), GameData.Instance.RecordedPlayerData.ChampionID);
             play.Until(() => hits.Count >= 1, "the replayed run");
             Assert.Equal(GameData.HitQuality.Perfect, hits[0]);
+        }
+    }
+
+    [Fact]
+    public void WithNoOpponentOrRunTheMatchAgainstTheAIIsRecordedAndTheNextPlayerRacesIt()
+    {
+        using (Play play = new Play())
+        {
+            SignIn(play);
+            // Another kind of entity on the track is neither counted nor raced.
+            StoreRun(play, OtherPlayer(play), new AssetID("neonpulse", AssetID.Version.a), "frost", GameData.HitQuality.Perfect, "GroupLeaderboardEntry");
+            Track track = BattleTests.StartMatch(play, GameData.GameMode.OnlineDuel, setUp: false, start: () => play.State.RequestScreenChange("FindingOpponent"));
+            Assert.Null(GameData.Instance.RecordedPlayerData);
+            BattleTests.UntilTrackTime(play, track, 3f);
+            BattleTests.Tap(play, BattleTests.LocalLane);
+            Object.FindObjectOfType<BattleBar>().NormalisedPosition = 0f;
+            Assert.Contains(PopupType.DiscUp, RewardTests.CollectUntilFrontEnd(play));
+            Assert.Equal(1, PlayerProgression.NumDiscs);
+
+            // Another player on the device, signed in with its account, races that run and loses a disc.
+            Social.StandInLocalUser("gc-2", "Second");
+            SignIn(play, OnlineSystem.AuthenticationMethod.GameCenter);
+            BattleTests.StartMatch(play, GameData.GameMode.OnlineDuel, setUp: false, start: () => play.State.RequestScreenChange("FindingOpponent"));
+            Assert.Equal(new AssetID("blaze"), GameData.Instance.RecordedPlayerData.ChampionID);
+            Object.FindObjectOfType<BattleBar>().NormalisedPosition = 1f;
+            Assert.Contains(PopupType.DiscDown, RewardTests.CollectUntilFrontEnd(play));
+            Assert.Equal(0, PlayerProgression.NumDiscs);
         }
     }
 }

@@ -37,7 +37,7 @@ public class RewardTests
     }
 
     /// <summary>Collects each popup as it shows, until the front end is back; the popups in the order shown.</summary>
-    private static List<PopupType> CollectUntilFrontEnd(Play play)
+    internal static List<PopupType> CollectUntilFrontEnd(Play play)
     {
         List<PopupType> shown = new List<PopupType>();
         while (play.State.name != "FrontEnd")
