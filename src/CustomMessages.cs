@@ -17,6 +17,7 @@ public class CustomMessages
     public static readonly short k_bombUpdate       = 1010;
     public static readonly short k_clockPing        = 1011;
     public static readonly short k_clockPong        = 1012;
+    public static readonly short k_abilityStart     = 1013;
 
     public class GameInfo : MessageBase
     {
@@ -56,6 +57,12 @@ public class CustomMessages
     /// Carries no data; the message type alone signals readiness.
     /// </summary>
     public class Ready : MessageBase
+    {
+    }
+    /// <summary>
+    /// Carries no data; the message type alone signals that the sender's ability started.
+    /// </summary>
+    public class AbilityStart : MessageBase
     {
     }
     public class Damage : MessageBase

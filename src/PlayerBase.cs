@@ -161,6 +161,7 @@ public class PlayerBase : MonoBehaviour
         {
             m_abilityInUse = true;
             MyAbility.Activate(true);
+            NetworkSendAbilityStart();
         }
     }
 
@@ -613,6 +614,10 @@ public class PlayerBase : MonoBehaviour
     }
 
     public virtual void NetworkSendNoteRelease(NoteBase note, Vector2 flickDirection)
+    {
+    }
+
+    public virtual void NetworkSendAbilityStart()
     {
     }
     #endregion

@@ -3,7 +3,8 @@ using UnityEngine.Networking;
 
 /// <summary>
 /// The player on the other device of an online match: it plays the notes that the other device's
-/// NoteStart / NoteUpdate / TapNoteHit messages report, at the times they report.
+/// NoteStart / NoteUpdate / TapNoteHit messages report, at the times they report, and starts its ability
+/// when the other device's AbilityStart says it started there.
 /// </summary>
 public class RemoteNetworkPlayer : PlayerBase
 {
@@ -15,6 +16,7 @@ public class RemoteNetworkPlayer : PlayerBase
         NetMessageHandler.RegisterHandler(CustomMessages.k_noteHold, OnNoteHold);
         NetMessageHandler.RegisterHandler(CustomMessages.k_noteRelease, OnNoteRelease);
         NetMessageHandler.RegisterHandler(CustomMessages.k_tapHit, OnTapHit);
+        NetMessageHandler.RegisterHandler(CustomMessages.k_abilityStart, OnAbilityStart);
     }
 
     public override void OnDestroy()
@@ -24,6 +26,7 @@ public class RemoteNetworkPlayer : PlayerBase
         NetMessageHandler.UnregisterHandler(CustomMessages.k_noteHold);
         NetMessageHandler.UnregisterHandler(CustomMessages.k_noteRelease);
         NetMessageHandler.UnregisterHandler(CustomMessages.k_tapHit);
+        NetMessageHandler.UnregisterHandler(CustomMessages.k_abilityStart);
     }
 
     private void OnNoteStart(NetworkMessage message)
@@ -65,5 +68,10 @@ public class RemoteNetworkPlayer : PlayerBase
     {
         CustomMessages.TapNoteHit tap = message.ReadMessage<CustomMessages.TapNoteHit>();
         TapController.RemoteTap((GameData.HitQuality)tap.Quality);
+    }
+
+    private void OnAbilityStart(NetworkMessage message)
+    {
+        TriggerAbility();
     }
 }

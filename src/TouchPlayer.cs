@@ -78,4 +78,13 @@ public class TouchPlayer : PlayerBase
             Logger.Log(LogChannel.Networking, string.Format("INFO:\tSent note release message, index {0}, timestamp {1}, flick {2}, missed {3}, held {4}, note type {5}", noteMessage.NoteIdx, noteMessage.TimeStamp, noteMessage.Flick, noteMessage.Missed, noteMessage.Held, note.NoteData.NoteType));
         }
     }
+
+    public override void NetworkSendAbilityStart()
+    {
+        // The other device starts this player's ability on its own copy of the player.
+        if (OnlineSystem.IsNetworkGame)
+        {
+            NetMessageHandler.SendMessage(CustomMessages.k_abilityStart, new CustomMessages.AbilityStart());
+        }
+    }
 }

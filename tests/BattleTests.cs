@@ -238,7 +238,7 @@ public class BattleTests
     }
 
     /// <summary>An online duel that this device hosts; the test is the other device, its client.</summary>
-    private static NetworkClient StartOnlineDuelAsHost(Play play)
+    private static NetworkClient StartOnlineDuelAsHost(Play play, string champion = "frost_0")
     {
         play.Frames(1);
         PlayerProgression.Load();
@@ -246,7 +246,7 @@ public class BattleTests
         GameData.Instance.Difficulty = GameData.DifficultyLevel.easy;
         bool found = false;
         Matchmaking.Instance.FindOpponent(() => found = true, error => Assert.Fail(error));
-        NetworkClient client = NetworkTests.JoinAsOtherDevice(play, NetworkTests.MatchName("neonpulse_1"), new List<CustomMessages.GameInfo>());
+        NetworkClient client = NetworkTests.JoinAsOtherDevice(play, NetworkTests.MatchName("neonpulse_1"), new List<CustomMessages.GameInfo>(), champion);
         play.Until(() => found, "the other device");
         client.Send(CustomMessages.k_ready, new CustomMessages.Ready());
         GameData.Instance.CurrentMode = GameData.GameMode.OnlineDuel;
@@ -308,6 +308,45 @@ public class BattleTests
             NetworkServer.DisconnectAll();
             play.Until(() => play.Screen.name == "LostConnection", "the lost connection");
             play.Until(() => play.State.name == "FrontEnd", "the front end");
+        }
+    }
+
+    [Fact]
+    public void InAnOnlineDuelEachPlayersNukeStartsOnTheOtherDeviceAndItsDefusingIsReported()
+    {
+        using (Play play = new Play())
+        {
+            play.Frames(1);
+            GameData.Instance.Champions[1] = new AssetID("bomber");
+            NetworkClient client = StartOnlineDuelAsHost(play, "bomber_0");
+            CustomMessages.BombUpdate bombUpdate = null;
+            bool abilityThere = false;
+            client.RegisterHandler(CustomMessages.k_bombUpdate, msg => bombUpdate = msg.ReadMessage<CustomMessages.BombUpdate>());
+            client.RegisterHandler(CustomMessages.k_abilityStart, msg => abilityThere = true);
+            Track track = Object.FindObjectOfType<Track>();
+
+            // The other player lights its meter, starts its ability and hits its note: the nuke flies here.
+            for (int i = 0; i < 2; i++)
+            {
+                Note note = FirstNote(track, Note.Type.Tap, i);
+                UntilTrackTime(play, track, note.StartTime);
+                client.Send(CustomMessages.k_noteStart, new CustomMessages.NoteStart { NoteIdx = note.NoteIndex, TimeStamp = note.StartTime });
+                if (i == 0)
+                {
+                    client.Send(CustomMessages.k_abilityStart, new CustomMessages.AbilityStart());
+                }
+            }
+            play.Until(() => Object.FindObjectOfType<Nuke>() != null, "the other player's nuke");
+            Nuke nuke = Object.FindObjectOfType<Nuke>();
+            play.Until(() => nuke.NormalisedTime > 0.55f, "the nuke to cross over");
+            Tap(play, nuke.transform.position);
+            play.Until(() => bombUpdate != null, "the defusing to be reported");
+            Assert.True(bombUpdate.Defused);
+
+            UntilTrackTime(play, track, FirstNote(track, Note.Type.Tap, 2).StartTime);
+            Tap(play, LocalLane);
+            Player(1).TriggerAbility();
+            play.Until(() => abilityThere, "the local ability at the other device");
         }
     }
 }

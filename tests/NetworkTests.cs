@@ -12,12 +12,12 @@ using Xunit;
 /// </summary>
 public class NetworkTests
 {
-    private static CustomMessages.GameInfo Looks(string name, string track, float calibration)
+    private static CustomMessages.GameInfo Looks(string name, string track, float calibration, string champion = "frost_0")
     {
         CustomMessages.GameInfo info = new CustomMessages.GameInfo();
         info.Name = name;
         info.Track = track;
-        info.Champion = "frost_0";
+        info.Champion = champion;
         info.Character = "rex_0";
         info.Arena = "rooftop_0";
         info.CalibrationOffset = calibration;
@@ -39,7 +39,7 @@ public class NetworkTests
     }
 
     /// <summary>The other device joins the game's hosted match as a client; what it received comes back.</summary>
-    internal static NetworkClient JoinAsOtherDevice(Play play, string expectedMatchName, List<CustomMessages.GameInfo> received)
+    internal static NetworkClient JoinAsOtherDevice(Play play, string expectedMatchName, List<CustomMessages.GameInfo> received, string champion = "frost_0")
     {
         play.Until(() => OnlineSystem.IsServer, "the game to host");
         NetworkMatch matchmaker = new GameObject("OtherDevice").AddComponent<NetworkMatch>();
@@ -53,7 +53,7 @@ public class NetworkTests
         matchmaker.JoinMatch(match.networkId, "", "", "", 1, 1, (ok, info, data) => joined = data);
         play.Until(() => joined != null, "joining the match");
         NetworkClient client = new NetworkClient();
-        client.RegisterHandler(MsgType.Connect, msg => client.Send(CustomMessages.k_introMessageID, Looks("Remote", "ironrhythm_3", 0.02f)));
+        client.RegisterHandler(MsgType.Connect, msg => client.Send(CustomMessages.k_introMessageID, Looks("Remote", "ironrhythm_3", 0.02f, champion)));
         client.RegisterHandler(CustomMessages.k_introMessageID, msg => received.Add(msg.ReadMessage<CustomMessages.GameInfo>()));
         client.Connect(joined);
         return client;
