@@ -84,7 +84,7 @@ public class PlayerTrackRecord
         allData.AddField("Arena", ArenaID.Serialise());
         allData.AddField("Track", TrackID.Serialise());
 
-        var noteContainer = new JSONObject(JSONObject.Type.ARRAY);
+        var noteContainer = new JSONObject(JSONObject.Type.OBJECT);
         for (int i = 0; i < Inputs.Count; ++i)
         {
             PlayerInput input = Inputs[i];

@@ -176,8 +176,8 @@ public class RaceTests
             StoreRun(play, OtherPlayer(play), new AssetID("neonpulse", AssetID.Version.a), "frost", GameData.HitQuality.Perfect, "GroupLeaderboardEntry");
             Track track = BattleTests.StartMatch(play, GameData.GameMode.OnlineDuel, setUp: false, start: () => play.State.RequestScreenChange("FindingOpponent"));
             Assert.Null(GameData.Instance.RecordedPlayerData);
+            // A run without a tap is stored and raced too.
             BattleTests.UntilTrackTime(play, track, 3f);
-            BattleTests.Tap(play, BattleTests.LocalLane);
             Object.FindObjectOfType<BattleBar>().NormalisedPosition = 0f;
             Assert.Contains(PopupType.DiscUp, RewardTests.CollectUntilFrontEnd(play));
             Assert.Equal(1, PlayerProgression.NumDiscs);
