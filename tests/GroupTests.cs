@@ -188,6 +188,13 @@ public class GroupTests
             Assert.Equal("2/20", Inspector.Get<TextMeshProUGUI>(play.Screen, "m_memberCount").text);
             // Only the leader may remove members.
             Assert.Null(Display.FindButton("Remove"));
+
+            // The leader is told of the new member.
+            Facebook.Unity.FB.StandInUser("fb-1", "token");
+            BrainCloudClient first = new BrainCloudClient();
+            Answer(play, ok => first.AuthenticationService.AuthenticateFacebook("fb-1", "token", false, ok));
+            JSONObject told = Assert.Single(Answer(play, ok => first.EventService.GetEvents(true, false, ok)).GetField("incoming_events").list);
+            Assert.Equal(PlayerProgression.ProfileID, told.GetField("fromPlayerId").str);
         }
     }
 
