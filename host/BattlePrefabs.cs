@@ -56,7 +56,7 @@ public static class BattlePrefabs
             Inspector.Set(track, "m_audioSource", track.gameObject.AddComponent<AudioSource>());
             BattleBar bar = BattleBar(t);
             BeastHandler beasts = Inspector.Child<BeastHandler>(t, "Beasts");
-            Inspector.Set(beasts, "m_beastRoots", new[] { Inspector.Child(beasts.transform, "Beast0", typeof(BeastClamp)).transform, Inspector.Child(beasts.transform, "Beast1", typeof(BeastClamp)).transform });
+            Inspector.Set(beasts, "m_beastRoots", new[] { Inspector.Child(beasts.transform, "Beast0").transform, Inspector.Child(beasts.transform, "Beast1").transform });
             Inspector.Set(beasts, "m_attackDamageLevels", new[] { 0.02f, 0.04f, 0.06f, 0.08f });
             DamageResolver resolver = Inspector.Child<DamageResolver>(t, "DamageResolver");
             Inspector.Set(resolver, "DamageResolutionTimer", 1f);
@@ -372,6 +372,7 @@ public static class BattlePrefabs
             Animator animator = go.AddComponent<Animator>();
             go.AddComponent<BeastAnimationEvents>();
             go.AddComponent<Blink>();
+            go.AddComponent<BeastClamp>();
             GameObject root = new GameObject("Root");
             root.tag = "BeastRoot";
             root.transform.SetParent(go.transform, false);

@@ -39,17 +39,21 @@ public static class Display
         return string.Join(" | ", parts);
     }
 
-    /// <summary>The frontmost active, interactable button of that name (the last one made).</summary>
-    public static Button FindButton(string name)
+    /// <summary>
+    /// The frontmost active, interactable button of that name (the last one made), or, given an index, the
+    /// index-th of them in the order made (from 0).
+    /// </summary>
+    public static Button FindButton(string name, int index = -1)
     {
-        Button found = null;
+        List<Button> found = new List<Button>();
         foreach (Button button in Object.FindObjectsOfType<Button>())
         {
             if (button.name == name && button.interactable)
             {
-                found = button;
+                found.Add(button);
             }
         }
-        return found;
+        int i = index < 0 ? found.Count - 1 : index;
+        return i >= 0 && i < found.Count ? found[i] : null;
     }
 }

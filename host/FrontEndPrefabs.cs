@@ -51,7 +51,7 @@ public static class FrontEndPrefabs
         }));
         Resources.Register("Screens/Personalise", Prefabs.ScreenPrefab<SelectAvatar>("Personalise", screen =>
         {
-            Selector(screen, ContentManager.Type.Character);
+            Selector(screen, ContentManager.Type.Character, ContentManager.Type.Champion, ContentManager.Type.Arena);
             GameObject forward = Inspector.Child(screen.transform, "Forward");
             Inspector.Button(forward.transform, "Next", screen, "OnForwardPressed");
             Inspector.Button(forward.transform, "Fight", screen, "OnFightPressed");
@@ -59,11 +59,7 @@ public static class FrontEndPrefabs
         }));
         Resources.Register("Screens/Collection", Prefabs.ScreenPrefab<CollectionScreen>("Collection", screen =>
         {
-            ContentManager.Type[] categories = Selector(screen, ContentManager.Type.Character, ContentManager.Type.Champion, ContentManager.Type.Arena);
-            for (int i = 0; i < categories.Length; i++)
-            {
-                Inspector.Button(screen.transform, categories[i] + "s", screen, "OnCategorySelected", i);
-            }
+            Selector(screen, ContentManager.Type.Character, ContentManager.Type.Champion, ContentManager.Type.Arena);
         }));
     }
 
@@ -100,13 +96,16 @@ public static class FrontEndPrefabs
         return go;
     }
 
-    /// <summary>A content selector's panels, one per category, and its back button.</summary>
-    private static ContentManager.Type[] Selector(ContentSelector screen, params ContentManager.Type[] categories)
+    /// <summary>A content selector's panels, one per category with the button that shows it, and its back button.</summary>
+    private static void Selector(ContentSelector screen, params ContentManager.Type[] categories)
     {
         Inspector.Set(screen, "m_indexToCategory", categories);
         Inspector.Set(screen, "m_panels", categories.Select(category => Panel(screen.transform, category + "Panel")).ToArray());
         Inspector.Button(screen.transform, "Back", screen, "OnBackPressed");
-        return categories;
+        for (int i = 0; i < categories.Length; i++)
+        {
+            Inspector.Button(screen.transform, categories[i] + "s", screen, "OnCategorySelected", i);
+        }
     }
 
     private static UnlockableItemPanel Panel(Transform parent, string name)

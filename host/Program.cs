@@ -91,7 +91,9 @@ public static class Program
                 Console.WriteLine("wait needs a number of seconds");
                 break;
             case "press":
-                Button button = Display.FindButton(argument);
+                string[] nameAndIndex = argument.Split(' ');
+                int index;
+                Button button = nameAndIndex.Length == 2 && int.TryParse(nameAndIndex[1], out index) ? Display.FindButton(nameAndIndex[0], index) : Display.FindButton(argument);
                 if (button == null)
                 {
                     Console.WriteLine("No button to press called " + argument);

@@ -51,7 +51,9 @@ public static class SceneZero
         Root("InputHandler", roots).AddComponent<InputHandler>();
 
         GameObject music = Root("MenuMusic", roots);
-        music.AddComponent<AudioSource>().clip = AudioClip.Create("MenuMusic", 8000 * 60, 1, 8000, false);
+        AudioSource musicSource = music.AddComponent<AudioSource>();
+        musicSource.clip = AudioClip.Create("MenuMusic", 8000 * 60, 1, 8000, false);
+        musicSource.loop = true;
         MenuMusic menuMusic = music.AddComponent<MenuMusic>();
         Inspector.Set(menuMusic, "m_fadeSpeed", 2f);
         Inspector.Set(menuMusic, "m_musicVolume", 0.8f);

@@ -222,7 +222,7 @@ public class GameplayState : UIState
         {
             EndMatch();
             StoreRecordedRun();
-            if (m_battleBar.NormalisedPosition == 0.5f)
+            if (Mathf.Approximately(m_battleBar.NormalisedPosition, 0.5f))
             {
                 GameData.Instance.WinningPlayer = null;
                 RequestScreenChange("DrawOutro");

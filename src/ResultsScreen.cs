@@ -76,6 +76,12 @@ public class ResultsScreen : UIScreen
         MessageSystem.StopReceiving(Message.AllPopupsComplete, OnAllPopupsComplete);
     }
 
+    public override void OnScreenExit()
+    {
+        MessageSystem.Send(Message.SFX_StopCrowd);
+        base.OnScreenExit();
+    }
+
     private void OnAllPopupsComplete(object data)
     {
         RequestStateChange("FrontEnd");

@@ -83,13 +83,15 @@ public class SelectAvatar : ContentSelector
     {
         if (asset != AssetID.Invalid && asset != null)
         {
-            AssetID oldAsset = GameData.Instance.Characters[GameData.Instance.ContentSelectorPlayerIndex];
-            // Cleared before refreshing panels so the old asset displays as back in the pool
-            // rather than as selected.
-            GameData.Instance.Characters[GameData.Instance.ContentSelectorPlayerIndex] = AssetID.Invalid;
+            // A champion or an arena takes its own slot and leaves the character where it is.
+            AssetID oldAsset = IsCharacter(asset) ? GameData.Instance.Characters[GameData.Instance.ContentSelectorPlayerIndex] : AssetID.Invalid;
 
             if (oldAsset != AssetID.Invalid)
             {
+                // Cleared before refreshing panels so the old asset displays as back in the pool
+                // rather than as selected.
+                GameData.Instance.Characters[GameData.Instance.ContentSelectorPlayerIndex] = AssetID.Invalid;
+
                 // Update that item to reflect being back in the category pool
                 for (int i = 0; i < m_panels.Length; i++)
                 {
@@ -127,9 +129,17 @@ public class SelectAvatar : ContentSelector
         m_disableSelectionSounds = disableSelectionSounds;
 
         // Set corresponding local player character
-        GameData.Instance.Characters[GameData.Instance.ContentSelectorPlayerIndex] = asset;
+        if (IsCharacter(asset))
+        {
+            GameData.Instance.Characters[GameData.Instance.ContentSelectorPlayerIndex] = asset;
+        }
 
         MessageSystem.Send(Message.SaveDataChanged);
+    }
+
+    private static bool IsCharacter(AssetID asset)
+    {
+        return ContentManager.Instance.GetItem(asset).Type == ContentManager.Type.Character;
     }
 
     override public void OnBackPressed()

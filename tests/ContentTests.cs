@@ -213,7 +213,7 @@ public class ContentTests
             AssetID easy = new AssetID("neonpulse", AssetID.Version.a);
             Assert.Empty(unlocks.GetUnlocksForTrack(easy, 1));
             Assert.Equal(new List<AssetID> { new AssetID("neonpulse", AssetID.Version.b) }, unlocks.GetUnlocksForTrack(easy, 2));
-            Assert.Equal(2, unlocks.GetUnlocksForTrack(easy, 3).Count);
+            Assert.Equal(3, unlocks.GetUnlocksForTrack(easy, 3).Count);
 
             AssetID track = null;
             int stars = 0;

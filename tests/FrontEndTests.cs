@@ -6,10 +6,10 @@ using Xunit;
 /// <summary>The front end: title, mode select, track and difficulty, AI setup, the avatar and the collection.</summary>
 public class FrontEndTests
 {
-    private static readonly AssetID Mika = new AssetID("mika"), Rex = new AssetID("rex");
+    private static readonly AssetID Mika = new AssetID("mika"), Rex = new AssetID("rex"), Frost = new AssetID("frost"), Dojo = new AssetID("dojo");
 
     /// <summary>Past the login popup (staying anonymous) to the title screen.</summary>
-    private static void ToTitle(Play play)
+    internal static void ToTitle(Play play)
     {
         play.Until(() => Object.FindObjectOfType<LoginPopup>() != null, "the login popup");
         play.Press("Anonymous");
@@ -22,7 +22,7 @@ public class FrontEndTests
     }
 
     /// <summary>Presses the button and waits for the screen, closing the tutorial it shows the first time.</summary>
-    private static void Go(Play play, string button, string screen, Tutorial? tutorial = null)
+    internal static void Go(Play play, string button, string screen, Tutorial? tutorial = null)
     {
         play.Press(button);
         play.Until(() => OnScreen(play, screen), screen);
@@ -147,17 +147,22 @@ public class FrontEndTests
             ToTitle(play);
             PlayerProgression.HasPlayedAGame = true;
             PlayerProgression.UnlockItem(Rex);
+            PlayerProgression.UnlockItem(Frost);
             Go(play, "Play", "ModeSelect");
             Go(play, "LocalDuel", "TrackDifficultySelect");
             Go(play, "Easy", "Personalise", Tutorial.ProfilePicture);
             play.Press("Fight");
             play.Until(() => OnScreen(play, "Personalise") && GameData.Instance.ContentSelectorPlayerIndex == 0, "the other player's avatar");
             play.Press(Cell(play, Rex).name);
+            play.Press("Champions");
+            play.Press(Cell(play, Frost).name);
+            play.Press("Arenas");
+            play.Press(Cell(play, Dojo).name);
             play.Press("Fight");
-            play.Until(() => play.State.name == "Gameplay", "the match");
-            Assert.Equal(Mika, GameData.Instance.Characters[1]);
-            Assert.Equal(Rex, GameData.Instance.Characters[0]);
-            Assert.Equal(1, GameData.Instance.ContentSelectorPlayerIndex);
+            play.Until(() => play.State.name == "Gameplay" && OnScreen(play, "Battle"), "the battle");
+            GameData data = GameData.Instance;
+            Assert.Equal(new[] { Mika, Rex, Frost, Dojo }, new[] { data.Characters[1], data.Characters[0], data.Champions[0], data.Arenas[0] });
+            Assert.Equal(1, data.ContentSelectorPlayerIndex);
         }
     }
 
@@ -172,7 +177,7 @@ public class FrontEndTests
             play.Until(() => OnScreen(play, "AIBattleSetup"), "AIBattleSetup");
             Go(play, "Unlocked", "Personalise");
             GameData data = GameData.Instance;
-            Assert.Equal(new[] { Mika, new AssetID("blaze"), new AssetID("dojo") }, new[] { data.Characters[0], data.Champions[0], data.Arenas[0] });
+            Assert.Equal(new[] { Mika, new AssetID("blaze"), Dojo }, new[] { data.Characters[0], data.Champions[0], data.Arenas[0] });
             Assert.Equal(new AssetID("neonpulse"), data.CurrentTrack);
         }
     }

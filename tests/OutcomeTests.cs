@@ -60,14 +60,19 @@ public class OutcomeTests
     {
         using (Play play = new Play())
         {
-            BattleTests.StartMatch(play, GameData.GameMode.LocalDuel);
+            Track track = BattleTests.StartMatch(play, GameData.GameMode.LocalDuel, opponentChampion: "blaze");
+            BattleTests.UntilTrackTime(play, track, BattleTests.FirstNote(track, Note.Type.Tap).StartTime);
+            Input.Touch(1, new Vector2(270f, 960f), TouchPhase.Began);
+            Input.Touch(1, new Vector2(270f, 960f), TouchPhase.Ended);
+            BattleTests.Tap(play, BattleTests.LocalLane);
             play.Until(() => play.Screen.name == "DrawOutro", "the draw outro");
+            Assert.True(BattleTests.Player(0).TotalScore > 0 && BattleTests.Player(0).TotalScore == BattleTests.Player(1).TotalScore);
             Assert.Null(GameData.Instance.WinningPlayer);
             play.Until(() => play.Screen.name == "DrawResults", "the draw results");
 
             play.Game.RequestStateChange("FrontEnd");
             play.Frames(1);
-            Track track = BattleTests.StartMatch(play, GameData.GameMode.LocalDuel, setUp: false);
+            track = BattleTests.StartMatch(play, GameData.GameMode.LocalDuel, setUp: false);
             int winner = -1;
             MessageSystem.Receive(Message.PlayerWon, o => winner = (int)o);
             BattleTests.UntilTrackTime(play, track, track.Length - 1f);

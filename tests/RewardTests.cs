@@ -22,9 +22,10 @@ public class RewardTests
         return Array.Find(Object.FindObjectsOfType<TextMeshProUGUI>(), t => t.name == name).text;
     }
 
-    /// <summary>A Solo match: the first tap hit perfectly (three stars), then the bar set to end it (0 a win, 1 a loss).</summary>
+    /// <summary>A Solo match from the title: the first tap hit perfectly (three stars), then the bar set to end it (0 a win, 1 a loss).</summary>
     private static void PlayMatch(Play play, float barEnd, Action afterStart = null)
     {
+        FrontEndTests.ToTitle(play);
         Track track = BattleTests.StartMatch(play, GameData.GameMode.Solo);
         if (afterStart != null)
         {
@@ -64,13 +65,19 @@ public class RewardTests
             Assert.Equal("60", Text("normalCoins"));
             Assert.Equal("0", Text("bonusCoins"));
 
-            Assert.Equal(new[] { PopupType.GoldAwarded, PopupType.CompletionBonus, PopupType.CharacterAwarded, PopupType.DifficultyAwarded }, CollectUntilFrontEnd(play));
+            Assert.Equal(new[] { PopupType.GoldAwarded, PopupType.CompletionBonus, PopupType.CharacterAwarded, PopupType.DifficultyAwarded, PopupType.DifficultyAwarded }, CollectUntilFrontEnd(play));
             PlayerProgression.Load();
             Assert.Equal(250 + 60 + 50, PlayerProgression.Gold);
             Assert.Equal(1, PlayerProgression.GetUnlockCount(Rex));
             Assert.Equal(1, PlayerProgression.GetUnlockCount(NeonpulseMedium));
             Assert.Equal(1, PlayerProgression.NumberOfWins);
             Assert.Empty(StandInEngine.Exceptions);
+
+            FrontEndTests.ToTitle(play);
+            FrontEndTests.Go(play, "Play", "ModeSelect");
+            FrontEndTests.Go(play, "LocalDuel", "TrackDifficultySelect");
+            play.Press("NextTrack");
+            Assert.Equal(new AssetID("ironrhythm"), GameData.Instance.CurrentTrack);
         }
     }
 
@@ -126,7 +133,7 @@ public class RewardTests
             play.Until(() => ActivePopup() != null, "the gold popup");
             Assert.Equal("6", Text("bonusCoins"));
 
-            Assert.Equal(new[] { PopupType.GoldAwarded, PopupType.CompletionBonus, PopupType.DifficultyAwarded }, CollectUntilFrontEnd(play));
+            Assert.Equal(new[] { PopupType.GoldAwarded, PopupType.CompletionBonus, PopupType.DifficultyAwarded, PopupType.DifficultyAwarded }, CollectUntilFrontEnd(play));
             Assert.Equal(2, PlayerProgression.GetUnlockCount(Rex));
             Assert.Equal(250 + 66 + 50, PlayerProgression.Gold);
             Assert.Equal(2, PlayerProgression.Level);

@@ -29,6 +29,11 @@ namespace UnityEngine
             return max;
         }
 
+        public static bool Approximately(float a, float b)
+        {
+            return Abs(b - a) < Max(1e-06f * Max(Abs(a), Abs(b)), float.Epsilon * 8f);
+        }
+
         public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
 
         public static float Clamp(float value, float min, float max)

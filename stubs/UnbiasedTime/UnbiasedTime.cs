@@ -1,3 +1,5 @@
+// Stand-in for UnbiasedTime, a third-party Unity plugin whose clock the device's time setting can't move
+// (timed rewards use it): here the system clock.
 using System;
 
 /// <summary>
