@@ -59,22 +59,26 @@ public static class Display
         return string.Join(" | ", parts);
     }
 
-    public static Button FindButton(string name)
+    public static Button FindButton(string name, int index = -1)
     {
-        return Find<Button>(name);
+        return Find<Button>(name, index);
     }
 
-    /// <summary>The frontmost active, interactable button or field of that name (the last one made).</summary>
-    public static T Find<T>(string name) where T : Selectable
+    /// <summary>
+    /// The frontmost active, interactable button or field of that name (the last one made), or, given an index,
+    /// the index-th of them in the order made (from 0).
+    /// </summary>
+    public static T Find<T>(string name, int index = -1) where T : Selectable
     {
-        T found = null;
+        List<T> found = new List<T>();
         foreach (T selectable in Object.FindObjectsOfType<T>())
         {
             if (selectable.name == name && selectable.interactable)
             {
-                found = selectable;
+                found.Add(selectable);
             }
         }
-        return found;
+        int i = index < 0 ? found.Count - 1 : index;
+        return i >= 0 && i < found.Count ? found[i] : null;
     }
 }

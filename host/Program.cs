@@ -10,7 +10,7 @@ using TMPro;
 /// The start: does the Unity host's part. It loads scene 0, runs the frame loop at 60 frames a second,
 /// passes the lines typed on standard input to the game, and prints the log and what is on screen.
 ///
-///   press NAME     presses the active button of that name
+///   press NAME [N] presses the active button of that name (the Nth of them in the order made, from 0)
 ///   type NAME TEXT types TEXT into the input field of that name, in place of its text, and ends the edit
 ///   choose NAME OPTION  chooses the option of that text in the dropdown of that name
 ///   tap X Y        a finger touches the screen at X, Y and lifts (pixels, 0 0 bottom left)
@@ -99,7 +99,13 @@ public static class Program
                 Console.WriteLine("wait needs a number of seconds");
                 break;
             case "press":
+                int space = argument.LastIndexOf(' ');
+                int index;
                 Button button = Display.FindButton(argument);
+                if (button == null && space > 0 && int.TryParse(argument.Substring(space + 1), out index))
+                {
+                    button = Display.FindButton(argument.Substring(0, space), index);
+                }
                 if (button == null)
                 {
                     Console.WriteLine("No button to press called " + argument);
