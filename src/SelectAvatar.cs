@@ -31,6 +31,19 @@ public class SelectAvatar : ContentSelector
             }
         }
 
+        // A slot with no champion or no arena gets the first unlocked one in the same way
+        AssetID[][] slots = { GameData.Instance.Champions, GameData.Instance.Arenas };
+        ContentManager.Type[] types = { ContentManager.Type.Champion, ContentManager.Type.Arena };
+        for (int i = 0; i < slots.Length; i++)
+        {
+            AssetID id = slots[i][GameData.Instance.ContentSelectorPlayerIndex];
+            List<AssetID> unlocked = PlayerProgression.GetUnlockedItems(types[i]);
+            if ((id == null || id == AssetID.Invalid) && unlocked.Count > 0)
+            {
+                slots[i][GameData.Instance.ContentSelectorPlayerIndex] = unlocked[0];
+            }
+        }
+
         base.OnScreenEnter();
 
         MessageSystem.Send(Message.ShowFELogo, false);

@@ -151,17 +151,17 @@ public class FrontEndTests
             Go(play, "Play", "ModeSelect");
             Go(play, "LocalDuel", "TrackDifficultySelect");
             Go(play, "Easy", "Personalise", Tutorial.ProfilePicture);
+            play.Press("Champions");
+            play.Press(Cell(play, Frost).name);
             play.Press("Fight");
             play.Until(() => OnScreen(play, "Personalise") && GameData.Instance.ContentSelectorPlayerIndex == 0, "the other player's avatar");
             play.Press(Cell(play, Rex).name);
-            play.Press("Champions");
-            play.Press(Cell(play, Frost).name);
-            play.Press("Arenas");
-            play.Press(Cell(play, Dojo).name);
             play.Press("Fight");
             play.Until(() => play.State.name == "Gameplay" && OnScreen(play, "Battle"), "the battle");
             GameData data = GameData.Instance;
-            Assert.Equal(new[] { Mika, Rex, Frost, Dojo }, new[] { data.Characters[1], data.Characters[0], data.Champions[0], data.Arenas[0] });
+            AssetID firstChampion = PlayerProgression.GetUnlockedItems(ContentManager.Type.Champion)[0];
+            Assert.Equal(new[] { Mika, Frost, Rex, firstChampion, Dojo }, new[] { data.Characters[1], data.Champions[1], data.Characters[0], data.Champions[0], data.Arenas[0] });
+            Assert.NotNull(Object.FindObjectOfType<BeastHandler>().GetBeast(0));
             Assert.Equal(1, data.ContentSelectorPlayerIndex);
         }
     }
