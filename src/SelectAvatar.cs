@@ -32,17 +32,8 @@ public class SelectAvatar : ContentSelector
         }
 
         // A slot with no champion or no arena gets the first unlocked one in the same way
-        AssetID[][] slots = { GameData.Instance.Champions, GameData.Instance.Arenas };
-        ContentManager.Type[] types = { ContentManager.Type.Champion, ContentManager.Type.Arena };
-        for (int i = 0; i < slots.Length; i++)
-        {
-            AssetID id = slots[i][GameData.Instance.ContentSelectorPlayerIndex];
-            List<AssetID> unlocked = PlayerProgression.GetUnlockedItems(types[i]);
-            if ((id == null || id == AssetID.Invalid) && unlocked.Count > 0)
-            {
-                slots[i][GameData.Instance.ContentSelectorPlayerIndex] = unlocked[0];
-            }
-        }
+        ResetToFirstUnlocked(GameData.Instance.Champions, ContentManager.Type.Champion);
+        ResetToFirstUnlocked(GameData.Instance.Arenas, ContentManager.Type.Arena);
 
         base.OnScreenEnter();
 
@@ -74,6 +65,19 @@ public class SelectAvatar : ContentSelector
         else
         {
             m_nextButton.SetActive(false);
+        }
+    }
+
+    private static void ResetToFirstUnlocked(AssetID[] slots, ContentManager.Type type)
+    {
+        int player = GameData.Instance.ContentSelectorPlayerIndex;
+        if (slots[player] == null || slots[player] == AssetID.Invalid)
+        {
+            List<AssetID> unlocked = PlayerProgression.GetUnlockedItems(type);
+            if (unlocked.Count > 0)
+            {
+                slots[player] = unlocked[0];
+            }
         }
     }
 
