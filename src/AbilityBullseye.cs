@@ -26,6 +26,9 @@ public class AbilityBullseye : Ability
 
         if (m_active)
         {
+            // Taps count afresh: a use that only missed is never ended by Update, so it is still active.
+            m_playerTapCount = 0;
+
             // Ability notes are queued in meter order, with the prefab chosen by each light's
             // stored quality.
             GameData.HitQuality[] hitQualities = Meter.GetLitLightHitQualities();

@@ -92,6 +92,7 @@ public class AbilityNuke : Ability
 			{
 				// The bomb has been defused by the opponent
 				m_bomb.Fizzle();
+				m_bomb = null;
 				Utils.Play2DSound(m_nukeDefusedSFX, false);
 			}
 			else if (bombUpdate.TapsRemaining > 0)
@@ -322,10 +323,12 @@ public class AbilityNuke : Ability
 	protected override void OnPlayerReset(object obj)
 	{
 		base.OnPlayerReset(obj);
+		m_damageTotal = 0;
 
 		if (m_bomb != null)
 		{
 			m_bomb.DestroySilent();
+			m_bomb = null;
 		}
 	}
 }

@@ -24,6 +24,7 @@ public class DamageResolver : MonoBehaviour {
     {
         Logger.Log(LogChannel.DamageResolver, "Stopping damage resolver");
         m_runDamageResolver = false;
+        StopAllCoroutines();
     }
 	
 	void Start ()
@@ -49,8 +50,6 @@ public class DamageResolver : MonoBehaviour {
     IEnumerator Run()
     {
         m_runDamageResolver = true;
-        // Stopping only clears the flag, so the loop ends after its current wait rather than at
-        // once.
         while (m_runDamageResolver)
         {
             Logger.Log(LogChannel.DamageResolver, "Resolving pending damage");

@@ -37,9 +37,9 @@ public class DrawOutro : UIScreen
         MessageSystem.Send(Message.TriggerWinLoseCam);
 
 		yield return new WaitForSeconds(m_initialDelay);
-        // The ease-out is triggered just before the objects are hidden, and the end delay then
-        // leaves time for it.
         Utils.TriggerNonAutoTransitions(m_drawObjects, Transition.Type.EaseOut);
+        // Gives the ease-out transition time to play before the objects are hidden.
+        yield return new WaitForSeconds(0.5f);
         m_drawObjects.SetActive (false);
 		yield return new WaitForSeconds(m_endDelay);
         ScreenControl.RequestScreenChange ("DrawResults");

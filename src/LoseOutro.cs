@@ -40,10 +40,10 @@ public class LoseOutro : UIScreen
 		
 		yield return new WaitForSeconds(m_initialDelay);
 		
-		// Plays the ease-out before deactivating; the objects are hidden at once rather than after
-		// the transition.
 		Utils.TriggerNonAutoTransitions(m_youLoseObjects, Transition.Type.EaseOut);
 		
+		// Gives the ease-out transition time to play before the objects are hidden.
+		yield return new WaitForSeconds(0.5f);
 		m_youLoseObjects.SetActive(false);
 		yield return new WaitForSeconds(m_loseDelay);
 		

@@ -58,6 +58,7 @@ public class UIAnimationSequencer : MonoBehaviour
 
     private void OnPlayerReset(object obj)
     {
+        StopAllCoroutines();
         SetInitialPositions();
     }
 
@@ -129,11 +130,11 @@ public class UIAnimationSequencer : MonoBehaviour
         float t = 0.0f;
         while (t < 0.5f)
         {
+            t += Time.deltaTime * m_barSpeed;
             for (int i = 0; i < m_bars.Length; i++)
             {
-                m_bars[i].fillAmount = t;
+                m_bars[i].fillAmount = Mathf.Min(t, 0.5f);
             }
-            t += Time.deltaTime * m_barSpeed;
 
             yield return null;
         }

@@ -94,6 +94,31 @@ public class AbilityTests
             play.Until(() => Beast(1).GetComponent<Animator>().TriggersSet.Contains("Attack5"), "the override attack");
             AssertEndsOnReset(ability);
         }
+        using (Play play = new Play())
+        {
+            // The one lit light goes on a miss; a later hit is beyond the lit lights and repeats nothing.
+            play.Frames(1);
+            GameData.Instance.RecordedPlayerData = new PlayerTrackRecord();
+            Track track = BattleTests.StartMatch(play, GameData.GameMode.AIBattle, localChampion: "frost");
+            BattleTests.UntilTrackTime(play, track, BattleTests.FirstNote(track, Note.Type.Tap).StartTime);
+            BattleTests.Tap(play, BattleTests.LocalLane);
+            play.Press("Ability");
+            int beats = 0;
+            BattleTests.Player(0).OnPendingDamageChanged += delta => beats += delta > 0f ? 1 : 0;
+            BattleTests.UntilTrackTime(play, track, BattleTests.FirstNote(track, Note.Type.Tap, 2).StartTime);
+            BattleTests.Tap(play, BattleTests.LocalLane);
+            play.Seconds(0.5f);
+            Assert.Equal(1, beats);
+
+            // That hit lit the meter again: the ability starts afresh on it.
+            play.Press("Ability");
+            BattleTests.UntilTrackTime(play, track, BattleTests.FirstNote(track, Note.Type.FlickVert).StartTime);
+            Input.Touch(0, BattleTests.LocalLane, TouchPhase.Began);
+            Input.Touch(0, BattleTests.LocalLane + new Vector2(0f, 120f), TouchPhase.Moved);
+            Input.Touch(0, BattleTests.LocalLane + new Vector2(0f, 120f), TouchPhase.Ended);
+            play.Seconds(0.5f);
+            Assert.Equal(5, beats);
+        }
     }
 
     [Fact]
@@ -169,6 +194,25 @@ public class AbilityTests
             Nuke nuke = UnityEngine.Object.FindObjectOfType<Nuke>();
             play.Until(() => !nuke.isActiveAndEnabled, "the nuke to land");
             Assert.NotNull(GameObject.Find("Explosion(Clone)"));
+        }
+        using (Play play = new Play())
+        {
+            // A retry while the nuke charges starts its damage afresh; one while it flies takes it away.
+            Ability ability = StartWithAbility(play, "bomber", Perfect);
+            void Retry()
+            {
+                play.Press("Pause");
+                play.Frames(2);
+                play.Press("Retry");
+            }
+            play.Until(() => ability.Meter.NumChargedLights() > 0, "a charged light");
+            Retry();
+            play.Until(() => UnityEngine.Object.FindObjectOfType<Nuke>() != null, "the next nuke");
+            // Five perfect lights at 0.05 each, none from before the retry.
+            Assert.Equal(0.25f, UnityEngine.Object.FindObjectOfType<Nuke>().Damage, 4);
+            Retry();
+            play.Until(() => UnityEngine.Object.FindObjectOfType<Nuke>() == null, "the retry");
+            Assert.Equal(0f, ability.GetRemainingDamage());
         }
     }
 

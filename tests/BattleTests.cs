@@ -347,6 +347,16 @@ public class BattleTests
             Tap(play, LocalLane);
             Player(1).TriggerAbility();
             play.Until(() => abilityThere, "the local ability at the other device");
+
+            // The local nuke flies to the other device, whose player defuses it: none is left to deal damage.
+            UntilTrackTime(play, track, FirstNote(track, Note.Type.FlickVert).StartTime);
+            Input.Touch(0, LocalLane, TouchPhase.Began);
+            Input.Touch(0, LocalLane + new Vector2(0f, 120f), TouchPhase.Moved);
+            Input.Touch(0, LocalLane + new Vector2(0f, 120f), TouchPhase.Ended);
+            play.Until(() => Object.FindObjectOfType<Nuke>() != null, "the local nuke");
+            client.Send(CustomMessages.k_bombUpdate, new CustomMessages.BombUpdate { Defused = true });
+            play.Until(() => Object.FindObjectOfType<Nuke>() == null, "the defusing");
+            Assert.Equal(0f, Player(1).MyAbility.GetRemainingDamage());
         }
     }
 }

@@ -79,6 +79,11 @@ public class OutcomeTests
             Object.FindObjectOfType<BattleBar>().NormalisedPosition = 0.6f;
             play.Until(() => winner >= 0, "the end of the track");
             Assert.Equal(0, winner);
+            play.Until(() => play.Screen.name == "LoseOutro", "the lose outro");
+            GameObject youLose = GameObject.Find("YouLose");
+            // Its ease-out starts after the initial delay; the objects stay shown while it plays.
+            play.Seconds(Inspector.Get<float>(play.Screen, "m_initialDelay") + 0.1f);
+            Assert.True(youLose.activeSelf);
             play.Until(() => play.Screen.name == "LoseResults", "the lose outro and results");
         }
     }
