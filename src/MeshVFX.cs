@@ -37,15 +37,15 @@ public class MeshVFX : MonoBehaviour
 		}
 		for(int i = 0; i < m_particles.Length; ++i)
         {
-			// isPlaying is read before the null check, so a null particle entry throws here.
-			if(active && m_particles[i].isPlaying == false)
+			// An empty or destroyed entry is skipped before isPlaying is read.
+			if(active && m_particles[i] != null && m_particles[i].isPlaying == false)
             {
 				if (m_particles[i] != null)
 				{
 					m_particles[i].Play();
 				}
 			}
-			else if(!active && m_particles[i].isPlaying == true)
+			else if(!active && m_particles[i] != null && m_particles[i].isPlaying == true)
             {
 				if(m_particles[i] != null)
                 {
@@ -65,15 +65,15 @@ public class MeshVFX : MonoBehaviour
 
 		for (int i = 0; i < m_inverseParticles.Length; ++i)
 		{
-			// Same ordering as above: a null inverse particle throws before its check.
-			if (active == false && m_inverseParticles[i].isPlaying == false)
+			// As above, an empty or destroyed entry is skipped before isPlaying is read.
+			if (active == false && m_inverseParticles[i] != null && m_inverseParticles[i].isPlaying == false)
 			{
 				if (m_inverseParticles[i] != null)
 				{
 					m_inverseParticles[i].Play();
 				}
 			}
-			else if (active == true && m_inverseParticles[i].isPlaying == true)
+			else if (active == true && m_inverseParticles[i] != null && m_inverseParticles[i].isPlaying == true)
 			{
 				if (m_inverseParticles[i] != null)
 				{

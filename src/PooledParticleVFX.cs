@@ -10,6 +10,7 @@ public class PooledParticleVFX : MonoBehaviour
     private float m_destroyAfter;
     
     private ParticleSystem[] m_particles;
+    private Coroutine m_selfDestruct;
 
     private void Awake()
     {
@@ -25,7 +26,7 @@ public class PooledParticleVFX : MonoBehaviour
     private void OnEnable()
     { 
         // WaitForSeconds uses scaled time, so the lifetime stretches when timeScale drops.
-        StartCoroutine(SelfDestruct(m_destroyAfter));
+        m_selfDestruct = StartCoroutine(SelfDestruct(m_destroyAfter));
 
         for(int i = 0; i < m_particles.Length; i++)
         {
@@ -38,7 +39,7 @@ public class PooledParticleVFX : MonoBehaviour
 
     private void OnDisable()
     {
-        StopCoroutine("SelfDestruct");
+        StopCoroutine(m_selfDestruct);
 
         for(int i = 0; i < m_particles.Length; i++)
         {

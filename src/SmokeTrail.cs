@@ -94,7 +94,7 @@ public class SmokeTrail : MonoBehaviour
 			}
 
 			// We've not gone up yet, so better increment positions first.
-			m_currentNumPoints = Mathf.Clamp( ++m_currentNumPoints, 0, m_positions.Length - 1 );
+			m_currentNumPoints = Mathf.Clamp( ++m_currentNumPoints, 0, m_positions.Length );
 			m_positions[0] = transform.position;
 			m_directions[0] = GenerateDirectionVector();
 		}
