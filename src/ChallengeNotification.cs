@@ -30,6 +30,7 @@ public class ChallengeNotification : GroupNotification
 		m_spinner.SetActive(false);
 		SetButtonStates();
 		m_acceptButton.interactable = true;
+		m_cancelButton.interactable = true;
 	}
 	
 	public void DisableAcceptButton()

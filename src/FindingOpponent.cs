@@ -70,10 +70,13 @@ public class FindingOpponent : UIScreen
 	{
 		Logger.Log("Live player match failed with " + error);
 		Matchmaking.Instance.Cleanup();
-		// A matchmaking failure starts the recording request straight away, but the countdown
-		// keeps going and sends its own request when it ends.
+		// A matchmaking failure starts the recording request straight away; the countdown keeps
+		// going and, when it ends, waits for this request instead of sending its own.
 		m_state = State.RequestedRecording;
-		GetListCount(null);
+		GetListCount((listError) =>
+		{
+			m_state = State.RecordingFailed;
+		});
 	}
 
 	public override void OnScreenExit()
@@ -105,14 +108,18 @@ public class FindingOpponent : UIScreen
 			}
 		}
 
-		// Reached only after the full count with no live match: a recorded run is asked for.
-		m_state = State.RequestedRecording;
-		Matchmaking.Instance.Cleanup();
-		GetListCount((error) =>
+		// Reached only after the full count with no live match: a recorded run is asked for,
+		// unless a matchmaking failure has asked already.
+		if (m_state == State.MatchMaking)
 		{
-			Logger.Log(LogChannel.Networking, "Failed to get recording list from BrainCloud");
-			m_state = State.RecordingFailed;
-		});
+			m_state = State.RequestedRecording;
+			Matchmaking.Instance.Cleanup();
+			GetListCount((error) =>
+			{
+				Logger.Log(LogChannel.Networking, "Failed to get recording list from BrainCloud");
+				m_state = State.RecordingFailed;
+			});
+		}
 
 		// Waits for the list or page callbacks to leave RequestedRecording.
 		while (m_state == State.RequestedRecording)

@@ -57,7 +57,7 @@ public class GroupLeaderboard
                 // CheckExpired returning true means it owns the outcome, running either the retry
                 // or the failure action, so this branch does nothing.
                 if (OnlineSystem.Instance.CheckExpired(reasonCode, 
-                    () => { CreateLeaderboardEntry(groupIDCap, groupNameCap, successCallback, failureCallback); },
+                    () => { CreateLeaderboardEntry(groupIDCap, groupNameCap, successCallback, failureCallback, testData, testIndex); },
                     () => { Logger.LogWarning("Failed to create group leaderboard entry"); failureCallback(jsonError); }))
                 {
                 }
@@ -158,6 +158,9 @@ public class GroupLeaderboard
 
     private void ParseEntityResponse(string jsonResponse)
     {
+        // A lookup that finds no entry leaves no ID, so no earlier team's entry is updated.
+        m_entityID = "";
+        m_currentVersion = 1;
         var json = JsonIdleHelper.GetDataFromJSONResponse(jsonResponse);
         if ( json != null )
         {

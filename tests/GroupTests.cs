@@ -266,12 +266,20 @@ public class GroupTests
             won.Level = 2;
             Answer(play, ok => BrainCloudWrapper.GetBC().GroupService.UpdateGroupData(group.GroupID, -1, won.SerialiseCustomData().ToString(), ok));
             bool updated = false;
-            new GroupLeaderboard().UpdateGroupLeaderboardEntry(group.GroupID, group.Name, () => updated = true, error => Assert.Fail(error));
+            GroupLeaderboard board = new GroupLeaderboard();
+            board.UpdateGroupLeaderboardEntry(group.GroupID, group.Name, () => updated = true, error => Assert.Fail(error));
             // The entity's update (the call after the lookup) finds another version.
             BrainCloudServerStandIn.FailNextCall(ReasonCodes.ENTITY_VERSION_MISMATCH);
             play.Until(() => updated, "the leaderboard update");
             Assert.True(play.LogHas("Version mismatch"));
             Assert.Equal(130, GroupManager.Instance.CurrentGroup.NumWins);
+
+            // The same board then updates a team with no entry yet; Beat Squad's entry stays its own.
+            BrainCloudClient other = OtherPlayer(play);
+            string rivals = Answer(play, ok => other.GroupService.CreateGroup("Rivals", "Group", true, null, "{}", null, null, ok)).GetField("groupId").str;
+            bool answered = false;
+            board.UpdateGroupLeaderboardEntry(rivals, "Rivals", () => answered = true, error => answered = true);
+            play.Until(() => answered, "the other team's update");
 
             OpenGroups(play);
             play.Until(() => At(play, "GroupScreen") && Rows<LeaderboardEntry>(play, "m_leaderboardList").Count == 4, "the leaderboard page");
@@ -336,6 +344,10 @@ public class GroupTests
             NetworkID match = Inspector.Get<NetworkID>(Matchmaking.Instance, "m_networkMatchID");
             Assert.Equal(((ulong)match).ToString(), stored.GetField("networkId").str);
 
+            // A refused cancel leaves the challenge, and the owner may cancel it again.
+            BrainCloudServerStandIn.FailNextCall(ReasonCodes.CLIENT_NETWORK_ERROR_TIMEOUT, 900);
+            play.Press("CancelChallenge");
+            play.Until(() => play.LogHas("Group screen request failed"), "the refused cancel");
             play.Press("CancelChallenge");
             play.Until(() => row == null && Rows<ChallengeNotification>(play, "m_challengeList").Count == 0, "the challenge to go");
             Assert.Empty(Challenges(play, other));

@@ -129,6 +129,16 @@ public class RaceTests
             BrainCloudServerStandIn.Offline = true;
             play.Until(() => play.State.name == "Gameplay", "the match after the server failed");
         }
+        using (Play play = new Play())
+        {
+            // The count answers; the page request then fails.
+            SignIn(play);
+            StoreRun(play, OtherPlayer(play), new AssetID("neonpulse", AssetID.Version.a), "frost", GameData.HitQuality.Perfect);
+            play.State.RequestScreenChange("FindingOpponent");
+            play.Until(() => play.LogHas("Found at least one track"), "the count");
+            BrainCloudServerStandIn.Offline = true;
+            play.Until(() => play.State.name == "Gameplay", "the match after the page failed");
+        }
     }
 
     [Fact]
