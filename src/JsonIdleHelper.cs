@@ -2,6 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class JsonIdleHelper : MonoBehaviour
 {
@@ -60,14 +61,14 @@ public class JsonIdleHelper : MonoBehaviour
                 }
 
                 // DEEPER
-                Dictionary<string, string> valueObject = DictionaryFromJSON(curObject);
+                Dictionary<string, string> valueObject = DictionaryFromJSON(curObject, sanitise);
 
                 foreach (KeyValuePair<string, string> curPair in valueObject)
                 {
-                    // With sanitising off, nested pairs are never added, only logged.
-                    if (sanitise && !output.ContainsKey(curPair.Key))
+                    // With sanitising off, nested values keep their quotes.
+                    if (!output.ContainsKey(curPair.Key))
                     {
-                        output[curPair.Key] = curPair.Value.Replace("\"", string.Empty);
+                        output[curPair.Key] = sanitise ? curPair.Value.Replace("\"", string.Empty) : curPair.Value;
                     }
                     else
                     {
@@ -104,8 +105,8 @@ public class JsonIdleHelper : MonoBehaviour
     /// <returns> <Element String > JSONObject </returns>
     public static JSONObject GetElementFromJSONResponse(JSONObject jsonResponseData, string elementKey)
     {
-        // A null keys list with a non-null list throws here rather than returning null.
-        if (jsonResponseData == null || jsonResponseData.list == null || jsonResponseData.keys.Count <= 0)
+        // An array has a list but no keys, and has no element to return.
+        if (jsonResponseData == null || jsonResponseData.list == null || jsonResponseData.keys == null || jsonResponseData.keys.Count <= 0)
         {
             return null;
         }
@@ -227,8 +228,8 @@ public class JsonIdleHelper : MonoBehaviour
     {
         List<JSONObject> entityList = null;
 
-        // The data object must not be null and must have keys, or this throws.
-        int entityKeyIndex = dataObject.keys.IndexOf(listKey);
+        // The data object must not be null, or this throws; an array or primitive has no keys.
+        int entityKeyIndex = dataObject.keys == null ? -1 : dataObject.keys.IndexOf(listKey);
         if (entityKeyIndex <= -1)
         {
             return entityList;
@@ -351,7 +352,7 @@ public class JsonIdleHelper : MonoBehaviour
         // A single-character string of one quote counts as both ends and becomes empty.
         if (stringIn[0] != '\"' || stringIn[stringIn.Length - 1] != '\"') { return stringIn; }
 
-        stringIn = stringIn.Substring(1, stringIn.Length - 2);
+        stringIn = stringIn.Substring(1, Math.Max(stringIn.Length - 2, 0));
 
         return stringIn;
 
@@ -422,7 +423,7 @@ public class JsonIdleHelper : MonoBehaviour
         double output = defaultValue;
         if (jsonObject != null) {
             string str = SanitiseString(jsonObject.ToString());
-            if (!double.TryParse(str, out output))
+            if (!double.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out output))
             {
                 output = defaultValue;
             }
@@ -445,7 +446,7 @@ public class JsonIdleHelper : MonoBehaviour
         float output = defaultValue;
         if (jsonObject != null) {
             string str = SanitiseString(jsonObject.ToString());
-            if (!float.TryParse(str, out output))
+            if (!float.TryParse(str, NumberStyles.Float, CultureInfo.InvariantCulture, out output))
             {
                 output = defaultValue;
             }

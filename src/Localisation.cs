@@ -281,8 +281,8 @@ public class Localisation : MonoBehaviour
 
     public static bool HasString(string id)
     {
-        // Throws if currentCode has no dictionary, e.g. before any init.
-        return strings[currentCode].ContainsKey(id);
+        // currentCode has no dictionary before any init.
+        return strings.ContainsKey(currentCode) && strings[currentCode].ContainsKey(id);
     }
 
     public static string LocString(string text)
@@ -312,9 +312,9 @@ public class Localisation : MonoBehaviour
             text = withStrings[replaceIndex];
         }
 
-        // Only the current language gets hard-coded fallbacks lazily, so other codes may still
-        // miss and go through tag resolution.
-        if (!strings[code].ContainsKey(text) && code == currentCode)
+        // Only the current language, or a language with no dictionary yet, gets hard-coded fallbacks
+        // lazily, so other codes may still miss and go through tag resolution.
+        if (!strings.ContainsKey(code) || !strings[code].ContainsKey(text) && code == currentCode)
         {
             // data is not loaded yet, so add manual loading support
             InitHardcodedStrings(false);
@@ -323,7 +323,7 @@ public class Localisation : MonoBehaviour
         // A text that is not a key is treated as free text that may contain [[ID]] tags.
         if (!strings[code].ContainsKey(text))
         {
-            return LocStringComplex(text, suppressWarnings);
+            return LocStringComplex(text, code, suppressWarnings);
         }
 
         string locString = strings[code][text];

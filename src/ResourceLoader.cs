@@ -163,7 +163,7 @@ public class ResourceLoader : MonoBehaviour
 
             bundleRecord.RefCount--;
             // At zero the entry is dropped, and the next request loads from disk again. A failed
-            // entry has no Bundle and is only removed.
+            // entry has no Bundle and is only removed; one still loading unloads when it completes.
             if(bundleRecord.RefCount <= 0)
             {
                 // Remove bundle
@@ -210,6 +210,12 @@ public class ResourceLoader : MonoBehaviour
             {
                 bundleRecord.Loaded = true;
                 bundleRecord.Bundle = loadWWW.assetBundle;
+                // Every reference was released while loading, so the dropped entry's bundle goes too.
+                if (bundleRecord.RefCount <= 0 && bundleRecord.Bundle != null)
+                {
+                    bundleRecord.Bundle.Unload(bundleRecord.DestroyAssetsOnUnload);
+                    bundleRecord.Bundle = null;
+                }
                 
                 if(onComplete != null)
                 {

@@ -74,7 +74,7 @@ public class TSVParser : MonoBehaviour
         {
             // First check to see if we have an override of data downloaded and ready.
             string pathOverride = TSVParser.DownloadedDataPath() + "/" + fileName;
-            existing = Resources.Load<TextAsset>(pathOverride);
+            existing = System.IO.File.Exists(pathOverride) ? new TextAsset(System.IO.File.ReadAllText(pathOverride)) : null;
 
             // Second check to see if we've got a default data set in resources.
             if (existing == null)

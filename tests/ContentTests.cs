@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -121,6 +122,35 @@ public class ContentTests
             finally
             {
                 Application.systemLanguage = SystemLanguage.English;
+                Localisation.Reset();
+            }
+        }
+    }
+
+    [Fact]
+    public void ADownloadedStringsTableIsReadAndAnEmptyOneStillGivesTheLoadingText()
+    {
+        using (Play play = new Play())
+        {
+            string downloaded = Path.Combine(Application.persistentDataPath, "Strings");
+            File.WriteAllText(downloaded, "ID\ten\nPERFECT_COMBO\tFLAWLESS\n");
+            Localisation.Reset();
+            try
+            {
+                play.Restart();
+                play.Frames(1);
+                Assert.Equal("FLAWLESS", Localisation.LocString("PERFECT_COMBO"));
+
+                // A fresh launch, with no string tables yet, on an empty download.
+                File.WriteAllText(downloaded, "");
+                Localisation.initialised = false;
+                Localisation.strings.Clear();
+                play.Restart();
+                play.Frames(1);
+                Assert.Equal("LOADING", Localisation.LocString(Localisation.hardCoded_Loading_Key));
+            }
+            finally
+            {
                 Localisation.Reset();
             }
         }
