@@ -73,7 +73,12 @@ public class CharacterPopup : Popup
 		if(item != null)
 		{
 			CharacterContent characterContent = item as CharacterContent;
-			if(characterContent != null)
+			if(characterContent != null && m_userDismissed)
+			{
+				// Dismissed before the load finished, so Dismiss had nothing to unload yet.
+				characterContent.Unload();
+			}
+			else if(characterContent != null)
 			{
 				m_picture.enabled = true;
 				m_picture.vectorGraphics = characterContent.FullSVGImage;

@@ -22,8 +22,8 @@ public class InputValidator : TMP_InputValidator
     }
 
     /// <summary>
-    /// Returning the character is the TMP hook's result for input; the text and position are
-    /// appended here.
+    /// Returning the character is the TMP hook's result for input; the character is inserted into
+    /// the text at the position here.
     /// </summary>
     public override char Validate(ref string text, ref int pos, char ch)
     {
@@ -34,13 +34,13 @@ public class InputValidator : TMP_InputValidator
             return ch;
         }
 
-        if (pos >= s_maxLength)
+        if (text.Length >= s_maxLength)
         {
             return ch;
         }
 
+        text = text.Insert(pos, string.Format("{0}", ch));
         pos++;
-        text += ch;
 
         // The first keypress replaces any existing text, so prefilled text is cleared on the first
         // character typed.

@@ -219,14 +219,15 @@ public class SummonTypeChoice : MonoBehaviour
 		
 		if( OnSelection != null )
 		{
+			// Without a GameConfig instance, the fallback prices that Reset shows.
 			switch (selection)
 			{
 				case "regular":
-				cost = GameConfig.Instance.SummonCostRegular;
+				cost = GameConfig.Instance != null ? GameConfig.Instance.SummonCostRegular : 1000;
 				break;
 
 				case "ultra":
-				cost = GameConfig.Instance.SummonCostUltra;
+				cost = GameConfig.Instance != null ? GameConfig.Instance.SummonCostUltra : 10000;
 				break;
 
 				default:

@@ -122,8 +122,12 @@ public class UIState : MonoBehaviour, IScreenRequest
 	public void Back()
 	{
 		// The first pop discards the current screen and the second gets the previous one.
-		// ChangeScreen then pushes that name again. With fewer than two entries, Stack.Pop throws
-		// InvalidOperationException.
+		// ChangeScreen then pushes that name again. With fewer than two entries there is no
+		// previous screen, so the current one stays.
+		if (this.m_screenHistory.Count < 2)
+		{
+			return;
+		}
 		this.m_screenHistory.Pop();
 		string newScreen = this.m_screenHistory.Pop() as string;
 		base.StartCoroutine(this.ChangeScreen(newScreen));

@@ -60,6 +60,11 @@ public class FlowTests
             play.Frames(1);
             Assert.Equal("LandingScreen", play.Screen.name);
 
+            // Back on the first screen has nowhere to go, so it stays.
+            play.State.RequestScreenBack();
+            play.Frames(1);
+            Assert.Equal("LandingScreen", play.Screen.name);
+
             // A screen with no prefab is refused with a warning; the old screen still eases out, leaving none.
             play.State.RequestScreenChange("NoSuchScreen");
             play.Seconds(0.5f);
