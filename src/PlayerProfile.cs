@@ -67,6 +67,7 @@ public class PlayerProfile : UIScreen
         if (m_loadedCharacter != null)
         {
             m_loadedCharacter.Unload();
+            m_loadedCharacter = null;
         }
 
         base.OnScreenExit();
