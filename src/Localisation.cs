@@ -314,7 +314,7 @@ public class Localisation : MonoBehaviour
 
         // Only the current language, or a language with no dictionary yet, gets hard-coded fallbacks
         // lazily, so other codes may still miss and go through tag resolution.
-        if (!strings.ContainsKey(code) || !strings[code].ContainsKey(text) && code == currentCode)
+        if (!strings.ContainsKey(code) || (!strings[code].ContainsKey(text) && code == currentCode))
         {
             // data is not loaded yet, so add manual loading support
             InitHardcodedStrings(false);

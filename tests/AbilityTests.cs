@@ -75,13 +75,7 @@ public class AbilityTests
     {
         using (Play play = new Play())
         {
-            // The AI replays a run of no hits; the local player lights one light and starts the ability with its button.
-            play.Frames(1);
-            GameData.Instance.RecordedPlayerData = new PlayerTrackRecord();
-            Track track = BattleTests.StartMatch(play, GameData.GameMode.AIBattle, localChampion: "frost");
-            BattleTests.UntilTrackTime(play, track, BattleTests.FirstNote(track, Note.Type.Tap).StartTime);
-            BattleTests.Tap(play, BattleTests.LocalLane);
-            play.Press("Ability");
+            Track track = StartBullseyeOnOneLight(play);
             Ability ability = BattleTests.Player(1).MyAbility;
             Assert.True(IsActive(ability));
             int beats = 0;
@@ -97,12 +91,7 @@ public class AbilityTests
         using (Play play = new Play())
         {
             // The one lit light goes on a miss; a later hit is beyond the lit lights and repeats nothing.
-            play.Frames(1);
-            GameData.Instance.RecordedPlayerData = new PlayerTrackRecord();
-            Track track = BattleTests.StartMatch(play, GameData.GameMode.AIBattle, localChampion: "frost");
-            BattleTests.UntilTrackTime(play, track, BattleTests.FirstNote(track, Note.Type.Tap).StartTime);
-            BattleTests.Tap(play, BattleTests.LocalLane);
-            play.Press("Ability");
+            Track track = StartBullseyeOnOneLight(play);
             int beats = 0;
             BattleTests.Player(0).OnPendingDamageChanged += delta => beats += delta > 0f ? 1 : 0;
             BattleTests.UntilTrackTime(play, track, BattleTests.FirstNote(track, Note.Type.Tap, 2).StartTime);
@@ -113,12 +102,22 @@ public class AbilityTests
             // That hit lit the meter again: the ability starts afresh on it.
             play.Press("Ability");
             BattleTests.UntilTrackTime(play, track, BattleTests.FirstNote(track, Note.Type.FlickVert).StartTime);
-            Input.Touch(0, BattleTests.LocalLane, TouchPhase.Began);
-            Input.Touch(0, BattleTests.LocalLane + new Vector2(0f, 120f), TouchPhase.Moved);
-            Input.Touch(0, BattleTests.LocalLane + new Vector2(0f, 120f), TouchPhase.Ended);
+            BattleTests.Flick(BattleTests.LocalLane, new Vector2(0f, 120f));
             play.Seconds(0.5f);
             Assert.Equal(5, beats);
         }
+    }
+
+    /// <summary>The AI replays a run of no hits; the local player lights one light and starts the ability with its button.</summary>
+    private static Track StartBullseyeOnOneLight(Play play)
+    {
+        play.Frames(1);
+        GameData.Instance.RecordedPlayerData = new PlayerTrackRecord();
+        Track track = BattleTests.StartMatch(play, GameData.GameMode.AIBattle, localChampion: "frost");
+        BattleTests.UntilTrackTime(play, track, BattleTests.FirstNote(track, Note.Type.Tap).StartTime);
+        BattleTests.Tap(play, BattleTests.LocalLane);
+        play.Press("Ability");
+        return track;
     }
 
     [Fact]

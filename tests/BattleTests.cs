@@ -66,6 +66,14 @@ public class BattleTests
         play.Frames(2);
     }
 
+    /// <summary>A touch at the position that moves by the offset and lifts there.</summary>
+    internal static void Flick(Vector2 position, Vector2 offset)
+    {
+        Input.Touch(0, position, TouchPhase.Began);
+        Input.Touch(0, position + offset, TouchPhase.Moved);
+        Input.Touch(0, position + offset, TouchPhase.Ended);
+    }
+
     /// <summary>The hits reported for a player, in order.</summary>
     internal static List<GameData.HitQuality> Hits(int player)
     {
@@ -221,9 +229,7 @@ public class BattleTests
             UntilTrackTime(play, track, FirstNote(track, Note.Type.Tap).StartTime);
             Tap(play, LocalLane);
             UntilTrackTime(play, track, FirstNote(track, Note.Type.FlickHoriz).StartTime);
-            Input.Touch(0, LocalLane, TouchPhase.Began);
-            Input.Touch(0, LocalLane + new Vector2(-120f, 0f), TouchPhase.Moved);
-            Input.Touch(0, LocalLane + new Vector2(-120f, 0f), TouchPhase.Ended);
+            Flick(LocalLane, new Vector2(-120f, 0f));
             play.Frames(3);
 
             PlayerTrackRecord record = Inspector.Get<PlayerTrackRecord>(Player(1), "m_trackRecord");
@@ -350,9 +356,7 @@ public class BattleTests
 
             // The local nuke flies to the other device, whose player defuses it: none is left to deal damage.
             UntilTrackTime(play, track, FirstNote(track, Note.Type.FlickVert).StartTime);
-            Input.Touch(0, LocalLane, TouchPhase.Began);
-            Input.Touch(0, LocalLane + new Vector2(0f, 120f), TouchPhase.Moved);
-            Input.Touch(0, LocalLane + new Vector2(0f, 120f), TouchPhase.Ended);
+            Flick(LocalLane, new Vector2(0f, 120f));
             play.Until(() => Object.FindObjectOfType<Nuke>() != null, "the local nuke");
             client.Send(CustomMessages.k_bombUpdate, new CustomMessages.BombUpdate { Defused = true });
             play.Until(() => Object.FindObjectOfType<Nuke>() == null, "the defusing");
