@@ -27,7 +27,7 @@ public class AbilityChargedDirectDamage : Ability
 
 		for (int i = 0; i < m_blockValues.Length; i++)
 		{
-			m_maxPossibleDamage += m_damagePerLevel[3] * m_blockValues[i];
+			m_maxPossibleDamage += m_damagePerLevel[(int)GameData.HitQuality.Perfect] * m_blockValues[i];
 		}
 
 		if (m_active == true && m_numAbilityNotesToSpawn > 0)
