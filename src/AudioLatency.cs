@@ -164,7 +164,7 @@ public class AudioLatency : MonoBehaviour
             return;
         }
         
-        var modal = split[0];
+        var deviceId = split[0];
         int latency = 0;
         var latencySuccess = int.TryParse(split[1], out latency);
         if (!latencySuccess)
@@ -174,9 +174,9 @@ public class AudioLatency : MonoBehaviour
         }
         
         // On duplicate IDs the first line in the file wins.
-        if (!latencies.ContainsKey(modal))
+        if (!latencies.ContainsKey(deviceId))
         {
-            latencies.Add(modal, latency);
+            latencies.Add(deviceId, latency);
         }
     }
 }
