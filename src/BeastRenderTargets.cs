@@ -24,15 +24,15 @@ public class BeastRenderTargets : MonoBehaviour
             if( cameras[i] != null)
             {
                 Rect viewportRect = m_viewTransforms[i].rect;
-                float yoffsetAmp = viewportRect.width / viewportRect.height;
-                float fovAdjustment = cameras[i].aspect;
-                float viewportFitFraction = 1 - (fovAdjustment / yoffsetAmp);
+                float panelAspect = viewportRect.width / viewportRect.height;
+                float cameraAspect = cameras[i].aspect;
+                float viewportFitFraction = 1 - (cameraAspect / panelAspect);
                 float oldFov = cameras[i].fieldOfView;
                 // adjustedFov is computed but never applied; only the aspect is changed.
                 float adjustedFov = oldFov * (1 - viewportFitFraction);
                 // Matching the camera aspect to the panel keeps the image unstretched, e.g. a
                 // 400x200 panel gives aspect 2.
-                cameras[i].aspect = yoffsetAmp;
+                cameras[i].aspect = panelAspect;
 
                 // Half resolution: a 400x200 panel renders into a 200x100 texture.
                 int width = (int)viewportRect.width / 2;
