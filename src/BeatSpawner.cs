@@ -29,17 +29,17 @@ public class BeatSpawner : MonoBehaviour
         index--;
         index = Mathf.Clamp(index, 0, m_beatPrefabs.Length - 1);
 
-        GameObject beat = ObjectPool.Create(m_beatPrefabs[index]);
+        GameObject beatObject = ObjectPool.Create(m_beatPrefabs[index]);
         // Parented under the spawner without keeping world position, then placed on the spawner in
         // world space.
-        beat.transform.SetParent(transform, false);
-        beat.transform.position = transform.position;
+        beatObject.transform.SetParent(transform, false);
+        beatObject.transform.position = transform.position;
 
-        Beat beatMe = beat.GetComponent<Beat>();
-        beatMe.Speed = m_speed;
-        beatMe.StartTransform = transform;
+        Beat beat = beatObject.GetComponent<Beat>();
+        beat.Speed = m_speed;
+        beat.StartTransform = transform;
         // The target is read at spawn time, so a beat keeps the centre object it had when spawned.
-        beatMe.TargetTransform = m_bar.GetCentreObject().transform;
+        beat.TargetTransform = m_bar.GetCentreObject().transform;
     }
 
     private void OnPlayerReset(object obj)
