@@ -211,8 +211,4 @@ public class AbilityPowerConverter : Ability
 		// 1.33 times the original size, which Update then eases towards.
 		m_targetScale *= m_scalePerTap;
 	}
-	
-	public AbilityPowerConverter()
-	{
-	}
 }
