@@ -264,7 +264,7 @@ public class FindingOpponent : UIScreen
 		}
 	}
 
-	void OnTrackDownloadSuccess(string jsonResponse, object cbOjbect)
+	void OnTrackDownloadSuccess(string jsonResponse, object cbObject)
 	{
 		Logger.Log("Download successful!");
 		JSONObject response = new JSONObject(jsonResponse);
@@ -328,7 +328,7 @@ public class FindingOpponent : UIScreen
 		}
 	}
 
-	void OnTrackDownloadFailure(int status, int reasonCode, string jsonResponse, object cbOjbect)
+	void OnTrackDownloadFailure(int status, int reasonCode, string jsonResponse, object cbObject)
 	{
 		Logger.Log(string.Format("Track download failed. Status:{0}, Reason Code:{1}, JSON response:{2}", status, reasonCode, jsonResponse));
 		m_state = State.RecordingFailed;
