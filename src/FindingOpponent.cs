@@ -151,9 +151,9 @@ public class FindingOpponent : UIScreen
 		string currentTrack = GameData.Instance.CurrentTrackWithDifficulty.Serialise();
 		jsonTrackCondition.AddField("data.Track", currentTrack);
 
-		JSONObject player = new JSONObject();
-		player.AddField(@"$ne", PlayerProgression.ProfileID);
-		jsonTrackCondition.AddField("ownerId", player);
+		JSONObject otherPlayer = new JSONObject();
+		otherPlayer.AddField(@"$ne", PlayerProgression.ProfileID);
+		jsonTrackCondition.AddField("ownerId", otherPlayer);
 
 		BrainCloudWrapper.GetBC().GetGlobalEntityService().GetListCount(jsonTrackCondition.ToString(),
 			new SuccessCallback(ListRequestSuccess),
