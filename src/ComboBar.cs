@@ -46,9 +46,9 @@ public class ComboBar : MonoBehaviour
 		{
 			// Section i lights once the slider reaches (i+1)/n; with 4 sections, section 0 needs
 			// 0.25 and the last needs 1.0.
-			float value = (i+1) / (float)m_sections.Length;
-			m_sections[i].SetActive(m_slider.value >= value);
-            if (m_slider.value >= value)
+			float threshold = (i+1) / (float)m_sections.Length;
+			m_sections[i].SetActive(m_slider.value >= threshold);
+            if (m_slider.value >= threshold)
             {
                 comboLevelCounter = i+1;
             }
