@@ -151,9 +151,9 @@ public class FindingOpponent : UIScreen
 		string currentTrack = GameData.Instance.CurrentTrackWithDifficulty.Serialise();
 		jsonTrackCondition.AddField("data.Track", currentTrack);
 
-		JSONObject player = new JSONObject();
-		player.AddField(@"$ne", PlayerProgression.ProfileID);
-		jsonTrackCondition.AddField("ownerId", player);
+		JSONObject otherPlayer = new JSONObject();
+		otherPlayer.AddField(@"$ne", PlayerProgression.ProfileID);
+		jsonTrackCondition.AddField("ownerId", otherPlayer);
 
 		BrainCloudWrapper.GetBC().GetGlobalEntityService().GetListCount(jsonTrackCondition.ToString(),
 			new SuccessCallback(ListRequestSuccess),
@@ -264,7 +264,7 @@ public class FindingOpponent : UIScreen
 		}
 	}
 
-	void OnTrackDownloadSuccess(string jsonResponse, object cbOjbect)
+	void OnTrackDownloadSuccess(string jsonResponse, object cbObject)
 	{
 		Logger.Log("Download successful!");
 		JSONObject response = new JSONObject(jsonResponse);
@@ -328,7 +328,7 @@ public class FindingOpponent : UIScreen
 		}
 	}
 
-	void OnTrackDownloadFailure(int status, int reasonCode, string jsonResponse, object cbOjbect)
+	void OnTrackDownloadFailure(int status, int reasonCode, string jsonResponse, object cbObject)
 	{
 		Logger.Log(string.Format("Track download failed. Status:{0}, Reason Code:{1}, JSON response:{2}", status, reasonCode, jsonResponse));
 		m_state = State.RecordingFailed;
