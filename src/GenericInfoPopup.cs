@@ -7,11 +7,11 @@ public class GenericInfoPopupInitData : PopupInitData
 	public string Message;
 	public string Title;
 
-	public GenericInfoPopupInitData(string title, string error, System.Action callback)
+	public GenericInfoPopupInitData(string title, string message, System.Action callback)
 	{
 		Type = PopupType.GenericInfo;
 		DismissedCallback = callback;
-		Message = error;
+		Message = message;
 		Title = title;
 	}
 }
