@@ -6,10 +6,10 @@ public class JoinGroupPopupInitData : PopupInitData
 {
 	public Action<string> GroupIDCallback;
 
-	public JoinGroupPopupInitData(Action<string> groupID)
+	public JoinGroupPopupInitData(Action<string> groupIDCallback)
 	{
 		Type = PopupType.JoinGroup;
-		GroupIDCallback = groupID;
+		GroupIDCallback = groupIDCallback;
 	}
 }
 
