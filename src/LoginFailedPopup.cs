@@ -5,10 +5,10 @@ public class LoginFailedInitData : PopupInitData
 {
 	public Action<string> SelectionCallback;
 
-	public LoginFailedInitData(Action<string> selection)
+	public LoginFailedInitData(Action<string> selectionCallback)
 	{
 		Type = PopupType.LoginFailed;
-		SelectionCallback = selection;
+		SelectionCallback = selectionCallback;
 	}
 }
 
