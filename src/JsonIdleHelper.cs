@@ -111,14 +111,14 @@ public class JsonIdleHelper : MonoBehaviour
             return null;
         }
 
-        int statusIndex = jsonResponseData.keys.IndexOf(elementKey);
+        int elementIndex = jsonResponseData.keys.IndexOf(elementKey);
 
-        if (statusIndex <= -1)
+        if (elementIndex <= -1)
         {
             return null;
         }
-        JSONObject statusObject = jsonResponseData.list[statusIndex];
-        return statusObject;
+        JSONObject elementObject = jsonResponseData.list[elementIndex];
+        return elementObject;
     }
 
     /// <summary>
