@@ -117,8 +117,7 @@ public class JsonIdleHelper : MonoBehaviour
         {
             return null;
         }
-        JSONObject elementObject = jsonResponseData.list[elementIndex];
-        return elementObject;
+        return jsonResponseData.list[elementIndex];
     }
 
     /// <summary>
@@ -204,8 +203,7 @@ public class JsonIdleHelper : MonoBehaviour
     /// <returns> <Element String > JSONObject </returns>
     public static List<JSONObject> GetEntityListFromJSONResponse(JSONObject responseData, string listKey)
     {
-        List<JSONObject> entityList = GetEntityListFromJSONData(responseData, listKey);
-        return entityList;
+        return GetEntityListFromJSONData(responseData, listKey);
     }
 
 
@@ -329,8 +327,7 @@ public class JsonIdleHelper : MonoBehaviour
     public static string SanitiseString(string stringIn)
     {
         //need to sanitize the strings to remove "
-        string sanitisedString = stringIn.Replace("\"", string.Empty);
-        return sanitisedString;
+        return stringIn.Replace("\"", string.Empty);
     }
 
     /// <summary>
