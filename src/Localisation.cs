@@ -326,8 +326,7 @@ public class Localisation : MonoBehaviour
             return LocStringComplex(text, code, suppressWarnings);
         }
 
-        string locString = strings[code][text];
-        return locString;
+        return strings[code][text];
     }
 
     public static string LocStringComplex(string text)
