@@ -190,8 +190,8 @@ public class Matchmaking : MonoBehaviour
 						Utility.SetAccessTokenForNetwork( matchResponse.networkId, matchResponse.accessToken );
 						NetMessageHandler.RegisterHandler( MsgType.Connect, OnConnectionFromClient );
 						NetMessageHandler.RegisterHandler( MsgType.Disconnect, OnDisconnectedFromClient );
-						NetMessageHandler.RegisterHandler( (short)CustomMessages.k_introMessageID, OnServerReceivedRemoteData );
-						NetMessageHandler.RegisterHandler( (short)CustomMessages.k_ready, OnServerReceivedReadyMessage );
+						NetMessageHandler.RegisterHandler( CustomMessages.k_introMessageID, OnServerReceivedRemoteData );
+						NetMessageHandler.RegisterHandler( CustomMessages.k_ready, OnServerReceivedReadyMessage );
 						// Listens through the relay using the match info; the port argument is
 						// passed as given.
 						NetworkServer.Listen( matchResponse, 9000 );
@@ -221,8 +221,8 @@ public class Matchmaking : MonoBehaviour
 		Utility.SetAccessTokenForNetwork( matchResponse.networkId, matchResponse.accessToken );
 		NetMessageHandler.RegisterHandler( MsgType.Connect, OnConnectionFromClient );
 		NetMessageHandler.RegisterHandler( MsgType.Disconnect, OnDisconnectedFromClient );
-		NetMessageHandler.RegisterHandler( (short)CustomMessages.k_introMessageID, OnServerReceivedRemoteData );
-		NetMessageHandler.RegisterHandler( (short)CustomMessages.k_ready, OnServerReceivedReadyMessage );
+		NetMessageHandler.RegisterHandler( CustomMessages.k_introMessageID, OnServerReceivedRemoteData );
+		NetMessageHandler.RegisterHandler( CustomMessages.k_ready, OnServerReceivedReadyMessage );
 		NetworkServer.Listen( matchResponse, 9000 );
 		// onFailure is not used once creation has succeeded.
 		m_connectionCallback = onSuccess;
@@ -265,8 +265,8 @@ public class Matchmaking : MonoBehaviour
 			m_networkMatch.DestroyMatch( m_networkMatchID, 1, OnMatchDestroyed );
             NetMessageHandler.UnregisterHandler( MsgType.Connect );
             NetMessageHandler.UnregisterHandler( MsgType.Disconnect );
-            NetMessageHandler.UnregisterHandler( (short)CustomMessages.k_introMessageID );
-            NetMessageHandler.UnregisterHandler( (short)CustomMessages.k_ready );
+            NetMessageHandler.UnregisterHandler( CustomMessages.k_introMessageID );
+            NetMessageHandler.UnregisterHandler( CustomMessages.k_ready );
             NetworkServer.DisconnectAll();
             m_matchCreated = false;
             // -1 marks that no match is held.
@@ -279,8 +279,8 @@ public class Matchmaking : MonoBehaviour
 			Client.Disconnect();
 			NetMessageHandler.UnregisterHandler( MsgType.Connect );
 			NetMessageHandler.UnregisterHandler( MsgType.Disconnect );
-			NetMessageHandler.UnregisterHandler( (short)CustomMessages.k_introMessageID );
-			NetMessageHandler.UnregisterHandler( (short)CustomMessages.k_ready );
+			NetMessageHandler.UnregisterHandler( CustomMessages.k_introMessageID );
+			NetMessageHandler.UnregisterHandler( CustomMessages.k_ready );
 			Client = null;
 		}
 		
@@ -326,8 +326,8 @@ public class Matchmaking : MonoBehaviour
 		Client = new NetworkClient();
 		NetMessageHandler.RegisterHandler( MsgType.Connect, OnClientConnectedToServer );
 		NetMessageHandler.RegisterHandler( MsgType.Disconnect, OnClientDisconnectedFromServer );
-		NetMessageHandler.RegisterHandler( (short)CustomMessages.k_introMessageID, OnClientReceivedGameData );
-		NetMessageHandler.RegisterHandler( (short)CustomMessages.k_ready, OnClientReceivedReadyMessage );
+		NetMessageHandler.RegisterHandler( CustomMessages.k_introMessageID, OnClientReceivedGameData );
+		NetMessageHandler.RegisterHandler( CustomMessages.k_ready, OnClientReceivedReadyMessage );
 		Client.Connect( matchJoin );
 		// Success is deferred until the server's intro data is received, not on connect.
 		m_connectionCallback = successCallback;
