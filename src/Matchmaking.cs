@@ -42,9 +42,6 @@ public class Matchmaking : MonoBehaviour
 
 	public void FindOpponent( Action onSuccess, Action<string> onFailure )
 	{
-		Action successCallback = onSuccess;
-		Action<string> failureCallback = onFailure;
-
 		// Ready and pause flags are cleared at the start of every search so state from a previous
 		// match cannot leak in.
 		RemoteReady = false;
@@ -56,7 +53,7 @@ public class Matchmaking : MonoBehaviour
 		// Lists up to 20 matches from page 0, filtered by the player's level as the skill value;
 		// the result is handled in OnMatchList.
 		m_networkMatch.ListMatches( 0, 20, string.Empty, true, PlayerProgression.Level, 1, 
-			(bool success, string extendedInfo, List<MatchInfoSnapshot> responseData) => { OnMatchList( responseData, successCallback, failureCallback ); } );
+			(bool success, string extendedInfo, List<MatchInfoSnapshot> responseData) => { OnMatchList( responseData, onSuccess, onFailure ); } );
 	}
 
 	private void OnApplicationQuit()
@@ -81,9 +78,6 @@ public class Matchmaking : MonoBehaviour
 	/// </summary>
 	public void OnMatchList( List<MatchInfoSnapshot> matchListResponse, Action onSuccess, Action<string> onFailure )
 	{
-		Action successCallback = onSuccess;
-		Action<string> failureCallback = onFailure;
-
 		int indexToJoin = -1;
 
 		if ( matchListResponse != null && matchListResponse.Count > 0 )
@@ -124,11 +118,11 @@ public class Matchmaking : MonoBehaviour
 					{ 
 						if (success)
 						{
-							OnMatchJoined( responseData, successCallback, failureCallback );
+							OnMatchJoined( responseData, onSuccess, onFailure );
 						}
 						else
 						{
-							failureCallback( extendedInfo );
+							onFailure( extendedInfo );
 						}
 					} );
 			}
@@ -151,11 +145,11 @@ public class Matchmaking : MonoBehaviour
 					{ 
 						if (success)
 						{
-							OnMatchCreate( responseData, successCallback, failureCallback );
+							OnMatchCreate( responseData, onSuccess, onFailure );
 						}
 						else
 						{
-							failureCallback( extendedInfo );
+							onFailure( extendedInfo );
 						}
 					} );
 		}
@@ -167,9 +161,6 @@ public class Matchmaking : MonoBehaviour
 	/// </summary>
 	public void CreateChallengeMatch( Action<NetworkID, string> onSuccess, Action<string> onFailure, Action onClientConnection )
 	{
-		Action<NetworkID, string> successCallback = onSuccess;
-		Action<string> failureCallback = onFailure;
-
 		string matchName = string.Format("{0}", GameData.Instance.CurrentTrackWithDifficulty.ToString() );
 		byte[] byteArray = Encoding.UTF8.GetBytes(matchName);
 		string matchNameBase64 = Convert.ToBase64String(byteArray);
@@ -198,11 +189,11 @@ public class Matchmaking : MonoBehaviour
 						m_connectionCallback = onClientConnection;
 						// Success fires once listening starts; onClientConnection fires later,
 						// after the joiner's intro data arrives.
-						successCallback( m_networkMatchID, matchName );
+						onSuccess( m_networkMatchID, matchName );
 					}
 					else
 					{
-						failureCallback( extendedInfo );
+						onFailure( extendedInfo );
 					}
 				} );
 	}
@@ -230,9 +221,6 @@ public class Matchmaking : MonoBehaviour
 
 	public void JoinChallengeMatch( ulong networkID, Action onSuccess, Action<string> onFailure )
 	{
-		Action successCallback = onSuccess;
-		Action<string> failureCallback = onFailure;
-
 		RemoteReady = false;
 		LocalReady = false;
 		DidPause = false;
@@ -244,11 +232,11 @@ public class Matchmaking : MonoBehaviour
 					{ 
 						if (success)
 						{
-							OnMatchJoined( responseData, successCallback, failureCallback );
+							OnMatchJoined( responseData, onSuccess, onFailure );
 						}
 						else
 						{
-							failureCallback( extendedInfo );
+							onFailure( extendedInfo );
 						}
 					} );
 	}
@@ -308,14 +296,11 @@ public class Matchmaking : MonoBehaviour
 	{
 		Logger.Log( LogChannel.Networking, "Join match succeeded" );
 
-		Action successCallback = onSuccess;
-		Action<string> failureCallback = onFailure;
-
 		// A host that already created a match must not also become a client of another one.
 		if (m_matchCreated)
 		{
 			Logger.LogWarning( LogChannel.Networking, "Match already set up, aborting..." );
-			failureCallback( "Match already set up" );
+			onFailure( "Match already set up" );
 			return;
 		}
 
@@ -330,7 +315,7 @@ public class Matchmaking : MonoBehaviour
 		NetMessageHandler.RegisterHandler( CustomMessages.k_ready, OnClientReceivedReadyMessage );
 		Client.Connect( matchJoin );
 		// Success is deferred until the server's intro data is received, not on connect.
-		m_connectionCallback = successCallback;
+		m_connectionCallback = onSuccess;
 	}
 
 	public void OnClientConnectedToServer( NetworkMessage msg )
