@@ -257,8 +257,8 @@ public class Matchmaking : MonoBehaviour
             NetMessageHandler.UnregisterHandler( CustomMessages.k_ready );
             NetworkServer.DisconnectAll();
             m_matchCreated = false;
-            // -1 marks that no match is held.
-            m_networkMatchID = unchecked((NetworkID)(-1L));
+            // Invalid marks that no match is held.
+            m_networkMatchID = NetworkID.Invalid;
 		}
 		else if ( OnlineSystem.IsClient )
 		{
