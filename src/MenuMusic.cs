@@ -26,8 +26,7 @@ public class MenuMusic : MonoBehaviour
 
     public AudioSource GetAudioSource()
     {
-        AudioSource source = GetComponent<AudioSource>();
-        return source;
+        return GetComponent<AudioSource>();
     }
 
     /// <summary>
