@@ -90,7 +90,7 @@ public class PopupManager : MonoBehaviour
 					if(matchingTypes.Count > 0)
 					{
 						// The first prefab with a matching Type wins when several match.
-						m_activePopup = Instantiate(matchingTypes[0]) as Popup;
+						m_activePopup = Instantiate(matchingTypes[0]);
 						m_activePopup.transform.SetParent(transform, false);
 
 						// remove the popup from the queue
