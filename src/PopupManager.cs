@@ -79,18 +79,18 @@ public class PopupManager : MonoBehaviour
 				transform.SetAsLastSibling();
 
 				// spawn the popup type requested
-				List<Popup> matchingTypes = m_popups.Where(x => x.Type == popup.Type).ToList();
-				if(matchingTypes != null)
+				List<Popup> matchingPrefabs = m_popups.Where(x => x.Type == popup.Type).ToList();
+				if(matchingPrefabs != null)
 				{
-					if(matchingTypes.Count > 1)
+					if(matchingPrefabs.Count > 1)
 					{
 						Logger.LogWarning("There are multiple prefabs for popup type " + popup.Type);
 					}
 
-					if(matchingTypes.Count > 0)
+					if(matchingPrefabs.Count > 0)
 					{
 						// The first prefab with a matching Type wins when several match.
-						m_activePopup = Instantiate(matchingTypes[0]);
+						m_activePopup = Instantiate(matchingPrefabs[0]);
 						m_activePopup.transform.SetParent(transform, false);
 
 						// remove the popup from the queue
