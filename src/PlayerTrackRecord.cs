@@ -123,13 +123,13 @@ public class PlayerTrackRecord
                 var trackName = playerData.GetField("Name");
 
                 AssetID championID = Utils.GetAssetIDFromJSON(playerData, "Champion");
-                AssetID characeterID = Utils.GetAssetIDFromJSON(playerData, "Character");
+                AssetID characterID = Utils.GetAssetIDFromJSON(playerData, "Character");
                 AssetID arenaID = Utils.GetAssetIDFromJSON(playerData, "Arena");
                 AssetID trackID = Utils.GetAssetIDFromJSON(playerData, "Track");
                 trackID.Variant = AssetID.Version.None; // Reset to None as we are just using this path as our asset.
 
                 var noteContainer = playerData.GetField("NoteContainer");
-                CharacterID = characeterID;
+                CharacterID = characterID;
                 ChampionID = championID;
                 ArenaID = arenaID;
                 TrackID = trackID;
