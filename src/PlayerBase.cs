@@ -488,12 +488,12 @@ public class PlayerBase : MonoBehaviour
         intention.EndTime = endTime;
         if (Replay != null)
         {
-            int input = Replay.Inputs.FindIndex(i => i.NoteIndex == noteIndex && i.InputType != PlayerTrackRecord.PlayerInput.Type.BadTap);
-            intention.Intention = input < 0 ? GameData.HitQuality.Miss : Replay.Inputs[input].Quality;
-            if (input >= 0)
+            int inputIndex = Replay.Inputs.FindIndex(i => i.NoteIndex == noteIndex && i.InputType != PlayerTrackRecord.PlayerInput.Type.BadTap);
+            intention.Intention = inputIndex < 0 ? GameData.HitQuality.Miss : Replay.Inputs[inputIndex].Quality;
+            if (inputIndex >= 0)
             {
-                intention.StartTime = Replay.Inputs[input].StartTime;
-                intention.EndTime = Mathf.Max(Replay.Inputs[input].EndTime, intention.StartTime);
+                intention.StartTime = Replay.Inputs[inputIndex].StartTime;
+                intention.EndTime = Mathf.Max(Replay.Inputs[inputIndex].EndTime, intention.StartTime);
             }
         }
         else
