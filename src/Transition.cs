@@ -57,10 +57,10 @@ public class Transition : MonoBehaviour
 	/// </summary>
 	public void ResetInitialValues()
 	{
-		RectTransform component = base.GetComponent<RectTransform>();
-		if (component != null)
+		RectTransform rectTransform = base.GetComponent<RectTransform>();
+		if (rectTransform != null)
 		{
-			this.m_initialPosition = component.anchoredPosition3D;
+			this.m_initialPosition = rectTransform.anchoredPosition3D;
 		}
 		else
 		{
@@ -76,20 +76,20 @@ public class Transition : MonoBehaviour
 		{
 			// Elapsed time is measured against StartTime, so negative values hold the element
 			// still until its delay passes. Zero Duration divides to infinity or NaN.
-			float num = this.m_time - this.StartTime;
-			num /= this.Duration;
-			if (num >= 0f)
+			float progress = this.m_time - this.StartTime;
+			progress /= this.Duration;
+			if (progress >= 0f)
 			{
 				// Clamping at 1 still applies the final pose once before Running clears, so the
 				// last frame lands exactly on the curve's end value.
-				if (num > 1f)
+				if (progress > 1f)
 				{
-					num = 1f;
+					progress = 1f;
 					this.Running = false;
 				}
-				this.SetPosition(num);
-				this.SetRotation(num);
-				this.SetScale(num);
+				this.SetPosition(progress);
+				this.SetRotation(progress);
+				this.SetScale(progress);
 			}
 			// Unscaled time keeps menu animations playing while Time.timeScale is zero, for
 			// example when paused.
@@ -120,14 +120,14 @@ public class Transition : MonoBehaviour
 	{
 		if (this.AnimatePosition)
 		{
-			RectTransform component = base.GetComponent<RectTransform>();
+			RectTransform rectTransform = base.GetComponent<RectTransform>();
 			float t = this.PositionCurve.Evaluate(normalisedTime);
-			if (component != null)
+			if (rectTransform != null)
 			{
 				// Curve value 0 puts the element at the offset and 1 at its resting position. For
 				// example, an offset of (0,-200,0) with t 0.5 gives rest minus 100 on y. Unclamped
 				// lerp allows overshoot curves.
-				component.anchoredPosition3D = Vector3.LerpUnclamped(this.m_initialPosition + this.PositionOffset, this.m_initialPosition, t);
+				rectTransform.anchoredPosition3D = Vector3.LerpUnclamped(this.m_initialPosition + this.PositionOffset, this.m_initialPosition, t);
 			}
 			else
 			{
