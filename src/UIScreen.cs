@@ -18,20 +18,20 @@ public class UIScreen : MonoBehaviour
 
 	public virtual void OnScreenEnter()
 	{
-		Transition[] componentsInChildren = base.GetComponentsInChildren<Transition>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Transition[] transitions = base.GetComponentsInChildren<Transition>();
+		for (int i = 0; i < transitions.Length; i++)
 		{
-			if (componentsInChildren[i].Action == Transition.Type.EaseIn)
+			if (transitions[i].Action == Transition.Type.EaseIn)
 			{
-				if (componentsInChildren[i].Automatic)
+				if (transitions[i].Automatic)
 				{
-					componentsInChildren[i].Trigger();
+					transitions[i].Trigger();
 				}
 				else
 				{
 					// Manual ease-ins are only parked at their start pose, so the element stays
 					// hidden until something calls Trigger.
-					componentsInChildren[i].MoveToStart();
+					transitions[i].MoveToStart();
 				}
 			}
 		}
@@ -39,18 +39,18 @@ public class UIScreen : MonoBehaviour
 
 	public virtual void OnScreenExit()
 	{
-		Transition[] componentsInChildren = base.GetComponentsInChildren<Transition>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		Transition[] transitions = base.GetComponentsInChildren<Transition>();
+		for (int i = 0; i < transitions.Length; i++)
 		{
-			if (componentsInChildren[i].Action == Transition.Type.EaseOut && componentsInChildren[i].Automatic)
+			if (transitions[i].Action == Transition.Type.EaseOut && transitions[i].Automatic)
 			{
-				componentsInChildren[i].Trigger();
+				transitions[i].Trigger();
 			}
 		}
 		// Including inactive buttons means no button on a departing screen can fire another
 		// navigation while it animates out.
-		Button[] componentsInChildren2 = base.GetComponentsInChildren<Button>(true);
-		foreach (Button button in componentsInChildren2)
+		Button[] buttons = base.GetComponentsInChildren<Button>(true);
+		foreach (Button button in buttons)
 		{
 			button.interactable = false;
 		}
@@ -62,11 +62,11 @@ public class UIScreen : MonoBehaviour
 	/// </summary>
 	public virtual bool CanExit()
 	{
-		Transition[] componentsInChildren = base.GetComponentsInChildren<Transition>();
+		Transition[] transitions = base.GetComponentsInChildren<Transition>();
 		bool result = true;
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		for (int i = 0; i < transitions.Length; i++)
 		{
-			if (componentsInChildren[i].Running)
+			if (transitions[i].Running)
 			{
 				result = false;
 			}
