@@ -40,20 +40,20 @@ public class UIState : MonoBehaviour, IScreenRequest
 		// never changed while it is being iterated.
 		if (this.m_shuttingDownScreens != null && this.m_shuttingDownScreens.Count > 0)
 		{
-			List<UIScreen> list = new List<UIScreen>();
+			List<UIScreen> exitableScreens = new List<UIScreen>();
 			for (int i = 0; i < this.m_shuttingDownScreens.Count; i++)
 			{
 				if (this.m_shuttingDownScreens[i].CanExit())
 				{
-					list.Add(this.m_shuttingDownScreens[i]);
+					exitableScreens.Add(this.m_shuttingDownScreens[i]);
 				}
 			}
-			for (int j = 0; j < list.Count; j++)
+			for (int j = 0; j < exitableScreens.Count; j++)
 			{
-				this.m_shuttingDownScreens.Remove(list[j]);
-				UnityEngine.Object.Destroy(list[j].gameObject);
+				this.m_shuttingDownScreens.Remove(exitableScreens[j]);
+				UnityEngine.Object.Destroy(exitableScreens[j].gameObject);
 			}
-			list.Clear();
+			exitableScreens.Clear();
 		}
 	}
 
@@ -93,10 +93,10 @@ public class UIState : MonoBehaviour, IScreenRequest
 			}
 			if (requestedScreen != null)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(requestedScreen);
-				gameObject.transform.SetParent(base.transform, false);
-				gameObject.name = newScreenName;
-				this.m_currentScreen = gameObject.GetComponent<UIScreen>();
+				GameObject screenObject = UnityEngine.Object.Instantiate<GameObject>(requestedScreen);
+				screenObject.transform.SetParent(base.transform, false);
+				screenObject.name = newScreenName;
+				this.m_currentScreen = screenObject.GetComponent<UIScreen>();
 				if (this.m_currentScreen != null)
 				{
 					this.m_currentScreen.ScreenControl = this;
