@@ -116,7 +116,6 @@ public class UIState : MonoBehaviour, IScreenRequest
 				Logger.LogWarning(string.Format("Failed to load prefab for screen [{0}]", newScreenName));
 			}
 		}
-		yield break;
 	}
 
 	public void Back()
