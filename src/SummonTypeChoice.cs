@@ -168,13 +168,13 @@ public class SummonTypeChoice : MonoBehaviour
 			TimeSpan diff = UnbiasedTime.Instance.Now() - PlayerProgression.LastRegularSummon;
 			if( diff < GameConfig.Instance.RegularSummonTimeSpan )
 			{
-				TimeSpan timerPlaceholder = GameConfig.Instance.RegularSummonTimeSpan - diff;
+				TimeSpan timeLeft = GameConfig.Instance.RegularSummonTimeSpan - diff;
 				m_freeButtons[0].SetActive( false );
 				m_timerButtons[0].SetActive( true );
 				m_timers[0].text = string.Format( "{0:00}: {1:00}: {2:00}",
-					timerPlaceholder.Hours,
-					timerPlaceholder.Minutes,
-					timerPlaceholder.Seconds );
+					timeLeft.Hours,
+					timeLeft.Minutes,
+					timeLeft.Seconds );
 			}
 			else if( Advertisement.IsReady() )
 			{
