@@ -104,7 +104,7 @@ namespace Firebase.Analytics
 
         public static void LogEvent(string name, string parameterName, int parameterValue)
         {
-            LogEvent(name, new Parameter(parameterName, (long)parameterValue));
+            LogEvent(name, new Parameter(parameterName, parameterValue));
         }
 
         public static void LogEvent(string name, string parameterName, long parameterValue)
