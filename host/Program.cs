@@ -27,9 +27,9 @@ public static class Program
 
     public static int Main(string[] args)
     {
-        int account = Array.IndexOf(args, "--account");
-        SceneZero.Load(args.Length > 0 && account != 0 ? args[0] : null,
-            account >= 0 && account + 2 < args.Length ? new[] { args[account + 1], args[account + 2] } : null);
+        int accountIndex = Array.IndexOf(args, "--account");
+        SceneZero.Load(args.Length > 0 && accountIndex != 0 ? args[0] : null,
+            accountIndex >= 0 && accountIndex + 2 < args.Length ? new[] { args[accountIndex + 1], args[accountIndex + 2] } : null);
 
         BlockingCollection<string> lines = new BlockingCollection<string>();
         Thread reader = new Thread(() =>
