@@ -84,9 +84,9 @@ public static class Prefabs
     {
         GameObject entry = StandInEngine.Prefab("CreditsEntry", go =>
         {
-            CreditsEntry component = go.AddComponent<CreditsEntry>();
-            component.Title = Inspector.Child<TextMeshProUGUI>(go.transform, "Title");
-            component.Details = Inspector.Child<TextMeshProUGUI>(go.transform, "Details");
+            CreditsEntry creditsEntry = go.AddComponent<CreditsEntry>();
+            creditsEntry.Title = Inspector.Child<TextMeshProUGUI>(go.transform, "Title");
+            creditsEntry.Details = Inspector.Child<TextMeshProUGUI>(go.transform, "Details");
         }, typeof(RectTransform));
         return StandInEngine.Prefab("Credits", go =>
         {

@@ -67,15 +67,15 @@ public static class SceneZero
         Inspector.Set(menuMusic, "m_musicVolume", 0.8f);
 
         GameObject game = Root("Game", roots);
-        Game component = game.AddComponent<Game>();
-        Inspector.Set(component, "m_states", new UIState[] { FrontEndPrefabs.State(), BattlePrefabs.GameplayState() });
-        Inspector.Set(component, "m_startingState", StartingState);
-        Inspector.Set(component, "m_canvasPrefab", Prefabs.Canvas());
-        Inspector.Set(component, "m_cameraPrefab", Prefabs.Camera());
-        Inspector.Set(component, "m_popupManagerPrefab", Prefabs.PopupManager());
-        Inspector.Set(component, "m_tutorialManagerPrefab", BattlePrefabs.TutorialManager());
-        Inspector.Set(component, "m_playerProgressionPrefab", Prefabs.PlayerProgression());
-        Inspector.Set(component, "m_contentManagerPrefab", Prefabs.ContentManager());
+        Game gameScript = game.AddComponent<Game>();
+        Inspector.Set(gameScript, "m_states", new UIState[] { FrontEndPrefabs.State(), BattlePrefabs.GameplayState() });
+        Inspector.Set(gameScript, "m_startingState", StartingState);
+        Inspector.Set(gameScript, "m_canvasPrefab", Prefabs.Canvas());
+        Inspector.Set(gameScript, "m_cameraPrefab", Prefabs.Camera());
+        Inspector.Set(gameScript, "m_popupManagerPrefab", Prefabs.PopupManager());
+        Inspector.Set(gameScript, "m_tutorialManagerPrefab", BattlePrefabs.TutorialManager());
+        Inspector.Set(gameScript, "m_playerProgressionPrefab", Prefabs.PlayerProgression());
+        Inspector.Set(gameScript, "m_contentManagerPrefab", Prefabs.ContentManager());
 
         foreach (GameObject root in roots)
         {
